@@ -1,0 +1,38 @@
+using System;
+
+namespace System
+{
+    public class Utility
+    {
+        public static object CloneObject(object objSource)
+        {
+            Type typeSource = objSource.GetType();
+            object objTarget = Activator.CreateInstance(typeSource);
+            System.Reflection.PropertyInfo[] propertyinfo = typeSource.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            foreach (System.Reflection.PropertyInfo property in propertyinfo)
+            {
+                if (property.CanWrite)
+                {
+                    //property.PropertyType.IsValueType方法可以用來判斷一個類型是否為值類型
+                    if (property.PropertyType.IsValueType || property.PropertyType.IsEnum || property.PropertyType.Equals(typeof(System.String)))
+                    {
+                        property.SetValue(objTarget, property.GetValue(objSource, null), null);
+                    }
+                    else
+                    {
+                        object objPropertyValue = property.GetValue(objSource, null);
+                        if (objPropertyValue == null)
+                        {
+                            property.SetValue(objTarget, null, null);
+                        }
+                        else
+                        {
+                            property.SetValue(objTarget, CloneObject(objPropertyValue), null);
+                        }
+                    }
+                }
+            }
+            return objTarget;
+        }
+    }
+}

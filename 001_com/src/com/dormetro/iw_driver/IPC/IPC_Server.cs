@@ -1,0 +1,28 @@
+using System;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
+using System.Security.Permissions;
+using com.dormetro.Annotator;
+
+namespace com.dormetro.iw_driver.IPC
+{
+    public class IPC_Server
+    {
+        [SecurityPermissionAttribute(SecurityAction.Demand)]
+        public IPC_Server()
+        {
+            try
+            {
+                IpcChannel ipcch = new IpcChannel("DORMETRO_Annotator_Ch");
+                ChannelServices.RegisterChannel(ipcch, true);
+
+                RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemoteObject), "RemoteObject.rem", WellKnownObjectMode.Singleton);
+            }
+            catch (Exception e)
+            {
+                MainWindow.myNLog.Debug("IPC_Server exception: " + e.ToString());
+            }
+        }
+    }
+}

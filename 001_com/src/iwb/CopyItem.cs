@@ -1,0 +1,8 @@
+namespace iwb
+{
+	public enum CopyItem
+	{
+		WhiteBoard,
+		Desktop,
+	}
+}

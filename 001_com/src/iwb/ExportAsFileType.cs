@@ -1,0 +1,9 @@
+namespace iwb
+{
+	public enum ExportAsFileType
+	{
+		JPG,
+		PDF,
+		IWA,
+	}
+}

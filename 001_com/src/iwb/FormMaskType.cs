@@ -1,0 +1,8 @@
+namespace iwb
+{
+	public enum FormMaskType
+	{
+		LASSO_MASK,
+		SELECT_MASK,
+	}
+}

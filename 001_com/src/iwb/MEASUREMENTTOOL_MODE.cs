@@ -1,0 +1,10 @@
+namespace iwb
+{
+	public enum MEASUREMENTTOOL_MODE
+	{
+		NONE,
+		RULER,
+		PROTRACTOR,
+		COMPASSES,
+	}
+}

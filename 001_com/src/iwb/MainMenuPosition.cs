@@ -1,0 +1,9 @@
+namespace iwb
+{
+	public enum MainMenuPosition
+	{
+		MainMenu_Left,
+		MainMenu_Right,
+		MainMenu_NotShown,
+	}
+}

@@ -1,0 +1,9 @@
+namespace iwb
+{
+	public enum MouseAction
+	{
+		DOWN,
+		MOVE,
+		UP,
+	}
+}

@@ -1,0 +1,9 @@
+namespace iwb
+{
+	public enum PAINT_MODE
+	{
+		LINE,
+		FILL,
+		IMAGE,
+	}
+}

@@ -1,0 +1,11 @@
+namespace iwb
+{
+	public enum PEN_TYPE
+	{
+		PEN_TYPE_PEN = 1,
+		PEN_TYPE_FOUNTAIN = 2,
+		PEN_TYPE_SPEED_SIZED = 4,
+		PEN_TYPE_DISAPPEAR = 8,
+		PEN_TYPE_TRANSLUCENT_COLOR = 16,
+	}
+}

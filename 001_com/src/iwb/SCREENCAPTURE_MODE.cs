@@ -1,0 +1,9 @@
+namespace iwb
+{
+	public enum SCREENCAPTURE_MODE
+	{
+		NONE,
+		SCREENCAPTURE_FULL,
+		SCREENCAPTURE_PARTIAL,
+	}
+}

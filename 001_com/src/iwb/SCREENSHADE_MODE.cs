@@ -1,0 +1,9 @@
+namespace iwb
+{
+	public enum SCREENSHADE_MODE
+	{
+		NONE,
+		SCREEN_SHADE,
+		SPOTLIGHT,
+	}
+}

@@ -1,0 +1,9 @@
+namespace iwb
+{
+	public enum UndoRedoAction
+	{
+		DRAW,
+		CLEARALL,
+		IMAGE,
+	}
+}

@@ -1,0 +1,11 @@
+namespace iwb
+{
+	public enum WebcamMenuCtrl
+	{
+		FlipX,
+		FlipY,
+		Resulotion,
+		Zoom,
+		Exposure,
+	}
+}
