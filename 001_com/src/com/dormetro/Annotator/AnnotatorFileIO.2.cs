@@ -73,6 +73,27 @@ namespace com.dormetro.annotator
                     return dictRet;
                 }
 
+                else if ((double)boardData["version"] == IWA_VERSION_ONLY_MULTIPEN_BOARD)     // open file which content multi-pen boards and their background images
+                {
+                    DrawActionSet drawActions = (DrawActionSet)boardData["drawActionSet"];
+                    List<UndoRedo>[] undoRedoLists = new List<UndoRedo>[drawActions.MultiPenDrawActionList.Length];
+                    object[] bgImage = new object[drawActions.MultiPenDrawActionList.Length];
+                    for (int i1 = 0; i1 < drawActions.MultiPenDrawActionList.Length; i1++)
+                    {
+                        undoRedoLists[i1] = new List<UndoRedo>();
+                        for (int i2 = 0; i2 < drawActions.MultiPenDrawActionList[i1].Count; i2++)
+                        {
+                            undoRedoLists[i1].Add(new UndoRedo(IWBShape_Serializable.convert_IWBShape_Serializable_to_IWBShape(drawActions.MultiPenDrawActionList[i1][i2].Property1), drawActions.MultiPenDrawActionList[i1][i2].Property2));
+                        }
+                        bgImage[i1] = (drawActions.MultiPenFrameBgImage as object[])[i1];
+                    }
+
+                    Dictionary<string, object> dictRet = new Dictionary<string, object>();
+                    dictRet.Add("UndoRedo", undoRedoLists);
+                    dictRet.Add("bgImage", bgImage);
+                    return dictRet;
+                }
+
 
 
             }

@@ -14,6 +14,7 @@ namespace com.dormetro.annotator
 
         private DrawingAppMainWindow wnd;
         string app_version = "";
+        bool first_Activate = true;
         public void GetLanguageDictionary()
         {
             string sLanguage = (string)Registry.GetValue("HKEY_CURRENT_USER\\Software\\DORMETRO\\" + ProjectInfo.prjName, "language", "en");
@@ -107,6 +108,7 @@ namespace com.dormetro.annotator
         private void initApp()
         {
             wnd = new DrawingAppMainWindow(0);
+            MainWindow = wnd;
             wnd.Show();
             wnd.reopenOnScreen = new DrawingAppMainWindow.dele_reopenOnScreen(ReOpenAppInScreen);        }
 
@@ -127,6 +129,7 @@ namespace com.dormetro.annotator
         {
             wnd.Close();
             wnd = new DrawingAppMainWindow(screenNum);
+            MainWindow = wnd;
             wnd.Show();
             wnd.reopenOnScreen = new DrawingAppMainWindow.dele_reopenOnScreen(ReOpenAppInScreen);
         }
@@ -139,6 +142,19 @@ namespace com.dormetro.annotator
             DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(UnhandledDispatcherException);           
             WpfSingleInstance.Make("Annotator", this);
             base.OnStartup(e);
+        }
+
+        protected override void OnActivated(EventArgs e)
+        {
+            base.OnActivated(e);
+            DrawingAppMainWindow m = MainWindow as DrawingAppMainWindow;
+            if (m == null)
+                return;
+            if (first_Activate)
+            {
+                m.ApendArgs(Environment.GetCommandLineArgs());
+                first_Activate = false;
+            }
         }
 
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)

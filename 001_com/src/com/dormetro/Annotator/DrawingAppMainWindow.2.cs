@@ -1,5 +1,6 @@
 using com.dormetro.windows;
 using iwb;
+using com.dormetro.wpf_lib;
 using System;
 using System.Collections.Generic;
 using System.Windows;

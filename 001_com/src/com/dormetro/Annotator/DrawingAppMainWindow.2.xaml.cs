@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using iwb;
+using com.dormetro.wpf_lib;
 
 namespace com.dormetro.annotator
 {

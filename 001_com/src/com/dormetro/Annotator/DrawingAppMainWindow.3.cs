@@ -1,5 +1,4 @@
 namespace com.dormetro.annotator {
-    using com.dormetro.annotator.photoCapturing;
     using iwb;
     using System;
     using System.Collections.Generic;
@@ -19,9 +18,8 @@ namespace com.dormetro.annotator {
     using com.dormetro.iw_driver;
     using com.dormetro.iw_driver.IPC;
     using System.Drawing.Imaging;
-    using com.dormetro.annotator.Utility;
+    using com.dormetro.wpf_lib;
     using System.Linq;
-    using com.dormetro.msgcenter;
 
     /// <summary>
     ///     Interaction logic for DrawingAppMainWindow.xaml

@@ -16,6 +16,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using com.dormetro.windows;
 using iwb;
+using com.dormetro.wpf_lib;
 using Microsoft.Win32;
 
 namespace com.dormetro.annotator
@@ -149,6 +150,7 @@ namespace com.dormetro.annotator
         {
             if (args == null || args.Length != 2)
                 return;
+            Open_IWA_File(args[1]);
         }
 
         private void compassTool_PreviewMouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)

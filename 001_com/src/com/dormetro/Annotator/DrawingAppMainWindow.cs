@@ -17,13 +17,11 @@ using com.dormetro.windows;
 
 
 
-using Driver.Data.Threading;
 
 using com.dormetro.iw_driver.IPC;
-using com.dormetro.iw_driver.Native.main.Manager;
 
 
-using com.dormetro.iw_driver.Instance;
+using com.dormetro.wpf_lib;
 
 
 

@@ -8,18 +8,13 @@ using System.Windows.Shapes;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Drawing;
-using com.dormetro.deviceMonitorAPI;
 using com.dormetro.iw_driver.IPC;
-using com.dormetro.iw_driver.ConfigReader;
-using iWhiteBoard.UX;
 using System.Net.NetworkInformation;
 using System.Windows.Interop;
 using System.Management;
 using System.Linq;
-using com.dormetro.checkupdate;
 using com.dormetro.windows;
 
-using MediaFoundation;
 using Microsoft.Win32;
 
 
@@ -28,9 +23,7 @@ using Application = System.Windows.Application;
 using Brush = System.Windows.Media.Brush;
 using System.Windows.Input.Manipulations;
 using Microsoft.VisualBasic.Devices;
-using com.dormetro.annotator.Utility.NetworkMessage;
-using org.apache.pdfbox.ext.skin;
-using DORMETRO.SecuMarker;
+using com.dormetro.wpf_lib;
 using System.Windows.Threading;
 
 namespace com.dormetro.annotator

@@ -5,17 +5,13 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.IO;
 using System.Drawing;
-using MenuExtensions;
 using System.Windows.Threading;
 using System.Diagnostics;
-using RemoteOBJ;
 using System.Windows.Media.Animation;
 using com.dormetro.Dormetro_MISC;
 using System.Collections.Generic;
 using WpfCustomFileDialog;
-using com.dormetro.Dormetro_Pkgs.announcement;
 using System.Linq;
-using com.dormetro.modules.errorHandling;
 using com.dormetro.windows;
 using MF_VideoRecording;
 using Microsoft.Win32;
@@ -203,6 +199,9 @@ namespace com.dormetro.annotator {
                     }
                     break;
                 #endregion
+                case MenuTool.shade:
+                    AddScreenShade();
+                    break;
                 case MenuTool.snap:
                     if (sender != null && (string)sender == "snapFull") {
                         this.SubmenuClick(UC_Submenu2.submenuClickType.snapFull);

@@ -6,6 +6,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using com.dormetro.toolkit.recognize;
 
 namespace com.dormetro.annotator
 {
