@@ -164,19 +164,19 @@ namespace com.dormetro.annotator {
                 if (mainMenu.mode == AnnotatorMode.MultipenMode) {
                     curFrameMultiPenData.in_frame_id = in_which_frame(penData.X, penData.Y);
                     if (curFrameMultiPenData.in_frame_id == -1) return;
-                    if (penData.pen_action == MultiPenData.Pen_Action.Down) {
+                    if (penData.pen_action == MultiPenData.Pen_Action.PEN_DOWN) {
                         System.Windows.Point down_pt = new System.Windows.Point(penData.X, penData.Y);
                         System.Windows.Point framePt = coordinate_transform_toFrame(curFrameMultiPenData.in_frame_id, down_pt);
                         System.Windows.Forms.MouseEventArgs e = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, (int)framePt.X, (int)framePt.Y, 1);
                         frameCanvas[curFrameMultiPenData.in_frame_id].multiPenDrawOn_DrawingLayerCanvas(penData.pen_id, e);
-                    } else if (penData.pen_action == MultiPenData.Pen_Action.Move) {
+                    } else if (penData.pen_action == MultiPenData.Pen_Action.PEN_MOVE) {
                         if (previous_pen_data[penData.pen_id].in_frame_id != curFrameMultiPenData.in_frame_id) {
-                            if (previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.Move) {
+                            if (previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.PEN_MOVE) {
                                 System.Windows.Point move_pt = new System.Windows.Point(previous_pen_data[penData.pen_id].X, previous_pen_data[penData.pen_id].Y);
                                 System.Windows.Point framePt = coordinate_transform_toFrame(previous_pen_data[penData.pen_id].in_frame_id, move_pt);
                                 System.Windows.Forms.MouseEventArgs e = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.XButton1, 1, (int)framePt.X, (int)framePt.Y, 1);
                                 frameCanvas[previous_pen_data[penData.pen_id].in_frame_id].multiPenDrawOn_DrawingLayerCanvas(penData.pen_id, e);
-                                previous_pen_data[penData.pen_id].pen_action = MultiPenData.Pen_Action.Up;
+                                previous_pen_data[penData.pen_id].pen_action = MultiPenData.Pen_Action.PEN_UP;
                             }
                             return;
                         }
@@ -184,28 +184,28 @@ namespace com.dormetro.annotator {
                         System.Windows.Point framePt2 = coordinate_transform_toFrame(curFrameMultiPenData.in_frame_id, move_pt2);
                         System.Windows.Forms.MouseEventArgs e2 = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.None, 1, (int)framePt2.X, (int)framePt2.Y, 1);
                         frameCanvas[curFrameMultiPenData.in_frame_id].multiPenDrawOn_DrawingLayerCanvas(penData.pen_id, e2);
-                    } else if (previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.Move || previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.Down) {
+                    } else if (previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.PEN_MOVE || previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.PEN_DOWN) {
                         System.Windows.Point up_pt = new System.Windows.Point(previous_pen_data[penData.pen_id].X, previous_pen_data[penData.pen_id].Y);
                         System.Windows.Point framePt = coordinate_transform_toFrame(previous_pen_data[penData.pen_id].in_frame_id, up_pt);
                         System.Windows.Forms.MouseEventArgs e = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.XButton1, 1, (int)framePt.X, (int)framePt.Y, 1);
                         frameCanvas[curFrameMultiPenData.in_frame_id].multiPenDrawOn_DrawingLayerCanvas(penData.pen_id, e);
                     }
                 } else if (mainMenu.mode == AnnotatorMode.DrawingMode || mainMenu.mode == AnnotatorMode.WhiteBoardMode) {
-                    if (penData.pen_action == MultiPenData.Pen_Action.Down) {
+                    if (penData.pen_action == MultiPenData.Pen_Action.PEN_DOWN) {
                         System.Windows.Point down_pt = new System.Windows.Point(penData.X, penData.Y);
                         if (penData.pen_id != 0) {
                             whiteBoardForm.WhiteBoard_MouseDown(penData.pen_id, new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 0, (int)(down_pt.X / scaleFactor), (int)(down_pt.Y / scaleFactor), 0));
                             pointPre[penData.pen_id] = mouse_down_point[penData.pen_id] = curPoint[penData.pen_id] = down_pt;
                             DrawOn_DrawingLayerCanvas(penData.pen_id);
                         }
-                    } else if (penData.pen_action == MultiPenData.Pen_Action.Move) {
+                    } else if (penData.pen_action == MultiPenData.Pen_Action.PEN_MOVE) {
                         System.Windows.Point move_pt = new System.Windows.Point(penData.X, penData.Y);
                         if (penData.pen_id != 0) {
                             whiteBoardForm.WhiteBoard_MouseMove(penData.pen_id, new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 0, (int)(move_pt.X / scaleFactor), (int)(move_pt.Y / scaleFactor), 0));
                             curPoint[penData.pen_id] = move_pt;
                             DrawOn_DrawingLayerCanvas(penData.pen_id);
                         }
-                    } else if (previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.Move || previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.Down) {
+                    } else if (previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.PEN_MOVE || previous_pen_data[penData.pen_id].pen_action == MultiPenData.Pen_Action.PEN_DOWN) {
                         System.Windows.Point up_pt = new System.Windows.Point(previous_pen_data[penData.pen_id].X, previous_pen_data[penData.pen_id].Y);
                         if (penData.pen_id != 0) {
                             Canvas localDrawingLayerCanvas = drawingLayerCanvas;

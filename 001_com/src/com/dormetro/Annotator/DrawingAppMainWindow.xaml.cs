@@ -581,8 +581,8 @@ namespace com.dormetro.annotator
                     if (mainMenu.mode == AnnotatorMode.MultipenMode)
                     {
                         // pen mode!
-                        if (previous_pen_data[0].pen_action == MultiPenData.Pen_Action.PenDown ||
-                            previous_pen_data[0].pen_action == MultiPenData.Pen_Action.PenMove
+                        if (previous_pen_data[0].pen_action == MultiPenData.Pen_Action.PEN_DOWN ||
+                            previous_pen_data[0].pen_action == MultiPenData.Pen_Action.PEN_MOVE
                             )
                         {
                             if (!haveMoreThanOnePen)
@@ -591,7 +591,7 @@ namespace com.dormetro.annotator
                                 pen_data.X = (int)curPoint[0].X;
                                 pen_data.Y = (int)curPoint[0].Y;
                                 pen_data.have_data = true;
-                                pen_data.pen_action = MultiPenData.Pen_Action.PenMove;
+                                pen_data.pen_action = MultiPenData.Pen_Action.PEN_MOVE;
                                 pen_data.pen_id = 0;
 
                                 try

@@ -1,4 +1,4 @@
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     /// <summary>
     /// Pen data of the driver together with the frame the pen belongs to
@@ -14,7 +14,7 @@ namespace com.dormetro.Annotator
         /// </summary>
         public FrameMultiPenData()
         {
-            this.pen_action = Pen_Action.PEN_AIR;
+            this.pen_action = Pen_Action.PEN_UNKNOWN;
         }
 
         /// <summary>

@@ -20,6 +20,21 @@ namespace com.dormetro.toolkit.recognize
             double theta = Math.Acos(x / y);
             return theta * 180 / Math.PI;
         }
+        public static double point_distance(System.Windows.Point p1, System.Windows.Point p2)
+        {
+            return point_distance(p1.X, p1.Y, p2.X, p2.Y);
+        }
+        public static double angle_from_3_Point(System.Windows.Point pt1, System.Windows.Point pt2, System.Windows.Point pt3)
+        {
+            double x = Math.Pow(point_distance(pt2, pt3), 2) + Math.Pow(point_distance(pt1, pt2), 2) - Math.Pow(point_distance(pt1, pt3), 2);
+            double y = 2 * point_distance(pt2, pt3) * point_distance(pt1, pt2);
+            double theta = Math.Acos(x / y);
+            return theta * 180 / Math.PI;
+        }
+        public static double cross(System.Windows.Vector v1, System.Windows.Vector v2)
+        {
+            return System.Windows.Vector.CrossProduct(v1, v2);
+        }
         public static double angle_from_4_Point(PointF pt1, PointF pt2, PointF pt3, PointF pt4)
         {
             double m1 = (pt2.Y - pt1.Y) / (pt2.X - pt1.X);
