@@ -81,6 +81,26 @@ namespace com.dormetro.wpf_lib
             }
         }
 
+        public static ImageSource BitmapToBitmapImage_no_change_dpi(System.Drawing.Bitmap bitmap)
+        {
+            if (bitmap == null)
+                return null;
+
+            BitmapImage bitmapImage = new BitmapImage();
+            using (MemoryStream memory = new MemoryStream())
+            {
+                bitmap.Save(memory, ImageFormat.Png);
+                memory.Position = 0;
+
+                bitmapImage.BeginInit();
+                bitmapImage.StreamSource = memory;
+                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                bitmapImage.EndInit();
+            }
+            bitmapImage.Freeze();
+            return bitmapImage;
+        }
+
         public static BitmapSource ConvertBitmapTo96DPI(BitmapImage bitmapImage)
         {
             double dpi = 96;
