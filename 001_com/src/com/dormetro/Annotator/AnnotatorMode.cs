@@ -1,4 +1,4 @@
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     /// <summary>
     /// Enumeration type for the mode of Annotator screen

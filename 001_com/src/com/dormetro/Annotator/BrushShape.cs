@@ -1,4 +1,4 @@
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     /// <summary>
     /// Brush shape enumration 
@@ -26,6 +26,9 @@ namespace com.dormetro.Annotator
         fillRect,
 
         /// <summary>Filled triangle brush shape</summary>
-        fillTriangle 
+        fillTriangle,
+
+        /// <summary>Text tool</summary>
+        text
     }
 }

@@ -1,4 +1,4 @@
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     /// <summary>
     /// Menu Tool enumeration
@@ -51,6 +51,12 @@ namespace com.dormetro.Annotator
         presenterTool=14,
 
         /// <summary>Keyboard pane button</summary>
-        keyboard = 15
+        keyboard = 15,
+
+        /// <summary>Stamp menu button</summary>
+        stamp = 16,
+
+        /// <summary>Move/scroll (hand) menu button</summary>
+        moveScroll = 17
     }
 }

@@ -1,4 +1,4 @@
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     /// <summary>
     /// Whiteboard menu button enumeration
@@ -19,6 +19,9 @@ namespace com.dormetro.Annotator
         EXPORT,
 
         /// <summary>Refresh Thumbnail button</summary>
-        REFRESH_THUMB
+        REFRESH_THUMB,
+
+        /// <summary>Quick remove (trash the checked thumbnails) button</summary>
+        QUICK_REMOVE
     }
 }

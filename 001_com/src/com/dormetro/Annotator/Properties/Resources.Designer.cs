@@ -1,4 +1,4 @@
-namespace com.dormetro.Annotator.Properties {
+namespace com.dormetro.annotator.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -26,7 +26,7 @@ namespace com.dormetro.Annotator.Properties {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("com.dormetro.Annotator.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("com.dormetro.annotator.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -97,6 +97,20 @@ namespace com.dormetro.Annotator.Properties {
             }
         }
         
+        internal static byte[] cursor_palm {
+            get {
+                object obj = ResourceManager.GetObject("cursor_palm", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] cursor_palm_press {
+            get {
+                object obj = ResourceManager.GetObject("cursor_palm_press", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
         internal static byte[] cursorEraser {
             get {
                 object obj = ResourceManager.GetObject("cursorEraser", resourceCulture);
@@ -142,6 +156,20 @@ namespace com.dormetro.Annotator.Properties {
         internal static System.Drawing.Bitmap mask05 {
             get {
                 object obj = ResourceManager.GetObject("mask05", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static System.Drawing.Bitmap menu1_text_tool {
+            get {
+                object obj = ResourceManager.GetObject("menu1_text_tool", resourceCulture);
+                return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static System.Drawing.Bitmap menu1_text_tool_color {
+            get {
+                object obj = ResourceManager.GetObject("menu1_text_tool_color", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -192,6 +220,13 @@ namespace com.dormetro.Annotator.Properties {
             get {
                 object obj = ResourceManager.GetObject("right", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
+            }
+        }
+        
+        internal static byte[] stamp_cursor3 {
+            get {
+                object obj = ResourceManager.GetObject("stamp_cursor3", resourceCulture);
+                return ((byte[])(obj));
             }
         }
         
