@@ -10,5 +10,17 @@ namespace CheckUpdateAPI.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.vendor.example/api/update/version")]
+        public string UpdateApiUrl {
+            get {
+                return ((string)(this["UpdateApiUrl"]));
+            }
+            set {
+                this["UpdateApiUrl"] = value;
+            }
+        }
     }
 }

@@ -14,6 +14,7 @@ using System.IO;
 using System.Net;
 using System.Windows;
 using Microsoft.Win32;
+using CheckUpdateAPI.Properties;
 
 namespace com.dormetro.windows
 {
@@ -25,7 +26,6 @@ namespace com.dormetro.windows
         private const string prefix_regPos = @"SOFTWARE\DORMETRO\";
         public delegate void deleCheckApiResult(string apiResult);
         public delegate void deleYesAction();
-        private static Window m_parentWindow=null;
         
         private static deleCheckApiResult m_resultCallBackTo=null;
         
@@ -215,7 +215,7 @@ namespace com.dormetro.windows
             {
                 string apiResult = string.Empty;
                 // Each argument fills its placeholder as given; client_id carries machineUUID.
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(string.Format("https://www.vendor.example/api/update/version?" +
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(string.Format(Settings.Default.UpdateApiUrl + "?" +
                        "product_id={0}&version={1}&" +
                        "type={2}&platform={3}&" +
                        "arch={4}&client_id={5}&lang={6}&os_version={7}",
