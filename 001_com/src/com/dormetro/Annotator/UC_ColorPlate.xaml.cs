@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using com.dormetro.wpf_lib;
 
 namespace com.dormetro.annotator
 {

@@ -13,6 +13,7 @@ using System.Windows.Shapes;
 using System.Threading;
 using System.Windows.Threading;
 using Microsoft.VisualBasic;
+using com.dormetro.wpf_lib;
 namespace com.dormetro.annotator
 {
     /// <summary>

@@ -1,4 +1,4 @@
-using IWBVarious;
+using com.dormetro.wpf_lib;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -141,7 +141,7 @@ namespace com.dormetro.annotator
         public void set_imageContent(System.Drawing.Bitmap bmp)
         {
             imageContentBmp = bmp;
-            ImageContent.Source = IWBVarious.ImageAPI.CreateBitmapSourceFromBitmap(bmp);
+            ImageContent.Source = ImageAPI.CreateBitmapSourceFromBitmap(bmp);
             this.Width = bmp.Width / DrawingAppMainWindow.scaleFactor + 12;
             this.Height = bmp.Height / DrawingAppMainWindow.scaleFactor + 12;
         }

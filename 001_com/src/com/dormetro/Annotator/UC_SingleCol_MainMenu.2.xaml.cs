@@ -1,5 +1,4 @@
 using com.dormetro.annotator.Properties;
-using IPC_RemoteOBJ;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -10,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using com.dormetro.wpf_lib;
 
 namespace com.dormetro.annotator
 {

@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using IPC_RemoteOBJ;
 using Microsoft.Win32;
-using static com.dormetro.annotator.Mainform_functionality;
 using System.Runtime.CompilerServices;
 
 namespace com.dormetro.annotator

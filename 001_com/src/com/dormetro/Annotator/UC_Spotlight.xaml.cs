@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     public partial class UC_Spotlight : UserControl
     {

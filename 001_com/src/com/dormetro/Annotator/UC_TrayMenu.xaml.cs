@@ -5,6 +5,7 @@ using System.Windows.Threading;
 using com.dormetro.windows;
 using System;
 using System.Windows.Media;
+using com.dormetro.wpf_lib;
 
 
 namespace com.dormetro.annotator {

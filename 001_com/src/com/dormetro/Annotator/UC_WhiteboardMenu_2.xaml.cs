@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using com.dormetro.wpf_lib;
 
 namespace com.dormetro.annotator {
     public partial class UC_WhiteboardMenu_2 : UserControl {

@@ -17,6 +17,7 @@ using Color = System.Windows.Media.Color;
 using Pen = System.Windows.Media.Pen;
 using Brush = System.Windows.Media.Brush;
 using Image = System.Windows.Controls.Image;
+using com.dormetro.wpf_lib;
 
 namespace com.dormetro.annotator
 {
