@@ -9,6 +9,7 @@ namespace iwb
         DESKTOP = 0x0001,
         WHITEBOARD = 0x0002,
         MULTIPEN = 0x0003,
-        MULTI_SINGLE_PEN = 0x0004
+        MULTI_SINGLE_PEN = 0x0004,
+        NONE = 0x0005
     }
 }

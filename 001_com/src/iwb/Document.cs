@@ -15,8 +15,6 @@ using System.Drawing.Drawing2D;
 
 using System.Xml.Serialization;
 
-using IPC_RemoteOBJ;
-
 
 
 

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 
 namespace iwb
@@ -10,6 +11,8 @@ namespace iwb
 
         private string _imgPath; // for picture
         private Bitmap _thumbnail;
+        private string _id = Guid.NewGuid().ToString();
+        private BACKGROUND_TYPE _type = BACKGROUND_TYPE.EMPTY;
 
         public BACKGROUND_MODE Mode
         {
@@ -19,6 +22,15 @@ namespace iwb
         {
             get { return _number; }
             set { _number = value; }
+        }
+        public string ID
+        {
+            get { return _id; }
+        }
+        public BACKGROUND_TYPE BkgndType
+        {
+            get { return _type; }
+            set { _type = value; }
         }
         public string ImgPath
         {

@@ -14,8 +14,6 @@ using System.Globalization;
 using System.IO;
 using Microsoft.Win32;
 
-using IPC_RemoteOBJ;
-
 namespace iwb
 {
     public class Setting
@@ -35,6 +33,7 @@ namespace iwb
         public ColorSizeSection eraser;
         public ColorSizeSection eraser_transparent;
         public ColorSizeSection shape;
+        public ColorSizeSection text;
 
         public LanguageSection language;
 
@@ -216,6 +215,18 @@ namespace iwb
                     }
                 }
 
+                if (config.Sections["text"] == null)
+                {
+                    text = new ColorSizeSection
+                    {
+                        PenWidth = 25,
+                        Color = Color.Red
+                    };
+                    config.Sections.Add("text", text);
+                }
+                else
+                    text = (ColorSizeSection)config.Sections["text"];
+
                 // Defaults to "en". An empty stored Lang is resolved later by LanguageSection's
                 // getter.
                 if (config.Sections["language"] == null)
@@ -304,6 +315,9 @@ namespace iwb
             
             shape = new ColorSizeSection();
             config.Sections.Add("shape", shape);
+
+            text = new ColorSizeSection();
+            config.Sections.Add("text", text);
 
             language = new LanguageSection();
             config.Sections.Add("language", language);

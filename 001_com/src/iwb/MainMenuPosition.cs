@@ -5,5 +5,7 @@ namespace iwb
 		MainMenu_Left,
 		MainMenu_Right,
 		MainMenu_NotShown,
+		left = MainMenu_Left,
+		right = MainMenu_Right,
 	}
 }

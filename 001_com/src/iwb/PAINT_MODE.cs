@@ -5,5 +5,6 @@ namespace iwb
 		LINE,
 		FILL,
 		IMAGE,
+		PATH = LINE,
 	}
 }

@@ -156,13 +156,11 @@ namespace iwb
         float max_Angle;
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(WhiteBoard));
 
-        public bool activeDrawing = false;
+        public bool[] activeDrawing = new bool[] { false };
         public Pen penDraw;
+        public double whiteboard_bmp_factor = 1;
+        public string recording_screen_full_path_filename;
         GraphicsPath arc_gp = new GraphicsPath();
-
-        #region recording ****
-        ScreenRecording.ScreenRecord m_screen_record;
-        #endregion
 
         public string open_file_initial_folder = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\DORMETRO_Annotator";
         #endregion
@@ -255,7 +253,7 @@ namespace iwb
             {
                 if (this.curDrawMode != DRAWING_MODE.NONE)
                 {
-                    this.activeDrawing = true;
+                    this.activeDrawing[0] = true;
                 }
                 Point pointNow = e.Location;
                 this.pointPre = pointNow;
@@ -351,7 +349,7 @@ namespace iwb
 
         public void WhiteBoard_MouseMove( object sender, MouseEventArgs e)
         {
-            if (this.activeDrawing)
+            if (this.activeDrawing[0])
             {
                 float SIZE = 0;
                 Point pointNow = e.Location;
@@ -464,9 +462,9 @@ namespace iwb
             Point pointNow = e.Location;
             IWBShape tmp = null;
 
-                if (activeDrawing)
+                if (activeDrawing[0])
                 {
-                    activeDrawing = false;
+                    activeDrawing[0] = false;
                     //Mark start positin
                     GraphicsPath gPath = new System.Drawing.Drawing2D.GraphicsPath();
                     Pen pen = new Pen(penDraw.Color, penDraw.Width);
@@ -602,6 +600,45 @@ namespace iwb
                 setUndoRedo();
                 
             return tmp;
+        }
+
+        public void WhiteBoard_ShapeConfirm(DRAWING_MODE mode, Point[] boundary)
+        {
+            GraphicsPath gPath = new System.Drawing.Drawing2D.GraphicsPath();
+            switch (mode)
+            {
+                case DRAWING_MODE.LINE:
+                    gPath.AddLine(boundary[0], boundary[1]);
+                    break;
+                case DRAWING_MODE.CIRCLE:
+                    gPath.AddEllipse(CalculateRect(boundary[0], boundary[1]));
+                    break;
+                case DRAWING_MODE.RECTANGLE:
+                    gPath.AddRectangle(CalculateRect(boundary[0], boundary[1]));
+                    break;
+                case DRAWING_MODE.TRIANGLE:
+                    gPath.AddPolygon(boundary);
+                    break;
+            }
+
+            Pen pen = new Pen(penDraw.Color, penDraw.Width);
+            pen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
+            pen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
+
+            IWBShape tmp;
+            if (this.curDrawMode == DRAWING_MODE.FILL_RECTANGLE || this.curDrawMode == DRAWING_MODE.FILL_CIRCLE || this.curDrawMode == DRAWING_MODE.FILL_TRIANGLE)
+            {
+                tmp = new IWBShape(gPath, this.curDrawMode, new SolidBrush(penDraw.Color));
+            }
+            else
+            {
+                tmp = new IWBShape(gPath, mode, pen);
+            }
+
+            int wbNum = this.listBkgnd.CurrentBkgnd.BkgndNum;
+            this.listGraphics.ClearRedoList(wbNum);
+            this.listGraphics.AddItem(wbNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+            this.setUndoRedo();
         }
 
         #endregion
@@ -768,6 +805,16 @@ namespace iwb
                 this.DisplayExMsg(ex);
             }
         }
+
+        public BACKGROUND_TYPE getCurWhiteboardType()
+        {
+            return this.listBkgnd.CurrentBkgnd.BkgndType;
+        }
+
+        public void setCurWhiteboardType(BACKGROUND_TYPE type)
+        {
+            this.listBkgnd.CurrentBkgnd.BkgndType = type;
+        }
         #endregion
 
 
@@ -810,10 +857,6 @@ namespace iwb
                         ready_to_start_recording_timer.Stop();
                         ready_to_start_recording_timer = null;
                     }
-                    if (this.m_screen_record != null)
-                    {
-                        this.m_screen_record.stop_record();
-                    }
 
                 }
                 catch (System.ArgumentException e)
@@ -841,15 +884,6 @@ namespace iwb
             {
                 SetMainImage();
 
-
-
-                String date_pick = GetSavingFileName(strSavingPath);
-                date_pick += "_screen_record.wmv";
-                m_screen_record = new ScreenRecording.ScreenRecord(wbRect.Width, wbRect.Height);
-                m_screen_record.setCrop(wbRect);
-                m_screen_record.save_file_name = date_pick;
-                m_screen_record.rec_audio_device = get_audio_select();
-                m_screen_record.start_record();
             }
             ready_to_start_recording_timer.Stop();
         }
@@ -1020,7 +1054,7 @@ namespace iwb
 
         #region Brush Font Size Width, and Picture Mode choice
 
-        public void MenuSetBrushMode(BRUSH_MODE mode, int y)
+        public void MenuSetBrushMode(BRUSH_MODE mode, int y = 0)
         {
             this.listColor.SetCurrentBrush(mode);
             
@@ -1107,6 +1141,16 @@ namespace iwb
             return this.listBkgnd.getPureWhiteboardList();
         }
 
+        public string getDrawingMode_ID()
+        {
+            return this.listBkgnd._list[(int)BACKGROUND_MODE.DRAWING].ID;
+        }
+
+        public string getInitialWBMode_ID()
+        {
+            return this.listBkgnd._list[IWBBackgroundList._baseOffset].ID;
+        }
+
         public void addNewWhiteboard()
         {
             if (this.listBkgnd.GetWhiteBoardCount() == 99)
@@ -1185,7 +1229,7 @@ namespace iwb
                         g.DrawImage(myImage, new Point(0, 0));
                         g.Flush();
                     }
-                    bmp2.Save(fileName);
+                    bmp2.Save(fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
                     bmp2.Dispose();
                 }
                 else if (fileType == ExportAsFileType.PDF)
@@ -1237,7 +1281,9 @@ namespace iwb
                                 double temppdfwidth = tmp.Height * 72 / 96;
                                 val.Height = new PdfSharp.Drawing.XUnit(temppdfwidth);
 
-                                PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromGdiPlusImage(tmp);
+                                MemoryStream ms = new MemoryStream();
+                                tmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                                PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromStream(ms);
                                 PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(val);
                                 gfx.DrawImage(val2, 0.0, 0.0, val.Width.Value, val.Height.Value);
                                 tmp.Dispose();
@@ -1692,7 +1738,9 @@ namespace iwb
                 val.Width = new PdfSharp.Drawing.XUnit(temppdfheight);
                 double temppdfwidth = img[i].Height * 72 / 96;
                 val.Height = new PdfSharp.Drawing.XUnit(temppdfwidth);
-                PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromGdiPlusImage(img[i]);
+                MemoryStream ms = new MemoryStream();
+                img[i].Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromStream(ms);
                 PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(val);
                 gfx.DrawImage(val2, 0.0, 0.0, val.Width.Value, val.Height.Value);
                 img[i].Dispose();

@@ -1,0 +1,22 @@
+namespace iwb
+{
+	public enum DRAWING_MODE
+	{
+		NONE,
+		PEN,
+		ERASE,
+		LINE,
+		CIRCLE,
+		FILL_CIRCLE,
+		RECTANGLE,
+		FILL_RECTANGLE,
+		TRIANGLE,
+		FILL_TRIANGLE,
+		TEXT,
+		IMAGE,
+		STAMP,
+		MOUSE,
+		MOVESCROLL,
+		LASSO_SELECT_FINISH_TO_MOVE,
+	}
+}
