@@ -3,7 +3,7 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Security.Permissions;
-using com.dormetro.Annotator;
+using com.dormetro.annotator;
 
 namespace com.dormetro.iw_driver.IPC
 {
@@ -21,7 +21,7 @@ namespace com.dormetro.iw_driver.IPC
             }
             catch (Exception e)
             {
-                MainWindow.myNLog.Debug("IPC_Server exception: " + e.ToString());
+                DrawingAppMainWindow.myNLog.Debug("IPC_Server exception: " + e.ToString());
             }
         }
     }
