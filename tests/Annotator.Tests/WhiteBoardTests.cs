@@ -20,8 +20,6 @@ namespace Annotator.Tests
 
         public WhiteBoardTests()
         {
-            // the settings folder the installed program has
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "DORMETRO", "Annotator"));
             wb = new WhiteBoard(new Rectangle(0, 0, W, H));
             WhiteBoard.scaleFactor = 1;
             wb.setFinalLayer = bmp => page = bmp;
