@@ -267,7 +267,7 @@ namespace iwb
                 {
                     audio_selection_index = new AudioSelectionSection()
                     {
-                        MyAudioSelect = 0
+                        MyAudioSelect = ""
                     };
                     config.Sections.Add("audio_selection_index", audio_selection_index);
                 }
@@ -708,7 +708,7 @@ namespace iwb
     }
 
     /// <summary>
-    /// Stores one integer, MyAudioSelect, which defaults to 0 and is read back without a fallback.
+    /// Stores one string, MyAudioSelect (the chosen audio device), which defaults to "" and is read back without a fallback.
     /// </summary>
     public sealed class AudioSelectionSection : ConfigurationSection
     {
@@ -716,12 +716,12 @@ namespace iwb
         {
         }
 
-        [ConfigurationProperty("MyAudioSelect", DefaultValue = (int)(0))]
-        public int MyAudioSelect
+        [ConfigurationProperty("MyAudioSelect", DefaultValue = "")]
+        public string MyAudioSelect
         {
             get
             {
-                return (int)this["MyAudioSelect"];
+                return (string)this["MyAudioSelect"];
             }
             set
             {

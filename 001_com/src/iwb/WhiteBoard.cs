@@ -1081,6 +1081,14 @@ namespace iwb
             {
                 this.curDrawMode = DRAWING_MODE.MOUSE;
             }
+            else if (mode == BRUSH_MODE.STAMP)
+            {
+                this.curDrawMode = DRAWING_MODE.STAMP;
+            }
+            else if (mode == BRUSH_MODE.MOVESCROLL)
+            {
+                this.curDrawMode = DRAWING_MODE.MOVESCROLL;
+            }
         }
 
         private void prepare_to_paste_image_file(string fileName)

@@ -12,6 +12,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using com.dormetro.iw_driver.IPC;
 using com.dormetro.windows;
+using com.dormetro.wpf_lib;
 using iwb;
 using NLog;
 
@@ -152,13 +153,13 @@ namespace com.dormetro.annotator
         private System.Drawing.Bitmap myImageBmp;
         private int combine_drawing_width;
         private int combine_drawing_height;
-        private int screen_canvas_factor = 1;
+        private double screen_canvas_factor = 1;
         private double opacity_factor = 255;
         private double pre_H_change;
         private double pre_V_change;
         private double ruler_unit = 96 / 2.54;
         private int magnifier_factor = 2;
-        private double lastMenuTop;
+        private double lastMenuTop = double.NaN;
         private string save_as_initial_path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         private bool isDownloadingNow;
 
@@ -174,6 +175,7 @@ namespace com.dormetro.annotator
         private System.Drawing.Bitmap live_render_frame_bitmap;
         private System.Drawing.Imaging.BitmapData bitmapdata;
         private DispatcherTimer write_frame_timer;
+        private MF_VideoRecording.VideoGenerator.NewScreenFrameCallback CallBackFun;
         private IntPtr hDesk, hSrce, hDest, hBmp, hOldBmp;
         #endregion
 
@@ -314,8 +316,6 @@ namespace com.dormetro.annotator
             this.Height = rect.Height / scaleFactor;
 
             openAnnotatorApplication(rect);
-
-            lastMenuTop = Canvas.GetTop(mainMenu);
 
             mouseEventTimer = new DispatcherTimer(DispatcherPriority.Input);
             mouseEventTimer.Interval = TimeSpan.FromMilliseconds(10);
@@ -723,11 +723,14 @@ namespace com.dormetro.annotator
                 {
                     iwbSetting.color2.Color = color;
                 }
+                else if (mainMenu.currentBrush == iwb.BRUSH_MODE.SHAPE && mainColorPlate.colorPlateMode == ColorPlateMode.textToolMode)
+                {
+                    iwbSetting.text.Color = color;
+                    refreshTextToolEffect();
+                }
                 else if (mainMenu.currentBrush == iwb.BRUSH_MODE.SHAPE)
                 {
                     iwbSetting.shape.Color = color;
-                    iwbSetting.text.Color = color;
-                    refreshTextToolEffect();
                     if (compassTool != null && compassTool.Visibility == Visibility.Visible)
                     {
                         SetCompassPen(color);
