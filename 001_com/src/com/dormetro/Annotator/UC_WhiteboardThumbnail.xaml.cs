@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     /// <summary>
     /// Interaction logic for UC_WhiteboardThumbnail.xaml
@@ -11,7 +11,7 @@ namespace com.dormetro.Annotator
     {
         public static readonly DependencyProperty IsSelectedProperty =
          DependencyProperty.Register("IsSelected", typeof(bool),
-         typeof(UC_WhiteboardThumbnail), new UIPropertyMetadata(null));
+         typeof(UC_WhiteboardThumbnail), new UIPropertyMetadata(false));
 
         public bool IsSelected
         {
@@ -48,6 +48,30 @@ namespace com.dormetro.Annotator
         public void setLabel(string labelText)
         {
             wbLabel.Content = labelText;
+        }
+
+        // the whiteboard this thumbnail shows
+        public string wb_ID { get; set; }
+
+        // called when the check box is ticked or cleared
+        public System.Action checkbox_action { get; set; }
+
+        public void set_ThumbnailChecked(bool isChecked)
+        {
+            thumbCheckBox.IsChecked = isChecked;
+        }
+
+        public bool ThumbnailChecked()
+        {
+            return thumbCheckBox.IsChecked == true;
+        }
+
+        private void thumbCheckBox_Changed(object sender, RoutedEventArgs e)
+        {
+            if (checkbox_action != null)
+            {
+                checkbox_action();
+            }
         }
     }
 }
