@@ -1,4 +1,4 @@
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     /// <summary>
     /// Submenu tool mode enumeration

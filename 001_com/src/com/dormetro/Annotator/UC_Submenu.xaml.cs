@@ -3,12 +3,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace com.dormetro.Annotator
+namespace com.dormetro.annotator
 {
     /// <summary>
-    /// Interaction logic for UC_Submenu.xaml
+    /// Interaction logic for UC_Submenu.xaml (class UC_Submenu2)
     /// </summary>
-    public partial class UC_Submenu : UserControl
+    public partial class UC_Submenu2 : UserControl
     {
         private SubmenuToolMode m_SubmenuToolMode = SubmenuToolMode.measurement;
 
@@ -19,7 +19,7 @@ namespace com.dormetro.Annotator
 
         iwb.MainMenuPosition m_mmpos = iwb.MainMenuPosition.left;
 
-        public UC_Submenu()
+        public UC_Submenu2()
         {
             this.InitializeComponent();
 
