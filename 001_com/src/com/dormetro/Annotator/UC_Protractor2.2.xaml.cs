@@ -10,6 +10,7 @@ using System.Xml.Serialization;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Windows.Controls.Primitives;
+using com.dormetro.toolkit.recognize;
 
 namespace com.dormetro.annotator
 {

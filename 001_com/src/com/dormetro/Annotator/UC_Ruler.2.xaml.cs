@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Controls.Primitives;
+using com.dormetro.toolkit.recognize;
 
 namespace com.dormetro.annotator
 {

@@ -29,11 +29,12 @@ namespace com.dormetro.wpf_lib
             return f;
         }
 
-        // Border (Background) > Grid > [Image, Content]
+        // Border (Background) > StackPanel (transparent, so that all of the button takes clicks) > [Image, Content]
         protected virtual ControlTemplate CreateTemplate()
         {
             FrameworkElementFactory panel = new FrameworkElementFactory(typeof(StackPanel));
             panel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+            panel.SetValue(Panel.BackgroundProperty, Brushes.Transparent);
             panel.AppendChild(Bind(new FrameworkElementFactory(typeof(System.Windows.Controls.Image)), System.Windows.Controls.Image.SourceProperty, "Image"));
             FrameworkElementFactory content = new FrameworkElementFactory(typeof(ContentPresenter));
             content.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);

@@ -30,6 +30,7 @@ namespace com.dormetro.wpf_lib
         protected override ControlTemplate CreateTemplate()
         {
             FrameworkElementFactory grid = new FrameworkElementFactory(typeof(Grid));
+            grid.SetValue(Panel.BackgroundProperty, Brushes.Transparent);
             grid.AppendChild(Bind(new FrameworkElementFactory(typeof(System.Windows.Controls.Image)), System.Windows.Controls.Image.SourceProperty, "Image"));
             grid.AppendChild(Triangle("M0,0 L0,6 L6,6Z", HorizontalAlignment.Left, "HasTriangleIcon"));
             grid.AppendChild(Triangle("M6,0 L6,6 L0,6Z", HorizontalAlignment.Right, "HasTriangleIcon_RB"));
