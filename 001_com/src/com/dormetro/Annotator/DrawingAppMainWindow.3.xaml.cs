@@ -362,7 +362,7 @@ namespace com.dormetro.annotator
             sfd.ValidateNames = true;
             sfd.FileDlgStartLocation = WpfCustomFileDialog.AddonWindowLocation.Bottom;
             sfd.Title = Resources.MergedDictionaries[Resources.MergedDictionaries.Count - 1]["lang_Export"].ToString();
-            sfd.Filter = "Image files(*.jpg)|*.jpg|PDF files (*.pdf)|*.pdf";
+            sfd.Filter = "Image files(*.jpg)|*.jpg|PDF files (*.pdf)|*.pdf|Annotator files (*.iwa)|*.iwa";
             sfd.CheckPathExists = true;
             sfd.InitialDirectory = save_as_initial_path;
             sfd.Tag = totalNum;

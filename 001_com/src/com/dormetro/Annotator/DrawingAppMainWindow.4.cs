@@ -284,11 +284,6 @@ namespace com.dormetro.annotator
             trayMenu = new UC_TrayMenu();
             stampPreview = new Image();
 
-            for (int i = 0; i < 4; i++)
-            {
-                bezierPoint[i] = new List<Point>();
-            }
-
             if (screen.WorkingArea.Left > screen.Bounds.Left)
             {
                 taskBarLocation = TaskBarLocation.LEFT;
@@ -676,6 +671,20 @@ namespace com.dormetro.annotator
             }
         }
 
+        private void showSubmenu(SubmenuToolMode mode, UIElement menuBtn)
+        {
+            if (submenu.Visibility == Visibility.Visible && submenu.getToolMode() == mode)
+            {
+                hideSomeSubMenu(null);
+                return;
+            }
+            submenu.setToolMode(mode);
+            submenu.Visibility = Visibility.Visible;
+            hideSomeSubMenu(submenu);
+            recalc_position();
+            Canvas.SetTop(submenu, (double)(menuBtn.PointToScreen(new Point(0, 0)).Y - this.mainMenu.PointToScreen(new Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
+        }
+
         private void SubmenuClick(UC_Submenu2.submenuClickType sct)
         {
             switch (sct)
@@ -785,13 +794,12 @@ namespace com.dormetro.annotator
 
         private void useStampObject(object btn)
         {
-            curr_stamp = btn as ImageSource;
+            curr_stamp = (btn as Button).Tag as ImageSource;
             tmp_disable_stamp = false;
             if (stampPlate.plateMode == UC_StampPlate.StampPlateMode.float_mode)
             {
                 stampPlate.Visibility = Visibility.Hidden;
             }
-            SetMainWindowCursor(iwb.CURSOR_STATUS.STAMP);
         }
         #endregion
 

@@ -192,6 +192,7 @@ namespace com.dormetro.annotator {
                     if (submenu.Visibility == Visibility.Visible) {
                         hideSomeSubMenu(null);
                     } else {
+                        submenu.setToolMode(SubmenuToolMode.measurement);
                         submenu.Visibility = Visibility.Visible;
                         hideSomeSubMenu(submenu);
                         recalc_position();
@@ -200,9 +201,13 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.shade:
-                    AddScreenShade();
+                    showSubmenu(SubmenuToolMode.shade, this.mainMenu.shadeTool);
                     break;
                 case MenuTool.snap:
+                    if (!(sender is string)) {
+                        showSubmenu(SubmenuToolMode.snap, this.mainMenu.snapTool);
+                        break;
+                    }
                     if (sender != null && (string)sender == "snapFull") {
                         this.SubmenuClick(UC_Submenu2.submenuClickType.snapFull);
                     } else if (sender != null && (string)sender == "snapArea") {
