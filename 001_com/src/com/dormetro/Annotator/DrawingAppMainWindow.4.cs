@@ -311,6 +311,10 @@ namespace com.dormetro.annotator
             this.Height = rect.Height / scaleFactor;
 
             openAnnotatorApplication(rect);
+            for (int i = 0; i < frameCanvas.Length; i++)
+            {
+                frameCanvas[i].importFileToFrame = new UC_frameCanvas.dele_ImportFileClick(ImportFileToFrame);
+            }
 
             mouseEventTimer = new DispatcherTimer(DispatcherPriority.Input);
             mouseEventTimer.Interval = TimeSpan.FromMilliseconds(10);
@@ -915,6 +919,19 @@ namespace com.dormetro.annotator
             else
             {
                 AddPicture2Desktop(bmp);
+            }
+        }
+
+        private void ImportFileToFrame(AnnotatorMode target = AnnotatorMode.WhiteBoardMode, object frameID = null)
+        {
+            Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog();
+            ofd.Filter = "Image files (*.jpg;*.png;*.bmp)|*.jpg;*.jpeg;*.png;*.bmp";
+            if (ofd.ShowDialog() == true)
+            {
+                System.Drawing.Bitmap bmp;
+                System.Drawing.Point location;
+                whiteBoardForm.ReCalculateBitmap(ofd.FileName, out bmp, out location);
+                OpenRectBoundImageInCanvas(bmp, 20, 20, bmp.Width, bmp.Height, frameCanvas[(int)frameID].totalCanvas);
             }
         }
 

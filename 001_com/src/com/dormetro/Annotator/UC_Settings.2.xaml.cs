@@ -195,6 +195,7 @@ namespace com.dormetro.annotator
         public void setPresetAudio(string audioIndex)
         {
 
+            comboBox_audio_list.SelectedIndex = 0;
             for (int i = 0; i < comboBox_audio_list.Items.Count; i++)
             {
                 if (comboBox_audio_list.Items[i].ToString() == audioIndex)
@@ -203,7 +204,6 @@ namespace com.dormetro.annotator
                 }
             }
 
-            comboBox_audio_list.SelectedIndex = 0;
             // Reports the final selection's text to the host so it learns the device without a
             // user change.
             if (audio_select_change != null && comboBox_audio_list.SelectedItem != null)
