@@ -346,6 +346,7 @@ namespace com.dormetro.annotator
                 MouseEventAndPoint ep = mouseEventQueue.Dequeue();
                 if (ep.mouseEvent == MouseEvent.mouseDown)
                 {
+                    isClosingToolMouseUp = false;
                     handle_MainWindow_MouseLeftButtonDown(ep.sender, ep.point);
                 }
                 else
@@ -444,6 +445,7 @@ namespace com.dormetro.annotator
                             dispatcherTimer.Tick += (local_sender, local_e) => { dispatcherTimer_Tick(local_sender, local_e, disappearCanvas, disappearTime); };
                             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
                             dispatcherTimer.Start();
+                            whiteBoardForm.activeDrawing[0] = false;
                         }
                         else
                         {
