@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
+using com.dormetro.annotator;
 using iwb;
 using PdfSharp.Pdf.IO;
 using Xunit;
@@ -20,14 +21,20 @@ namespace Annotator.Tests
 
         public WhiteBoardTests()
         {
-            wb = new WhiteBoard(new Rectangle(0, 0, W, H));
+            wb = Board();
+        }
+
+        WhiteBoard Board()
+        {
+            WhiteBoard b = new WhiteBoard(new Rectangle(0, 0, W, H));
             WhiteBoard.scaleFactor = 1;
-            wb.setFinalLayer = bmp => page = bmp;
-            wb.getMyImage = () => wb.copyToMyImage(page);
-            wb.setUndoRedo_isEnable = (undo, redo) => undoEnabled = undo;
-            wb.copyToMyImage(new Bitmap(W, H));
-            wb.MenuSetBkgndMode(BACKGROUND_MODE.WHITEBOARD);
-            wb.MenuSetBrushMode(BRUSH_MODE.COLOR1);
+            b.setFinalLayer = bmp => page = bmp;
+            b.getMyImage = () => b.copyToMyImage(page);
+            b.setUndoRedo_isEnable = (undo, redo) => undoEnabled = undo;
+            b.copyToMyImage(new Bitmap(W, H));
+            b.MenuSetBkgndMode(BACKGROUND_MODE.WHITEBOARD);
+            b.MenuSetBrushMode(BRUSH_MODE.COLOR1);
+            return b;
         }
 
         public void Dispose() => wb.Dispose();
@@ -192,6 +199,55 @@ namespace Annotator.Tests
             {
                 foreach (string f in new[] { jpg, pdfAll, pdfPage }) File.Delete(f);
             }
+        }
+
+        [Fact]
+        public void IwaFileOpensIntoANewWhiteboardWithTheSameStrokes()
+        {
+            string iwa = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".iwa");
+            Stroke(50, 100, 350, 100);
+            Stroke(50, 200, 350, 200);
+            int ink = wb.currentBrushColor.ToArgb();
+            wb.openExportAsDialog = total => new Dictionary<string, string> { ["FileType"] = "iwa", ["exportAsFileName"] = iwa };
+            try
+            {
+                wb.exportWhiteboard();
+                using (WhiteBoard opened = Board())
+                {
+                    Assert.False(Inked(200, 100));
+                    opened.load_UndoRedoList_to_Program(AnnotatorFileIO.open_IWA_File(iwa) as List<UndoRedo>);
+                    Assert.Equal(ink, page.GetPixel(200, 100).ToArgb());
+                    Assert.Equal(ink, page.GetPixel(200, 200).ToArgb());
+                    Assert.False(Inked(200, 150));
+                    Assert.True(opened.MenuUndoClick());
+                    Assert.False(Inked(200, 200));
+                }
+            }
+            finally
+            {
+                File.Delete(iwa);
+            }
+        }
+
+        [Fact]
+        public void StampAndMoveScrollPressesKeepTheDrawingBrush()
+        {
+            foreach (BRUSH_MODE mode in new[] { BRUSH_MODE.STAMP, BRUSH_MODE.MOVESCROLL })
+            {
+                wb.MenuSetBrushMode(mode);
+                wb.WhiteBoard_MouseDown(this, At(100, 100));
+                Assert.Equal(BRUSH_MODE.COLOR1, wb.listColor.CurrentBrush.BrushMode);
+            }
+        }
+
+        [Fact]
+        public void ScreenCaptureOverTheDrawingLayerHoldsTheScreen()
+        {
+            Bitmap shot = null;
+            wb.showInCopyItemDialog = bmp => shot = bmp;
+            wb.MenuSetBkgndMode(BACKGROUND_MODE.DRAWING);
+            wb.snapFull(new Rectangle(0, 0, 40, 30));
+            Assert.Equal(255, shot.GetPixel(20, 15).A);
         }
 
         [Fact]

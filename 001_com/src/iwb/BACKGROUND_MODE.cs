@@ -10,6 +10,6 @@ namespace iwb
         WHITEBOARD = 0x0002,
         MULTIPEN = 0x0003,
         MULTI_SINGLE_PEN = 0x0004,
-        NONE = 0x0005
+        NONE = DRAWING
     }
 }

@@ -1056,8 +1056,6 @@ namespace iwb
 
         public void MenuSetBrushMode(BRUSH_MODE mode, int y = 0)
         {
-            this.listColor.SetCurrentBrush(mode);
-            
             if (mode == BRUSH_MODE.ERASE)
             {
                 this.curDrawMode = DRAWING_MODE.ERASE;

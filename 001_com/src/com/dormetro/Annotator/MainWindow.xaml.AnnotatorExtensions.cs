@@ -459,7 +459,7 @@ namespace com.dormetro.annotator {
                 mf_vg = new VideoGenerator(rec_rect.Width, rec_rect.Height, videofps, getVideoRecordingRate());
                 myNLog.Debug("new VideoGenerator " + rec_rect.Left.ToString() + " " + rec_rect.Top.ToString() + " " + rec_rect.Width.ToString() + " " + rec_rect.Height.ToString());
             } else {
-                string[] bresolution = ((ComboBoxItem)(uc_Settings.broadcastResolution.SelectedItem)).Content.ToString().Split('x');
+                string[] bresolution = (((ComboBoxItem)(uc_Settings.broadcastResolution.SelectedItem)).Content.ToString() == "1080p" ? "1920x1080" : "1280x720").Split('x');
 
                 width = int.Parse(bresolution[0]);
                 height = int.Parse(bresolution[1]);
