@@ -113,6 +113,8 @@ namespace Annotator.Tests
             wb.WhiteBoard_MouseDown(this, At(100, 100));
             wb.WhiteBoard_ShapeConfirm(DRAWING_MODE.RECTANGLE, new[] { new Point(100, 100), new Point(300, 200) });
             Assert.True(undoEnabled);
+            Assert.True(Inked(200, 101));
+            Assert.False(Inked(200, 150));
 
             wb.setWhiteboardUsing(0);
             Assert.True(Inked(200, 101));

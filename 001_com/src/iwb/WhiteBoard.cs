@@ -639,6 +639,11 @@ namespace iwb
             this.listGraphics.ClearRedoList(wbNum);
             this.listGraphics.AddItem(wbNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
             this.setUndoRedo();
+
+            this.gMain = Graphics.FromImage(this.myImage);
+            this.gMain.SmoothingMode = SmoothingMode.HighQuality;
+            DrawIWBGraphicsEX(ref this.gMain, tmp);
+            this.SetMainImage();
         }
 
         #endregion
