@@ -792,6 +792,11 @@ namespace com.dormetro.annotator
                     SetCompassPen(whiteBoardForm.currentBrushColor);
                     break;
             }
+            if (bs != BrushShape.text && bs != BrushShape.drawCompass)
+            {
+                iwbSetting.shape.DrawShape = whiteBoardForm.curDrawMode;
+                iwbSetting.Save();
+            }
             if (mainMenu.currentBrush == iwb.BRUSH_MODE.SHAPE)
             {
                 mainMenu.refreshShapeIcon(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.currentBrushColor));
