@@ -152,7 +152,7 @@ namespace com.dormetro.annotator
                 return;
             if (first_Activate)
             {
-                m.ApendArgs(Environment.GetCommandLineArgs());
+                Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => m.ApendArgs(Environment.GetCommandLineArgs())));
                 first_Activate = false;
             }
         }
