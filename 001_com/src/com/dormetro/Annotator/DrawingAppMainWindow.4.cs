@@ -330,6 +330,7 @@ namespace com.dormetro.annotator
             }
 
             trayMenu.action = new UC_TrayMenu.dele_action(trayMenu_action);
+            trayMenu.AutoHideDelay = 3;
             notifyIcon = new System.Windows.Forms.NotifyIcon();
             notifyIcon.Icon = System.Drawing.SystemIcons.Application;
             notifyIcon.Text = "Annotator";
