@@ -12,7 +12,8 @@ namespace com.dormetro.annotator
     /// the arm to set the radius, and the pen at the arm's end to draw an arc around the centre.
     /// While the pen turns, drawArcOnDrawingLayer gets the whole arc drawn so far (to show it) and drawPoint
     /// each step (the whiteboard gathers the steps); when the pen is let go drawPoint gets isFinish = true.
-    /// Rectangles are the circle's bounds in controlOwner's coordinates; angles are in degrees, clockwise from
+    /// Rectangles are the circle's bounds: drawArcOnDrawingLayer's in controlOwner's coordinates, drawPoint's on
+    /// the whiteboard's page (plus the owner's scroll offset, as its pen path adds); angles are in degrees, clockwise from
     /// the x axis, as System.Drawing.Graphics.DrawArc takes them.
     /// </summary>
     public partial class UC_Compass : UserControl
@@ -64,9 +65,14 @@ namespace com.dormetro.annotator
             return TranslatePoint(new Point(0, 0), controlOwner as UIElement);
         }
 
-        private System.Drawing.Rectangle circleRect()
+        private System.Drawing.Rectangle circleRect(bool onPage = false)
         {
             Point c = centre();
+            if (onPage)
+            {
+                ScrollViewer page = (controlOwner as DrawingAppMainWindow).finalImageLayerContainer;
+                c.Offset(page.HorizontalOffset, page.VerticalOffset);
+            }
             return new System.Drawing.Rectangle((int)Math.Round(c.X - radius), (int)Math.Round(c.Y - radius), (int)Math.Round(radius * 2), (int)Math.Round(radius * 2));
         }
 
@@ -122,11 +128,11 @@ namespace com.dormetro.annotator
             {
                 if (isDrawing)
                 {
-                    drawPoint(rect, (float)(angle + step), (float)-step);
+                    drawPoint(circleRect(true), (float)(angle + step), (float)-step);
                 }
                 else
                 {
-                    drawPoint(rect, (float)angle, (float)step);
+                    drawPoint(circleRect(true), (float)angle, (float)step);
                 }
             }
             angle += step;
@@ -145,7 +151,7 @@ namespace com.dormetro.annotator
         {
             if (isDrawing && drawPoint != null)
             {
-                drawPoint(circleRect(), (float)minAngle, (float)(maxAngle - minAngle), true);
+                drawPoint(circleRect(true), (float)minAngle, (float)(maxAngle - minAngle), true);
             }
             isDrawing = false;
             angle %= 360;
