@@ -43,8 +43,8 @@ namespace com.dormetro.annotator
             AddRow(SpecialKey("Tab", "{TAB}", 1.5), CharKeys("qwertyuiop[]", "QWERTYUIOP{}"), CharKeys("\\", "|", 1.5));
             AddRow(ToggleKey("Caps", 1.75, capsKey_Click), CharKeys("asdfghjkl;'", "ASDFGHJKL:\""), SpecialKey("Enter", "{ENTER}", 2.25));
             AddRow(ToggleKey("Shift", 2.25, shiftKey_Click), CharKeys("zxcvbnm,./", "ZXCVBNM<>?"), ToggleKey("Shift", 2.75, shiftKey_Click));
-            AddRow(SpecialKey("Esc", "{ESC}", 1.5), SpecialKey("Space", " ", 8), SpecialKey("Del", "{DELETE}", 1.5),
-                SpecialKey("\u2190", "{LEFT}", 1), SpecialKey("\u2191", "{UP}", 1), SpecialKey("\u2193", "{DOWN}", 1), SpecialKey("\u2192", "{RIGHT}", 1));
+            AddRow(SpecialKey("Esc", "{ESC}", 1.5), SpecialKey("Space", " ", 7), SpecialKey("Del", "{DELETE}", 1.5),
+                SpecialKey("\u2190", "{LEFT}", 1), SpecialKey("\u2191", "{UP}", 1), SpecialKey("\u2193", "{DOWN}", 1), SpecialKey("\u2192", "{RIGHT}", 1), CloseKey());
         }
 
         private void AddRow(params IEnumerable<ButtonBase>[] keyGroups)
@@ -89,6 +89,14 @@ namespace com.dormetro.annotator
             Button key = (Button)NewKey(new Button(), label, width);
             key.Tag = sendKeysCode;
             key.Click += specialKey_Click;
+            return new ButtonBase[] { key };
+        }
+
+        /// <summary>Closes the keyboard the way the window's tools close: off its canvas, so the toolbar button adds it again</summary>
+        private IEnumerable<ButtonBase> CloseKey()
+        {
+            Button key = (Button)NewKey(new Button(), "X", 1);
+            key.Click += (s, e) => (Parent as Panel).Children.Remove(this);
             return new ButtonBase[] { key };
         }
 
