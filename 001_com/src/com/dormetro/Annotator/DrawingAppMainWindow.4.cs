@@ -562,16 +562,11 @@ namespace com.dormetro.annotator
 
         private void TogglePlate(UserControl uc)
         {
-            if (uc.Visibility == Visibility.Visible)
-            {
-                uc.Visibility = Visibility.Hidden;
-            }
-            else
+            if (uc.Visibility != Visibility.Visible)
             {
                 hideSomeSubMenu(uc);
-                uc.Visibility = Visibility.Visible;
-                recalc_position();
             }
+            toogleUI_Visibility(uc);
         }
 
         private void SetColorPlateVisibility(Visibility visi)
