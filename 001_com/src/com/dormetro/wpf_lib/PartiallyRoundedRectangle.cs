@@ -5,8 +5,8 @@ using System.Windows.Shapes;
 
 namespace com.dormetro.wpf_lib
 {
-    // A menu background: a rectangle whose corners are each rounded or square and whose left and right
-    // edges are each stroked or not (a menu docked to a screen side draws no line on that side).
+    // A menu background: a rectangle whose corners are each rounded or square (a menu docked to a screen
+    // side has square corners on that side).
     public class PartiallyRoundedRectangle : Shape
     {
         private const double Radius = 10;
@@ -15,8 +15,6 @@ namespace com.dormetro.wpf_lib
         public bool RoundTopRight { get; set; } = true;
         public bool RoundBottomLeft { get; set; } = true;
         public bool RoundBottomRight { get; set; } = true;
-        public bool LeftLine { get; set; } = true;
-        public bool RightLine { get; set; } = true;
 
         protected override Geometry DefiningGeometry
         {
@@ -30,22 +28,22 @@ namespace com.dormetro.wpf_lib
 
                 PathFigure f = new PathFigure { StartPoint = new Point(l + tl, top), IsClosed = true };
                 f.Segments.Add(new LineSegment(new Point(r - tr, top), true));
-                f.Segments.Add(Arc(new Point(r, top + tr), tr, RightLine));
-                f.Segments.Add(new LineSegment(new Point(r, b - br), RightLine));
-                f.Segments.Add(Arc(new Point(r - br, b), br, RightLine));
+                f.Segments.Add(Arc(new Point(r, top + tr), tr));
+                f.Segments.Add(new LineSegment(new Point(r, b - br), true));
+                f.Segments.Add(Arc(new Point(r - br, b), br));
                 f.Segments.Add(new LineSegment(new Point(l + bl, b), true));
-                f.Segments.Add(Arc(new Point(l, b - bl), bl, LeftLine));
-                f.Segments.Add(new LineSegment(new Point(l, top + tl), LeftLine));
-                f.Segments.Add(Arc(new Point(l + tl, top), tl, LeftLine));
+                f.Segments.Add(Arc(new Point(l, b - bl), bl));
+                f.Segments.Add(new LineSegment(new Point(l, top + tl), true));
+                f.Segments.Add(Arc(new Point(l + tl, top), tl));
                 PathGeometry g = new PathGeometry();
                 g.Figures.Add(f);
                 return g;
             }
         }
 
-        private static ArcSegment Arc(Point to, double radius, bool stroked)
+        private static ArcSegment Arc(Point to, double radius)
         {
-            return new ArcSegment(to, new Size(radius, radius), 0, false, SweepDirection.Clockwise, stroked);
+            return new ArcSegment(to, new Size(radius, radius), 0, false, SweepDirection.Clockwise, true);
         }
 
         protected override Size MeasureOverride(Size constraint)
