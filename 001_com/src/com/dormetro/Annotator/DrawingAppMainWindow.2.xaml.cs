@@ -360,6 +360,8 @@ namespace com.dormetro.annotator
                 UC_TextTool uc_textTool = new UC_TextTool();
                 uc_textTool.Name = "textTool";
                 uc_textTool.controlOwner = this;
+                uc_textTool.Width = 300;
+                uc_textTool.Height = 80;
                 uc_textTool.IsHitTestVisible = true;
                 uc_textTool.Resources = null;
                 uc_textTool.Resources = this.Resources;

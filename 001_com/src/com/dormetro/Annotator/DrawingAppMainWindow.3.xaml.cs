@@ -63,6 +63,8 @@ namespace com.dormetro.annotator
                 spotlightTool.Resources = null;
                 spotlightTool.Resources = Resources;
             }
+            if (wpfCanvas.Children.Contains(spotlightTool))
+                return;
 
             wpfCanvas.Children.Add(spotlightTool);
             Canvas.SetTop(spotlightTool, 0);

@@ -543,6 +543,10 @@ namespace com.dormetro.annotator
                 case AnnotatorMode.MultipenMode:
                     scroll_to_left_top(new Point(0, 0));
                     whiteBoardForm.MenuSetBkgndMode(BACKGROUND_MODE.MULTI_SINGLE_PEN);
+                    if (mainMenu.currentBrush == iwb.BRUSH_MODE.MOUSE || mainMenu.currentBrush == iwb.BRUSH_MODE.MOVESCROLL)
+                    {
+                        mainMenu.color_1_Click(null, null);
+                    }
                     for (int i = 0; i < 2; i++)
                     {
                         if (!frameCanvasAll.Children.Contains(frameCanvas[i]))
@@ -599,7 +603,10 @@ namespace com.dormetro.annotator
 
             foreach (UserControl plate in new UserControl[] { mainColorPlate, stampPlate, submenu, photoViewer })
             {
-                double plateWidth = double.IsNaN(plate.Width) ? plate.ActualWidth : plate.Width;
+                // a plate's root is a Canvas (0 wide): its width is that of what it holds
+                plate.UpdateLayout();
+                Rect content = VisualTreeHelper.GetDescendantBounds(plate);
+                double plateWidth = double.IsNaN(plate.Width) ? (content.IsEmpty ? 0 : content.Right) : plate.Width;
                 Canvas.SetLeft(plate, plateOnLeft ? menuLeft - plateWidth : menuLeft + mainMenu.Width);
                 double plateTop = Canvas.GetTop(plate);
                 if (!double.IsNaN(plateTop))
@@ -613,7 +620,7 @@ namespace com.dormetro.annotator
         private void finished_moveMenu()
         {
             double left = Math.Max(0, Math.Min(Canvas.GetLeft(mainMenu), this.ActualWidth - mainMenu.ActualWidth));
-            double top = Math.Max(0, Math.Min(Canvas.GetTop(mainMenu), this.ActualHeight - mainMenu.ActualHeight));
+            double top = Math.Max(0, Math.Min(Canvas.GetTop(mainMenu), this.ActualHeight - mainMenu.menuPanel.ActualHeight));
             Canvas.SetLeft(mainMenu, left);
             Canvas.SetTop(mainMenu, top);
             recalc_position();
@@ -833,6 +840,7 @@ namespace com.dormetro.annotator
                         whiteBoardForm.setWhiteboardUsing(index);
                         showIndex = whiteBoardForm.removeWhiteboard();
                     }
+                    whiteboardMenu.thumbPanel.Children.Clear();
                     reDrawGrid();
                     break;
                 case UC_WhiteboardMenu_Btn.IMPORT:

@@ -19,6 +19,33 @@ namespace com.dormetro.annotator
         public UC_CustomColorPicker2()
         {
             InitializeComponent();
+            colorPickerImg.Source = Spectrum((int)colorPickerImg.Width, (int)colorPickerImg.Height);
+        }
+
+        /// <summary>
+        /// The picture picked from: the hues from left to right, each from white at the top through
+        /// the full colour to black at the bottom.
+        /// </summary>
+        private static BitmapSource Spectrum(int width, int height)
+        {
+            byte[] pixels = new byte[width * height * 4];
+            for (int y = 0; y < height; y++)
+            {
+                double light = 1 - 2.0 * y / (height - 1);
+                for (int x = 0; x < width; x++)
+                {
+                    double hue = 6.0 * x / width;
+                    double[] rgb = { Math.Abs(hue - 3) - 1, 2 - Math.Abs(hue - 2), 2 - Math.Abs(hue - 4) };
+                    for (int c = 0; c < 3; c++)
+                    {
+                        double v = Math.Max(0, Math.Min(1, rgb[c]));
+                        v = light > 0 ? v + (1 - v) * light : v * (1 + light);
+                        pixels[(y * width + x) * 4 + 2 - c] = (byte)(v * 255);
+                    }
+                    pixels[(y * width + x) * 4 + 3] = 255;
+                }
+            }
+            return BitmapSource.Create(width, height, 96, 96, PixelFormats.Bgra32, null, pixels, width * 4);
         }
         private void colorPickerImg_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {

@@ -245,6 +245,10 @@ namespace com.dormetro.annotator
 
         public void cancelClickBlock_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            if (this.Parent != null)
+            {
+                (this.Parent as System.Windows.Controls.Canvas).Children.Remove(this);
+            }
             if (isFromCut)
             {
                 if (cutRect != null)
@@ -262,10 +266,6 @@ namespace com.dormetro.annotator
                 finishPosToPaste(0, 0, null, 0, 0);
             }
             imageContentBmp.Dispose();
-            if (this.Parent != null)
-            {
-                (this.Parent as System.Windows.Controls.Canvas).Children.Remove(this);
-            }
             if (closeSelf != null)
             {
                 closeSelf();

@@ -359,10 +359,10 @@ namespace com.dormetro.annotator
         private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
             Point currentPoint = Mouse.GetPosition(this);
-            double top = Canvas.GetTop(this) + e.VerticalChange;
-            double left = Canvas.GetLeft(this) + e.HorizontalChange;
-            Canvas.SetTop(this, top);
-            Canvas.SetLeft(this, left);
+            double top = this.Top + e.VerticalChange;
+            double left = this.Left + e.HorizontalChange;
+            this.Top = top;
+            this.Left = left;
             prePoint = currentPoint;
         }
 
