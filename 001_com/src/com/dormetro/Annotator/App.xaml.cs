@@ -140,7 +140,13 @@ namespace com.dormetro.annotator
         {
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
             DispatcherUnhandledException += new DispatcherUnhandledExceptionEventHandler(UnhandledDispatcherException);           
-            WpfSingleInstance.Make("Annotator", this);
+            // A later launch has handed its arguments to the running one (SingleInstanceCallback there) and
+            // ends here, before the Startup event opens any window.
+            if (!SingleInstanceApplication.ApplicationInstanceManager.CreateSingleInstance("Annotator", SingleInstanceCallback))
+            {
+                Shutdown();
+                return;
+            }
             base.OnStartup(e);
         }
 
@@ -155,6 +161,32 @@ namespace com.dormetro.annotator
                 Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => m.ApendArgs(Environment.GetCommandLineArgs())));
                 first_Activate = false;
             }
+        }
+
+        private void SingleInstanceCallback(object sender, SingleInstanceApplication.InstanceCallbackEventArgs args)
+        {
+            if (args == null || Dispatcher == null)
+                return;
+
+            Action<bool> commandlineAction = (x) =>
+            {
+                var m = MainWindow as DrawingAppMainWindow;
+                if (m == null)
+                {
+                    // The EULA window, while it is open, comes to the front as before.
+                    if (MainWindow != null)
+                        MainWindow.Activate();
+                    return;
+                }
+
+                // The later launch's Environment.GetCommandLineArgs(): the exe's path first, as ApendArgs takes it.
+                m.ApendArgs(args.CommandLineArgs);
+                m.Activate(x);
+            };
+
+            // Runs the action on the UI thread, which owns MainWindow, and blocks until it
+            // finishes; true becomes x.
+            Dispatcher.Invoke(commandlineAction, true);
         }
 
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
