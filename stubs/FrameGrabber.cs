@@ -58,7 +58,7 @@ namespace MF_VideoRecording
                     {
                         using (Graphics g = Graphics.FromImage(frame))
                         {
-                            g.CopyFromScreen(rect.Left, rect.Top, 0, 0, rect.Size, CopyPixelOperation.SourceCopy | CopyPixelOperation.CaptureBlt);
+                            g.CopyFromScreen(rect.Left, rect.Top, 0, 0, rect.Size, CopyPixelOperation.SourceCopy);
                         }
                     }
                     catch (Exception)
