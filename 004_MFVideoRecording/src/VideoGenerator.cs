@@ -1,10 +1,10 @@
 /*
  * The recorder's encoder. It hands the frames to the ffmpeg program on its standard input
  * (ffmpeg.exe beside the program on Windows, else ffmpeg on the PATH), which writes the .mp4 or
- * .wmv file, or streams to the RTMP address when isLive. WriteFrame queues a copy of each frame,
- * the thread that InitializSinkWriter_thread starts writes them to ffmpeg, and close_recording
- * drains the queue and waits until ffmpeg has finished the file. A failure while recording is
- * reported through cb_errorOccurs on a pool thread.
+ * .wmv file, or streams to the RTMP address when isLive. WriteFrame queues a copy of
+ * each frame with the time it came, the thread that InitializSinkWriter_thread starts writes them
+ * to ffmpeg at the frame rate, and close_recording drains the queue and waits until ffmpeg has
+ * finished the file. A failure while recording is reported through cb_errorOccurs on a pool thread.
  */
 using System;
 using System.Collections.Concurrent;
@@ -42,7 +42,9 @@ namespace MF_VideoRecording
         private string m_audioSource = "-1";
         private Process m_ffmpeg;
         private Thread m_writerThread;
-        private BlockingCollection<byte[]> m_frames;
+        private BlockingCollection<KeyValuePair<long, byte[]>> m_frames;
+        private Stopwatch m_clock;
+        private long m_length;
         private string m_lastError = "";
 
         /// <param name="bitrate">kbps</param>
@@ -115,7 +117,8 @@ namespace MF_VideoRecording
                 return;
             }
 
-            BlockingCollection<byte[]> frames = new BlockingCollection<byte[]>(Math.Max(m_fps, 1));
+            BlockingCollection<KeyValuePair<long, byte[]>> frames = new BlockingCollection<KeyValuePair<long, byte[]>>(Math.Max(m_fps, 1));
+            m_clock = Stopwatch.StartNew();
             m_frames = frames;
             m_writerThread = new Thread(() => writeFrames(frames));
             m_writerThread.IsBackground = true;
@@ -127,16 +130,17 @@ namespace MF_VideoRecording
         /// </summary>
         public void WriteFrame(IntPtr frame)
         {
-            BlockingCollection<byte[]> frames = m_frames;
+            BlockingCollection<KeyValuePair<long, byte[]>> frames = m_frames;
             if (frames == null || frames.IsAddingCompleted)
             {
                 return;
             }
+            long time = m_clock.ElapsedMilliseconds;
             byte[] data = new byte[videoWidth * videoHeight * 4];
             Marshal.Copy(frame, data, 0, data.Length);
             try
             {
-                frames.Add(data);
+                frames.Add(new KeyValuePair<long, byte[]>(time, data));
             }
             catch (InvalidOperationException)
             {
@@ -145,12 +149,13 @@ namespace MF_VideoRecording
 
         public void close_recording()
         {
-            BlockingCollection<byte[]> frames = m_frames;
+            BlockingCollection<KeyValuePair<long, byte[]>> frames = m_frames;
             m_frames = null;
             if (frames == null)
             {
                 return;
             }
+            m_length = m_clock.ElapsedMilliseconds;
             frames.CompleteAdding();
             m_writerThread.Join();
             m_ffmpeg.WaitForExit();
@@ -158,14 +163,36 @@ namespace MF_VideoRecording
             m_ffmpeg = null;
         }
 
-        private void writeFrames(BlockingCollection<byte[]> frames)
+        /// <summary>
+        /// ffmpeg reads m_fps frames a second: each frame fills the slots from the time it came
+        /// until the next one came (the first also those before it; one that came within a slot
+        /// already written is shown from the next), and the last one those until close_recording,
+        /// so the video lasts as long as the recording.
+        /// </summary>
+        private void writeFrames(BlockingCollection<KeyValuePair<long, byte[]>> frames)
         {
             try
             {
                 Stream input = m_ffmpeg.StandardInput.BaseStream;
-                foreach (byte[] data in frames.GetConsumingEnumerable())
+                byte[] last = null;
+                long written = 0;
+                foreach (KeyValuePair<long, byte[]> frame in frames.GetConsumingEnumerable())
                 {
-                    input.Write(data, 0, data.Length);
+                    long slot = frame.Key * m_fps / 1000;
+                    for (; written < slot; written++)
+                    {
+                        input.Write(last ?? frame.Value, 0, frame.Value.Length);
+                    }
+                    last = frame.Value;
+                    if (written == slot)
+                    {
+                        input.Write(last, 0, last.Length);
+                        written++;
+                    }
+                }
+                for (long end = m_length * m_fps / 1000; last != null && written < end; written++)
+                {
+                    input.Write(last, 0, last.Length);
                 }
                 input.Close();
             }

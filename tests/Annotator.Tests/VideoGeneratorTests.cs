@@ -31,22 +31,27 @@ public class VideoGeneratorTests
         return frame;
     }
 
+    // Frames come in pairs (the second within the first's slot) every 100 ms, slower than 30 a
+    // second: the video still lasts as long as the recording.
     [Fact]
-    public void FramesWrittenAreReadBackFromTheFileWithTheirSizeCountAndOrientation()
+    public void FramesWrittenAreReadBackFromTheFileWithTheirSizeLengthAndOrientation()
     {
         string file = Path.Combine(Path.GetTempPath(), "vg_" + Guid.NewGuid().ToString("N") + ".mp4");
         var vg = new VideoGenerator(64, 48, 30, 1000);
         vg.isLive = false;
         vg.InitializSinkWriter_thread(file);
+        var recorded = Stopwatch.StartNew();
         IntPtr frame = Frame(64, 48);
-        for (int i = 0; i < 12; i++) vg.WriteFrame(frame);
+        for (int i = 0; i < 24; i++) { vg.WriteFrame(frame); if (i % 2 == 1) Thread.Sleep(100); }
+        double seconds = recorded.Elapsed.TotalSeconds;
         vg.close_recording();
         Marshal.FreeHGlobal(frame);
 
-        string probe = System.Text.Encoding.ASCII.GetString(Run("ffprobe", "-v error -count_frames -select_streams v:0 -show_entries stream=width,height,nb_read_frames -of csv=p=0 \"" + file + "\""));
+        string[] probe = System.Text.Encoding.ASCII.GetString(Run("ffprobe", "-v error -select_streams v:0 -show_entries stream=width,height,duration -of csv=p=0 \"" + file + "\"")).Trim().Split(',');
         byte[] rgb = Run("ffmpeg", "-v error -i \"" + file + "\" -frames:v 1 -f rawvideo -pix_fmt rgb24 -");
         File.Delete(file);
-        Assert.Equal("64,48,12", probe.Trim());
+        Assert.Equal("64,48", probe[0] + "," + probe[1]);
+        Assert.InRange(double.Parse(probe[2], System.Globalization.CultureInfo.InvariantCulture), seconds - 0.1, seconds + 0.1);
         Assert.Equal(64 * 48 * 3, rgb.Length);
         Assert.True(rgb[2] > 200 && rgb[0] < 60, "top of the picture is blue");
         Assert.True(rgb[(47 * 64) * 3] > 200 && rgb[(47 * 64) * 3 + 2] < 60, "bottom of the picture is red");
