@@ -1,7 +1,7 @@
 /*
  * The recorder's encoder. It hands the frames to the ffmpeg program on its standard input
  * (ffmpeg.exe beside the program on Windows, else ffmpeg on the PATH), which writes the .mp4 or
- * .wmv file, or streams to the RTMP address when isLive. WriteFrame queues a copy of
+ * .wmv file, or streams to the RTMP address (H.264, AAC) when isLive. WriteFrame queues a copy of
  * each frame with the time it came, the thread that InitializSinkWriter_thread starts writes them
  * to ffmpeg at the frame rate, and close_recording drains the queue and waits until ffmpeg has
  * finished the file. A failure while recording is reported through cb_errorOccurs on a pool thread.
@@ -96,7 +96,7 @@ namespace MF_VideoRecording
             }
             // Frames come bottom-up; the H.264 and WMV encoders need an even width and height.
             args += " -vf vflip,pad=ceil(iw/2)*2:ceil(ih/2)*2 -pix_fmt yuv420p -b:v " + m_bitrate + "k";
-            args += isLive ? " -f flv \"" + m_rtmpUrl + "\"" : " \"" + outputFile + "\"";
+            args += isLive ? " -c:v libx264 -c:a aac -f flv \"" + m_rtmpUrl + "\"" : " \"" + outputFile + "\"";
 
             string ffmpegExe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ffmpeg.exe");
             ProcessStartInfo psi = new ProcessStartInfo(File.Exists(ffmpegExe) ? ffmpegExe : "ffmpeg", args);
