@@ -469,7 +469,7 @@ namespace com.dormetro.annotator
             try
             {
                 int productId = 137;
-                string url = string.Format("https://updates.example/api/update/version?product_id={0}&version={1}&type={2}&platform={3}&arch={4}&client_id={5}&lang={6}&os_version={7}",
+                string url = string.Format(CheckUpdateAPI.Properties.Settings.Default.UpdateApiUrl + "?product_id={0}&version={1}&type={2}&platform={3}&arch={4}&client_id={5}&lang={6}&os_version={7}",
                     productId, currentVersion, type, "windows", architecture, clientId.ToString(), System.Globalization.CultureInfo.CurrentCulture.Name, os.ToString());
                 string tmpPath = Path.GetTempPath();
 
