@@ -79,6 +79,22 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void RedrawnStrokesKeepTheirEndsAndDots()
+        {
+            Stroke(100, 150, 300, 150);
+            Stroke(100, 100, 104, 100);
+            wb.WhiteBoard_MouseDown(this, At(50, 50));
+            wb.WhiteBoard_MouseUp(this, At(50, 50));
+            wb.MenuSetBrushMode(BRUSH_MODE.ERASE);
+            wb.WhiteBoard_MouseDown(this, At(200, 150));
+            wb.WhiteBoard_MouseUp(this, At(200, 150));
+
+            wb.setWhiteboardUsing(0);
+            Assert.True(Inked(300, 150) && Inked(102, 100) && Inked(50, 50));
+            Assert.False(Inked(200, 150));
+        }
+
+        [Fact]
         public void UndoAndRedoTheLastStroke()
         {
             Stroke(50, 100, 350, 100);

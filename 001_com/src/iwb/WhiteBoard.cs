@@ -1456,9 +1456,24 @@ namespace iwb
                             if (shape.ListGP != null && shape.ListGP.Count > 0)
                             {
                                 List<PointF> listpoint = new List<PointF>();
+                                PointF endPoint = PointF.Empty;
                                 for (int i = 0; i < shape.ListGP.Count; i++)
                                 {
+                                    if (shape.ListGP[i].PointCount != 2)
+                                    {
+                                        //the dot put down where the stroke starts
+                                        realdraw.FillPath(new SolidBrush(mypen.Color), shape.ListGP[i]);
+                                        continue;
+                                    }
+                                    if (listpoint.Count == 0) listpoint.Add(shape.ListGP[i].PathPoints[0]);
                                     listpoint.Add(shape.ListGP[i].PathPoints[0]);
+                                    endPoint = shape.ListGP[i].PathPoints[1];
+                                    CalculateBezierPointEX(realdraw, mypen, listpoint.ToArray(), shape.Draw_size_type);
+                                }
+                                //a bezier ends at the last point but one: the end point twice draws the last two pieces
+                                for (int i = 0; i < 2 && listpoint.Count > 0; i++)
+                                {
+                                    listpoint.Add(endPoint);
                                     CalculateBezierPointEX(realdraw, mypen, listpoint.ToArray(), shape.Draw_size_type);
                                 }
                                 listpoint.Clear();
