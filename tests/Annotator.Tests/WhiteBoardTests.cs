@@ -119,6 +119,11 @@ namespace Annotator.Tests
 
             wb.MenuUndoClick();
             Assert.True(Inked(200, 150));
+
+            wb.MenuRedoClick();
+            Assert.False(Inked(200, 150));
+            wb.MenuUndoClick();
+            Assert.True(Inked(200, 150));
         }
 
         [Fact]

@@ -953,7 +953,7 @@ namespace iwb
                 }
                 else if (u.MyAction == UndoRedoAction.CLEARALL)
                 {
-                    this.MenuClearAll(true);
+                    this.MenuClearAll(false);
                 }
 
                 this.SetMainImage();
