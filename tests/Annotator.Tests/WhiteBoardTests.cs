@@ -161,6 +161,15 @@ namespace Annotator.Tests
             Assert.Single(wb.getPureWhiteboardList());
             Assert.True(Inked(200, 100));
             Assert.False(Inked(200, 200));
+
+            wb.addNewWhiteboard();
+            wb.addNewWhiteboard();
+            Stroke(50, 200, 350, 200);
+            wb.setWhiteboardUsing(0);
+            wb.removeWhiteboard();
+            Assert.False(Inked(200, 100) || Inked(200, 200));
+            wb.setWhiteboardUsing(1);
+            Assert.True(Inked(200, 200));
         }
 
         [Fact]

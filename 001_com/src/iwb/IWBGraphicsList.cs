@@ -145,14 +145,12 @@ namespace iwb
                 _listUndoRedo.Remove(key);
 
             Dictionary<int, UndoRedoList> tempUndoRedo = new Dictionary<int, UndoRedoList>();
-            int i2 = IWBBackgroundList._baseOffset;
             foreach (KeyValuePair<int, UndoRedoList> kvp in _listUndoRedo)
             {
                 Console.WriteLine("Key = {0}, Value = {1}", kvp.Key, kvp.Value);
-                if (kvp.Key >= IWBBackgroundList._baseOffset)
+                if (kvp.Key > key)
                 {
-                    tempUndoRedo.Add(i2, kvp.Value);
-                    i2++;
+                    tempUndoRedo.Add(kvp.Key - 1, kvp.Value);
                 }
                 else
                 {
