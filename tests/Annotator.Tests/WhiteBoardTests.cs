@@ -144,6 +144,27 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void TranslucentInkBlendsAcrossTheEnlargedPage()
+        {
+            wb.copyToMyImage(page = new Bitmap(2 * W, 2 * H));
+            Stroke(50, 150, 350, 150);
+            wb.setWhiteboardUsing(0);
+            wb.MenuSetBrushMode(BRUSH_MODE.SHAPE);
+            wb.setBrushEffect(PEN_TYPE.PEN_TYPE_TRANSLUCENT_COLOR);
+            wb.curDrawMode = DRAWING_MODE.FILL_RECTANGLE;
+            wb.WhiteBoard_MouseDown(this, At(100, 100));
+            wb.WhiteBoard_ShapeConfirm(DRAWING_MODE.RECTANGLE, new[] { new Point(100, 100), new Point(300, 200) });
+            Assert.Equal(255, page.GetPixel(200, 150).A);
+
+            wb.MenuSetBrushMode(BRUSH_MODE.COLOR1);
+            wb.setBrushEffect(PEN_TYPE.PEN_TYPE_TRANSLUCENT_COLOR);
+            Stroke(50, 500, 750, 500);
+            wb.setWhiteboardUsing(0);
+            Assert.Equal(255, page.GetPixel(200, 150).A);
+            Assert.True(Inked(700, 500));
+        }
+
+        [Fact]
         public void PagesKeepTheirOwnStrokes()
         {
             Stroke(50, 100, 350, 100);

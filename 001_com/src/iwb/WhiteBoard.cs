@@ -1415,7 +1415,7 @@ namespace iwb
                             {
                                 mypen.Color = Color.FromArgb(102, (int)shape.DrawingPen.Color.R, (int)shape.DrawingPen.Color.G, (int)shape.DrawingPen.Color.B);
 
-                                tmpbmp = new Bitmap(wbRect.Width, wbRect.Height);
+                                tmpbmp = new Bitmap((int)draw.VisibleClipBounds.Width, (int)draw.VisibleClipBounds.Height);
                                 invisibleDraw = Graphics.FromImage(tmpbmp);
                                 invisibleDraw.CompositingMode = CompositingMode.SourceOver;
                                 invisibleDraw.CompositingQuality = CompositingQuality.HighSpeed;
@@ -1518,10 +1518,12 @@ namespace iwb
                         }
                         else if (shape.PaintMode == PAINT_MODE.FILL)
                         {
-                            realdraw.CompositingMode = CompositingMode.SourceCopy;
-
                             try
                             {
+                                if (shape.DrawingBrush.Color.ToArgb() == eraser_transparentColor.ToArgb())
+                                {
+                                    realdraw.CompositingMode = CompositingMode.SourceCopy;
+                                }
                                 realdraw.FillPath(shape.DrawingBrush, shape.DrawingPath);
 
                                 Pen tmpPen = new Pen(shape.DrawingBrush.Color, 1);
