@@ -258,8 +258,11 @@ namespace Annotator.Tests
         public void IwaFileOpensIntoANewWhiteboardWithTheSameStrokes()
         {
             string iwa = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".iwa");
+            wb.copyToMyImage(page = new Bitmap(2 * W, 2 * H));
+            Stroke(50, 150, 350, 150);
+            wb.MenuClearAll(true);
             Stroke(50, 100, 350, 100);
-            Stroke(50, 200, 350, 200);
+            Stroke(50, 200, 750, 200);
             int ink = wb.currentBrushColor.ToArgb();
             wb.openExportAsDialog = total => new Dictionary<string, string> { ["FileType"] = "iwa", ["exportAsFileName"] = iwa };
             try
@@ -268,12 +271,16 @@ namespace Annotator.Tests
                 using (WhiteBoard opened = Board())
                 {
                     Assert.False(Inked(200, 100));
+                    opened.copyToMyImage(page = new Bitmap(2 * W, 2 * H));
                     opened.load_UndoRedoList_to_Program(AnnotatorFileIO.open_IWA_File(iwa) as List<UndoRedo>);
                     Assert.Equal(ink, page.GetPixel(200, 100).ToArgb());
-                    Assert.Equal(ink, page.GetPixel(200, 200).ToArgb());
+                    Assert.Equal(ink, page.GetPixel(700, 200).ToArgb());
                     Assert.False(Inked(200, 150));
                     Assert.True(opened.MenuUndoClick());
                     Assert.False(Inked(200, 200));
+                    opened.MenuUndoClick();
+                    opened.MenuUndoClick();
+                    Assert.True(Inked(200, 150));
                 }
             }
             finally

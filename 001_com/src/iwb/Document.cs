@@ -82,10 +82,11 @@ namespace iwb
         /// Builds the storable copy. Value fields are copied directly, and each reference member is
         /// converted only when it is non-null, so a null path, pen, brush, image or list stays null
         /// in the result. ListGP becomes a new list with one GraphicsPathData per path, in the same
-        /// order.
+        /// order. A clear record has no shape: null stays null.
         /// </summary>
         public static IWBShape_Serializable convert_IWBShape_to_IWBShape_Serializable(IWBShape iwbShape)
         {
+            if(iwbShape == null) return null;
             IWBShape_Serializable iwbShape_Serializable = new IWBShape_Serializable();
             
             iwbShape_Serializable.DrawingMode = iwbShape.DrawingMode;
@@ -140,6 +141,7 @@ namespace iwb
         /// </summary>
         public static IWBShape convert_IWBShape_Serializable_to_IWBShape(IWBShape_Serializable iwbShape_Serializable)
         {
+            if(iwbShape_Serializable == null) return null;
             IWBShape iwbShape = new IWBShape();
 
             iwbShape.DrawingMode = iwbShape_Serializable.DrawingMode;

@@ -1343,7 +1343,7 @@ namespace iwb
                 List<UndoRedo> shape = this.listGraphics.GetShapeList(this.listBkgnd.CurrentBkgnd.BkgndNum);
                 if (shape.Count > 0)
                 {
-                    using (Bitmap tmpBmp = new Bitmap((int)(wbRect.Width/ scaleFactor), (int)(wbRect.Height/scaleFactor)))
+                    using (Bitmap tmpBmp = new Bitmap(this.myImage.Width, this.myImage.Height))
                     {
                         Graphics tmp = Graphics.FromImage(tmpBmp);
                         WhiteBoard.DrawIWBGraphicsEX(ref tmp, shape);
