@@ -1688,12 +1688,13 @@ namespace iwb
                 int tmpInt = int.Parse(tmpStr);
                 if (tmpInt > pickNum) pickNum = tmpInt;
             }
+            pickNum += 1;
             int lenDiff = 4 - (pickNum.ToString()).Length;
             for (int i = 0; i < lenDiff; i++)
             {
                 fileName += "0";
             }
-            fileName += (fi.Length + 1).ToString();
+            fileName += pickNum.ToString();
             return dirPath + fileName + ".txt";
         }
 
