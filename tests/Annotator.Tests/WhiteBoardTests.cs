@@ -79,6 +79,22 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void RedrawnStrokesKeepTheirEndsAndDots()
+        {
+            Stroke(100, 150, 300, 150);
+            Stroke(100, 100, 104, 100);
+            wb.WhiteBoard_MouseDown(this, At(50, 50));
+            wb.WhiteBoard_MouseUp(this, At(50, 50));
+            wb.MenuSetBrushMode(BRUSH_MODE.ERASE);
+            wb.WhiteBoard_MouseDown(this, At(200, 150));
+            wb.WhiteBoard_MouseUp(this, At(200, 150));
+
+            wb.setWhiteboardUsing(0);
+            Assert.True(Inked(300, 150) && Inked(102, 100) && Inked(50, 50));
+            Assert.False(Inked(200, 150));
+        }
+
+        [Fact]
         public void UndoAndRedoTheLastStroke()
         {
             Stroke(50, 100, 350, 100);
@@ -103,6 +119,11 @@ namespace Annotator.Tests
 
             wb.MenuUndoClick();
             Assert.True(Inked(200, 150));
+
+            wb.MenuRedoClick();
+            Assert.False(Inked(200, 150));
+            wb.MenuUndoClick();
+            Assert.True(Inked(200, 150));
         }
 
         [Fact]
@@ -123,6 +144,27 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void TranslucentInkBlendsAcrossTheEnlargedPage()
+        {
+            wb.copyToMyImage(page = new Bitmap(2 * W, 2 * H));
+            Stroke(50, 150, 350, 150);
+            wb.setWhiteboardUsing(0);
+            wb.MenuSetBrushMode(BRUSH_MODE.SHAPE);
+            wb.setBrushEffect(PEN_TYPE.PEN_TYPE_TRANSLUCENT_COLOR);
+            wb.curDrawMode = DRAWING_MODE.FILL_RECTANGLE;
+            wb.WhiteBoard_MouseDown(this, At(100, 100));
+            wb.WhiteBoard_ShapeConfirm(DRAWING_MODE.RECTANGLE, new[] { new Point(100, 100), new Point(300, 200) });
+            Assert.Equal(255, page.GetPixel(200, 150).A);
+
+            wb.MenuSetBrushMode(BRUSH_MODE.COLOR1);
+            wb.setBrushEffect(PEN_TYPE.PEN_TYPE_TRANSLUCENT_COLOR);
+            Stroke(50, 500, 750, 500);
+            wb.setWhiteboardUsing(0);
+            Assert.Equal(255, page.GetPixel(200, 150).A);
+            Assert.True(Inked(700, 500));
+        }
+
+        [Fact]
         public void PagesKeepTheirOwnStrokes()
         {
             Stroke(50, 100, 350, 100);
@@ -140,6 +182,15 @@ namespace Annotator.Tests
             Assert.Single(wb.getPureWhiteboardList());
             Assert.True(Inked(200, 100));
             Assert.False(Inked(200, 200));
+
+            wb.addNewWhiteboard();
+            wb.addNewWhiteboard();
+            Stroke(50, 200, 350, 200);
+            wb.setWhiteboardUsing(0);
+            wb.removeWhiteboard();
+            Assert.False(Inked(200, 100) || Inked(200, 200));
+            wb.setWhiteboardUsing(1);
+            Assert.True(Inked(200, 200));
         }
 
         [Fact]
@@ -207,8 +258,11 @@ namespace Annotator.Tests
         public void IwaFileOpensIntoANewWhiteboardWithTheSameStrokes()
         {
             string iwa = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".iwa");
+            wb.copyToMyImage(page = new Bitmap(2 * W, 2 * H));
+            Stroke(50, 150, 350, 150);
+            wb.MenuClearAll(true);
             Stroke(50, 100, 350, 100);
-            Stroke(50, 200, 350, 200);
+            Stroke(50, 200, 750, 200);
             int ink = wb.currentBrushColor.ToArgb();
             wb.openExportAsDialog = total => new Dictionary<string, string> { ["FileType"] = "iwa", ["exportAsFileName"] = iwa };
             try
@@ -217,12 +271,16 @@ namespace Annotator.Tests
                 using (WhiteBoard opened = Board())
                 {
                     Assert.False(Inked(200, 100));
+                    opened.copyToMyImage(page = new Bitmap(2 * W, 2 * H));
                     opened.load_UndoRedoList_to_Program(AnnotatorFileIO.open_IWA_File(iwa) as List<UndoRedo>);
                     Assert.Equal(ink, page.GetPixel(200, 100).ToArgb());
-                    Assert.Equal(ink, page.GetPixel(200, 200).ToArgb());
+                    Assert.Equal(ink, page.GetPixel(700, 200).ToArgb());
                     Assert.False(Inked(200, 150));
                     Assert.True(opened.MenuUndoClick());
                     Assert.False(Inked(200, 200));
+                    opened.MenuUndoClick();
+                    opened.MenuUndoClick();
+                    Assert.True(Inked(200, 150));
                 }
             }
             finally

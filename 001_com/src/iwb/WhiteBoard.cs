@@ -953,7 +953,7 @@ namespace iwb
                 }
                 else if (u.MyAction == UndoRedoAction.CLEARALL)
                 {
-                    this.MenuClearAll(true);
+                    this.MenuClearAll(false);
                 }
 
                 this.SetMainImage();
@@ -1343,7 +1343,7 @@ namespace iwb
                 List<UndoRedo> shape = this.listGraphics.GetShapeList(this.listBkgnd.CurrentBkgnd.BkgndNum);
                 if (shape.Count > 0)
                 {
-                    using (Bitmap tmpBmp = new Bitmap((int)(wbRect.Width/ scaleFactor), (int)(wbRect.Height/scaleFactor)))
+                    using (Bitmap tmpBmp = new Bitmap(this.myImage.Width, this.myImage.Height))
                     {
                         Graphics tmp = Graphics.FromImage(tmpBmp);
                         WhiteBoard.DrawIWBGraphicsEX(ref tmp, shape);
@@ -1415,7 +1415,7 @@ namespace iwb
                             {
                                 mypen.Color = Color.FromArgb(102, (int)shape.DrawingPen.Color.R, (int)shape.DrawingPen.Color.G, (int)shape.DrawingPen.Color.B);
 
-                                tmpbmp = new Bitmap(wbRect.Width, wbRect.Height);
+                                tmpbmp = new Bitmap((int)draw.VisibleClipBounds.Width, (int)draw.VisibleClipBounds.Height);
                                 invisibleDraw = Graphics.FromImage(tmpbmp);
                                 invisibleDraw.CompositingMode = CompositingMode.SourceOver;
                                 invisibleDraw.CompositingQuality = CompositingQuality.HighSpeed;
@@ -1456,9 +1456,24 @@ namespace iwb
                             if (shape.ListGP != null && shape.ListGP.Count > 0)
                             {
                                 List<PointF> listpoint = new List<PointF>();
+                                PointF endPoint = PointF.Empty;
                                 for (int i = 0; i < shape.ListGP.Count; i++)
                                 {
+                                    if (shape.ListGP[i].PointCount != 2)
+                                    {
+                                        //the dot put down where the stroke starts
+                                        realdraw.FillPath(new SolidBrush(mypen.Color), shape.ListGP[i]);
+                                        continue;
+                                    }
+                                    if (listpoint.Count == 0) listpoint.Add(shape.ListGP[i].PathPoints[0]);
                                     listpoint.Add(shape.ListGP[i].PathPoints[0]);
+                                    endPoint = shape.ListGP[i].PathPoints[1];
+                                    CalculateBezierPointEX(realdraw, mypen, listpoint.ToArray(), shape.Draw_size_type);
+                                }
+                                //a bezier ends at the last point but one: the end point twice draws the last two pieces
+                                for (int i = 0; i < 2 && listpoint.Count > 0; i++)
+                                {
+                                    listpoint.Add(endPoint);
                                     CalculateBezierPointEX(realdraw, mypen, listpoint.ToArray(), shape.Draw_size_type);
                                 }
                                 listpoint.Clear();
@@ -1503,10 +1518,12 @@ namespace iwb
                         }
                         else if (shape.PaintMode == PAINT_MODE.FILL)
                         {
-                            realdraw.CompositingMode = CompositingMode.SourceCopy;
-
                             try
                             {
+                                if (shape.DrawingBrush.Color.ToArgb() == eraser_transparentColor.ToArgb())
+                                {
+                                    realdraw.CompositingMode = CompositingMode.SourceCopy;
+                                }
                                 realdraw.FillPath(shape.DrawingBrush, shape.DrawingPath);
 
                                 Pen tmpPen = new Pen(shape.DrawingBrush.Color, 1);
@@ -1671,12 +1688,13 @@ namespace iwb
                 int tmpInt = int.Parse(tmpStr);
                 if (tmpInt > pickNum) pickNum = tmpInt;
             }
+            pickNum += 1;
             int lenDiff = 4 - (pickNum.ToString()).Length;
             for (int i = 0; i < lenDiff; i++)
             {
                 fileName += "0";
             }
-            fileName += (fi.Length + 1).ToString();
+            fileName += pickNum.ToString();
             return dirPath + fileName + ".txt";
         }
 
