@@ -127,6 +127,33 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void TextBoxPictureIsOnThePage()
+        {
+            // ConfirmTextTool hands the rendered text box over as a picture
+            Bitmap text = new Bitmap(40, 20);
+            using (Graphics g = Graphics.FromImage(text)) g.Clear(Color.Red);
+            wb.AddImage(100, 100, text, 40, 20);
+            Assert.True(undoEnabled);
+
+            wb.setWhiteboardUsing(0);
+            Assert.Equal(Color.Red.ToArgb(), page.GetPixel(120, 110).ToArgb());
+            Assert.False(Inked(160, 110));
+        }
+
+        [Fact]
+        public void CutRegionIsEmptiedAndUndoBringsItBack()
+        {
+            Stroke(50, 150, 350, 150);
+            wb.draw_select_region_empty(150, 100, 100, 100);
+            wb.setWhiteboardUsing(0);
+            Assert.False(Inked(200, 150));
+            Assert.True(Inked(100, 150));
+
+            wb.MenuUndoClick();
+            Assert.True(Inked(200, 150));
+        }
+
+        [Fact]
         public void ConfirmedShapeIsOnThePage()
         {
             wb.MenuSetBrushMode(BRUSH_MODE.SHAPE);
