@@ -79,6 +79,8 @@ namespace com.dormetro.annotator
             Canvas.SetLeft(snapRecordPlate, -snapRecordPlate.Width - 4);
             this.snapRecordPlate.RelativePosition = iwb.MainMenuPosition.MainMenu_Right;
             menuCollapse.Image = foldBtn_Img;
+            recordBtn.Image = recordBtn_Img;
+            stopRecordBtn.Image = recordingStopIcon;
             this.toolset_recording.Visibility = Visibility.Collapsed;
             snapRecordPlate.IsVisibleChanged += SnapRecordPlate_IsVisibleChanged;
         }
