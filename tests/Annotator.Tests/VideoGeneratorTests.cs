@@ -32,7 +32,7 @@ public class VideoGeneratorTests
     }
 
     // Frames come in pairs (the second within the first's slot) every 100 ms, slower than 30 a
-    // second: the video still lasts as long as the recording.
+    // second, and none in the last half second: the video still lasts as long as the recording.
     [Fact]
     public void FramesWrittenAreReadBackFromTheFileWithTheirSizeLengthAndOrientation()
     {
@@ -43,6 +43,7 @@ public class VideoGeneratorTests
         var recorded = Stopwatch.StartNew();
         IntPtr frame = Frame(64, 48);
         for (int i = 0; i < 24; i++) { vg.WriteFrame(frame); if (i % 2 == 1) Thread.Sleep(100); }
+        Thread.Sleep(500); // the last frame lasts until the recording stops
         double seconds = recorded.Elapsed.TotalSeconds;
         vg.close_recording();
         Marshal.FreeHGlobal(frame);

@@ -1,8 +1,9 @@
 /*
  * Keeps one process of an application running. The first process creates the named event
- * "<MachineName>-<name>" and serves an InstanceProxy on an IPC channel of the same name. A later
- * process hands its command line (Environment.GetCommandLineArgs: the exe's path first) to that proxy,
- * sets the event and gets false; the first process then calls its callback with those arguments.
+ * "<MachineName>-<name>" and serves an InstanceProxy on an IPC channel of that name and its session. A
+ * later process hands its command line (Environment.GetCommandLineArgs: the exe's path first, a file by
+ * its full path) to that proxy, sets the event and gets false; the first process then calls its
+ * callback with those arguments.
  */
 using System;
 using System.Runtime.Remoting;
@@ -22,6 +23,8 @@ namespace SingleInstanceApplication {
 		public static bool CreateSingleInstance(string name, EventHandler<InstanceCallbackEventArgs> callback) {
 			EventWaitHandle eventWaitHandle = null;
 			string eventName = Environment.MachineName + "-" + name;
+			// The event is the Windows session's own, the IPC port the machine's: each session has its port.
+			string portName = eventName + "-" + System.Diagnostics.Process.GetCurrentProcess().SessionId;
 			bool isFirstInstance = false;
 
 			try {
@@ -37,13 +40,18 @@ namespace SingleInstanceApplication {
 				ThreadPool.RegisterWaitForSingleObject(eventWaitHandle, WaitOrTimerCallback, callback, Timeout.Infinite, false);
 
 				// Named channels: Mono gives its IPC client and server channels one default name, which can be taken.
-				ChannelServices.RegisterChannel(new IpcServerChannel(eventName, eventName), false);
+				ChannelServices.RegisterChannel(new IpcServerChannel(portName, portName), false);
 				RemotingConfiguration.RegisterWellKnownServiceType(typeof(InstanceProxy), ProxyUri, WellKnownObjectMode.Singleton);
 			}
 			else {
-				ChannelServices.RegisterChannel(new IpcClientChannel(eventName + " client", new BinaryClientFormatterSinkProvider()), false);
-				InstanceProxy proxy = (InstanceProxy)Activator.GetObject(typeof(InstanceProxy), "ipc://" + eventName + "/" + ProxyUri);
-				proxy.SetCommandLineArgs(false, Environment.GetCommandLineArgs());
+				ChannelServices.RegisterChannel(new IpcClientChannel(portName + " client", new BinaryClientFormatterSinkProvider()), false);
+				InstanceProxy proxy = (InstanceProxy)Activator.GetObject(typeof(InstanceProxy), "ipc://" + portName + "/" + ProxyUri);
+				// The first process has its own working folder: a file is handed on by its full path.
+				string[] args = Environment.GetCommandLineArgs();
+				for (int i = 1; i < args.Length; i++)
+					if (System.IO.File.Exists(args[i]))
+						args[i] = System.IO.Path.GetFullPath(args[i]);
+				proxy.SetCommandLineArgs(false, args);
 				eventWaitHandle.Set();
 				eventWaitHandle.Close();
 			}
