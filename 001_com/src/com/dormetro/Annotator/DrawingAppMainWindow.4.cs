@@ -601,10 +601,10 @@ namespace com.dormetro.annotator
             double dy = double.IsNaN(lastMenuTop) ? 0 : menuTop - lastMenuTop;
             lastMenuTop = menuTop;
 
+            // a plate's root is a Canvas (0 wide): its width is that of what it holds, once laid out
+            UpdateLayout();
             foreach (UserControl plate in new UserControl[] { mainColorPlate, stampPlate, submenu, photoViewer })
             {
-                // a plate's root is a Canvas (0 wide): its width is that of what it holds
-                plate.UpdateLayout();
                 Rect content = VisualTreeHelper.GetDescendantBounds(plate);
                 double plateWidth = double.IsNaN(plate.Width) ? (content.IsEmpty ? 0 : content.Right) : plate.Width;
                 Canvas.SetLeft(plate, plateOnLeft ? menuLeft - plateWidth : menuLeft + mainMenu.Width);
