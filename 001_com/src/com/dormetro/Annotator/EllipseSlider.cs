@@ -9,7 +9,7 @@ namespace com.dormetro.annotator {
     public class EllipseSlider : Slider {
         // Using a DependencyProperty as the backing store for TrackHeight.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty TrackHeightProperty = DependencyProperty.Register("TrackHeight",
-            typeof(int), typeof(EllipseSlider), new PropertyMetadata(null));
+            typeof(int), typeof(EllipseSlider), new PropertyMetadata(0));
 
         // Using a DependencyProperty as the backing store for TrackColor.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty TrackColorProperty = DependencyProperty.Register("TrackColor",
