@@ -111,7 +111,8 @@ namespace com.dormetro.annotator
             Canvas.SetLeft(spotlightCircle, center_x - distance);
             Canvas.SetTop(spotlightCircle, center_y - distance);
 
-            freshSelf();
+            if (freshSelf != null)
+                freshSelf();
 
 
             reposition_resizeBtn();
