@@ -223,8 +223,9 @@ namespace com.dormetro.Annotator
             else
             {
                 // Ownership of imageContentBmp passes to the handler here, which is why this path
-                // does not dispose it.
+                // does not dispose it and drops its reference, so the finalizer leaves it alone.
                 finishPosToPaste(pos.X, pos.Y, imageContentBmp, width, height,pastingTarget);
+                imageContentBmp = null;
             }
             ((this.Parent as Canvas).Children).Remove(this);
             GC.Collect();
