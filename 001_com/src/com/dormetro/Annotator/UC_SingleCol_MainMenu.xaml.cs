@@ -87,6 +87,14 @@ namespace com.dormetro.Annotator
 					this.mouseTool.IsEnabled = false;
 					break;
 				}
+				case AnnotatorMode.DesktopMode:
+				case AnnotatorMode.MultipenMode:
+				{
+					this.modeDrawingRect.Fill = null;
+					this.modeWhiteboardRect.Fill = null;
+					this.mouseTool.IsEnabled = true;
+					break;
+				}
 				}
 				if (this.modeChange != null)
 				{
