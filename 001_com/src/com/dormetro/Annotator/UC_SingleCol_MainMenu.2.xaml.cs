@@ -334,16 +334,19 @@ namespace com.dormetro.annotator
                 {
                     Bitmap img = (Bitmap)render_button(ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
                     this.color_1.Image =ImageAPI.BitmapToBitmapImage(img);
+                    img.Dispose();
                 }
                 else if (this.currentBrush == iwb.BRUSH_MODE.COLOR2)
                 {
                     Bitmap img = (Bitmap)render_button(ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
                     this.color_2.Image = ImageAPI.BitmapToBitmapImage(img);
+                    img.Dispose();
                 }
                 else if (this.currentBrush == iwb.BRUSH_MODE.SHAPE)
                 {
                     Bitmap img = (Bitmap)render_button(ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
                     this.shape_1.Image = ImageAPI.BitmapToBitmapImage(img);
+                    img.Dispose();
                 }
             }
         }
@@ -426,6 +429,7 @@ namespace com.dormetro.annotator
                 System.Drawing.Image imgOUt = img;
                 g.DrawImage(imgOUt, 0, 0, imgOUt.Width, imgOUt.Height);
                 imgOUt.Dispose();
+                ia.Dispose();
             }
             bkImg.Dispose();
             return buffer;
@@ -648,6 +652,7 @@ namespace com.dormetro.annotator
         {
             Bitmap img = (Bitmap)render_button(ImageAPI.wpfColor_to_winFromColor(cc));
             this.shape_1.Image = ImageAPI.BitmapToBitmapImage(img);
+            img.Dispose();
         }
 
         public void eraser_Click(object sender, RoutedEventArgs e)

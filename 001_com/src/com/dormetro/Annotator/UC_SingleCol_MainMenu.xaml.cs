@@ -185,12 +185,14 @@ namespace com.dormetro.Annotator
 				{
 					Bitmap bitmap = (Bitmap)this.render_button(com.dormetro.wpf_lib.ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
 					this.color_1.Image = com.dormetro.wpf_lib.ImageAPI.BitmapToBitmapImage(bitmap);
+					bitmap.Dispose();
 					return;
 				}
 				if (this.currentBrush == iwb.BRUSH_MODE.COLOR2)
 				{
 					Bitmap bitmap2 = (Bitmap)this.render_button(com.dormetro.wpf_lib.ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
 					this.color_2.Image = com.dormetro.wpf_lib.ImageAPI.BitmapToBitmapImage(bitmap2);
+					bitmap2.Dispose();
 					return;
 				}
 				if (this.currentBrush == iwb.BRUSH_MODE.ERASE)
@@ -201,6 +203,7 @@ namespace com.dormetro.Annotator
 				{
 					Bitmap bitmap3 = (Bitmap)this.render_button(com.dormetro.wpf_lib.ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
 					this.shape_1.Image = com.dormetro.wpf_lib.ImageAPI.BitmapToBitmapImage(bitmap3);
+					bitmap3.Dispose();
 				}
 			}
 		}
@@ -367,6 +370,7 @@ namespace com.dormetro.Annotator
 				System.Drawing.Image image = bitmap2;
 				graphics.DrawImage(image, 0, 0, image.Width, image.Height);
 				image.Dispose();
+				imageAttributes.Dispose();
 			}
 			bitmap.Dispose();
 			return bitmap3;
@@ -375,6 +379,7 @@ namespace com.dormetro.Annotator
 		{
 			Bitmap bitmap = (Bitmap)this.render_button(com.dormetro.wpf_lib.ImageAPI.wpfColor_to_winFromColor(cc));
 			this.shape_1.Image = com.dormetro.wpf_lib.ImageAPI.BitmapToBitmapImage(bitmap);
+			bitmap.Dispose();
 		}
 		private void hideAndShowMenuBtnTriangle(object sender = null)
 		{
