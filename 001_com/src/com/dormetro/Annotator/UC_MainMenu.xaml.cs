@@ -570,9 +570,10 @@ namespace com.dormetro.Annotator
                 graphics.DrawImage((System.Drawing.Image)bitmap1, 0, 0);
                 System.Drawing.Image image = (System.Drawing.Image)bitmap2;
                 graphics.DrawImage(image, 0, 0, image.Width, image.Height);
-                // Disposing the icon and the mask leaves only the returned clone alive, and the
-                // caller takes ownership of it.
+                // Disposing the icon, the attributes and the mask leaves only the returned clone
+                // alive, and the caller takes ownership of it.
                 image.Dispose();
+                imageAttributes.Dispose();
             }
             bitmap1.Dispose();
             return (System.Drawing.Image)bitmap3;
