@@ -63,6 +63,8 @@ namespace com.dormetro.annotator {
 
                 visibleRegion.Margin = new Thickness(visibleRegion_mousedown_left, visibleRegion_mousedown_top, 0, 0);
 
+                if (delegateZoomMover_see_lefttop == null)
+                    return;
                 if (zoomMoverGrid.ActualWidth == 0 || zoomMoverGrid.ActualHeight == 0)
                     delegateZoomMover_see_lefttop(new Point(0, 0));
                 else
