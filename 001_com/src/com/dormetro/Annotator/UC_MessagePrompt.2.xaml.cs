@@ -22,6 +22,8 @@ namespace com.dormetro.annotator
 
         public void enableAutoHide(int milliSec)
         {
+            if (hideTimer != null)
+                hideTimer.Stop();
             hideTimer = null;
             hideTimer = new Forms.Timer();
             hideTimer.Interval = milliSec;

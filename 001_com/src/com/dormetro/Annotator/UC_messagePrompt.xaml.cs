@@ -24,6 +24,8 @@ namespace com.dormetro.Annotator
 
         public void enableAutoHide(int milliSec)
         {
+            if (hideTimer != null)
+                hideTimer.Stop();
             hideTimer = null;
             hideTimer = new System.Windows.Forms.Timer();
             hideTimer.Interval = milliSec;
