@@ -57,7 +57,7 @@ namespace com.dormetro.annotator {
             base.ArrangeOverride(arrangeBounds);
             double width = 100;
             foreach (FrameworkElement item in meunPanel.Children) {
-                if (item.ActualWidth > 100) {
+                if (item.ActualWidth > width) {
                     width = item.ActualWidth;
                 }
             }
