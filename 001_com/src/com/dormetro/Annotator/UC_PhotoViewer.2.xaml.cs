@@ -266,7 +266,7 @@ namespace com.dormetro.annotator
 
         private void ReadImage()
         {
-            if (this.Visibility == System.Windows.Visibility.Visible)
+            if (false == Dispatcher.CheckAccess() || this.Visibility == System.Windows.Visibility.Visible)
             {
                 try
                 {

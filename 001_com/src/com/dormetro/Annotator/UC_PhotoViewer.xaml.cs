@@ -292,7 +292,7 @@ namespace com.dormetro.Annotator
 
 		private void ReadImage()
 		{
-			if (this.Visibility == Visibility.Visible)
+			if (!base.Dispatcher.CheckAccess() || this.Visibility == Visibility.Visible)
 			{
 				try
 				{
