@@ -121,7 +121,12 @@ namespace com.dormetro.annotator
             {
                 this._strDirName = "\\Image Capture";
                 this.ListDirectories(this._strRootDir);
-                return this.LoadImages(this._strRootDir);
+                if (!System.IO.Directory.Exists(this._strRootDir + this._strDirName))
+                {
+                    clearAll();
+                    return false;
+                }
+                return this.LoadImages(this._strRootDir + this._strDirName);
             }
         }
 

@@ -153,7 +153,12 @@ namespace com.dormetro.Annotator
 			}
 			this._strDirName = "\\Image Capture";
 			this.ListDirectories(this._strRootDir);
-			return this.LoadImages(this._strRootDir);
+			if (!Directory.Exists(this._strRootDir + this._strDirName))
+			{
+				this.clearAll();
+				return false;
+			}
+			return this.LoadImages(this._strRootDir + this._strDirName);
 		}
 
 		private void clearAll()
