@@ -88,6 +88,7 @@ namespace com.dormetro.annotator
                | System.IO.NotifyFilters.LastAccess);
 
             this.watcher.Filter = "*.*";
+            this.watcher.IncludeSubdirectories = true;
 
             this.watcher.Changed += new System.IO.FileSystemEventHandler(watcher_Changed);
             this.watcher.Created += new System.IO.FileSystemEventHandler(watcher_Changed);

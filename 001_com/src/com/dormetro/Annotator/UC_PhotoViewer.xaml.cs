@@ -123,6 +123,7 @@ namespace com.dormetro.Annotator
 			this.watcher.Path = path;
 			this.watcher.NotifyFilter = (NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.Size | NotifyFilters.LastWrite | NotifyFilters.LastAccess);
 			this.watcher.Filter = "*.*";
+			this.watcher.IncludeSubdirectories = true;
 			this.watcher.Changed += new FileSystemEventHandler(this.watcher_Changed);
 			this.watcher.Created += new FileSystemEventHandler(this.watcher_Changed);
 			this.watcher.Deleted += new FileSystemEventHandler(this.watcher_Changed);
