@@ -220,7 +220,7 @@ namespace com.dormetro.annotator
             }
 
             //We need this conversion in order to cast to string[]
-            return (string[])resultList.ToArray(typeof(string));
+            return ((string[])resultList.ToArray(typeof(string))).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
         }
 
         private void LoadFileImage()

@@ -248,7 +248,7 @@ namespace com.dormetro.Annotator
 				orderby new FileInfo(d).CreationTime descending
 				select d).ToArray<string>());
 			}
-			return (string[])arrayList.ToArray(typeof(string));
+			return ((string[])arrayList.ToArray(typeof(string))).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
 		}
 
 		private void LoadFileImage()
