@@ -61,6 +61,7 @@ namespace com.dormetro.annotator
             }
             catch (Exception ex)
             {
+                Console.WriteLine(ex.ToString());
             }
         }
 
@@ -382,7 +383,8 @@ namespace com.dormetro.annotator
 
         private void delBtn_Click(object sender, RoutedEventArgs e)
         {
-            this.watcher.EnableRaisingEvents = false;
+            if (this.watcher != null)
+                this.watcher.EnableRaisingEvents = false;
             for (int i = 0; i < thumbPanel.Children.Count; i++)
             {
                 if (thumbPanel.Children[i] is UC_ImageThumbnail && (thumbPanel.Children[i] as UC_ImageThumbnail).IsSelected)
@@ -413,7 +415,8 @@ namespace com.dormetro.annotator
                 }
             }
             Thread.Sleep(100);
-            this.watcher.EnableRaisingEvents = true;
+            if (this.watcher != null)
+                this.watcher.EnableRaisingEvents = true;
         }
 
         private void RaiseSelectEvent(int i)

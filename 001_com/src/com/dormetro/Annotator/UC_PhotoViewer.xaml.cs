@@ -100,8 +100,9 @@ namespace com.dormetro.Annotator
 				this.enableFileSystemWatcher(this._strRootDir);
 				this.ListDirectories(this._strRootDir);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Console.WriteLine(ex.ToString());
 			}
 		}
 
@@ -408,7 +409,8 @@ namespace com.dormetro.Annotator
 
 		private void delBtn_Click(object sender, RoutedEventArgs e)
 		{
-			this.watcher.EnableRaisingEvents = false;
+			if (this.watcher != null)
+				this.watcher.EnableRaisingEvents = false;
 			for (int i = 0; i < this.thumbPanel.Children.Count; i++)
 			{
 				if (this.thumbPanel.Children[i] is UC_ImageThumbnail)
@@ -443,7 +445,8 @@ namespace com.dormetro.Annotator
 				}
 			}
 			Thread.Sleep(100);
-			this.watcher.EnableRaisingEvents = true;
+			if (this.watcher != null)
+				this.watcher.EnableRaisingEvents = true;
 		}
 
 		private void RaiseSelectEvent(int i)
