@@ -61,6 +61,7 @@ namespace com.dormetro.annotator
             }
             catch (Exception ex)
             {
+                Console.WriteLine(ex.ToString());
             }
         }
 
@@ -88,6 +89,7 @@ namespace com.dormetro.annotator
                | System.IO.NotifyFilters.LastAccess);
 
             this.watcher.Filter = "*.*";
+            this.watcher.IncludeSubdirectories = true;
 
             this.watcher.Changed += new System.IO.FileSystemEventHandler(watcher_Changed);
             this.watcher.Created += new System.IO.FileSystemEventHandler(watcher_Changed);
@@ -121,7 +123,12 @@ namespace com.dormetro.annotator
             {
                 this._strDirName = "\\Image Capture";
                 this.ListDirectories(this._strRootDir);
-                return this.LoadImages(this._strRootDir);
+                if (!System.IO.Directory.Exists(this._strRootDir + this._strDirName))
+                {
+                    clearAll();
+                    return false;
+                }
+                return this.LoadImages(this._strRootDir + this._strDirName);
             }
         }
 
@@ -214,7 +221,7 @@ namespace com.dormetro.annotator
             }
 
             //We need this conversion in order to cast to string[]
-            return (string[])resultList.ToArray(typeof(string));
+            return ((string[])resultList.ToArray(typeof(string))).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
         }
 
         private void LoadFileImage()
@@ -266,7 +273,7 @@ namespace com.dormetro.annotator
 
         private void ReadImage()
         {
-            if (this.Visibility == System.Windows.Visibility.Visible)
+            if (false == Dispatcher.CheckAccess() || this.Visibility == System.Windows.Visibility.Visible)
             {
                 try
                 {
@@ -376,7 +383,8 @@ namespace com.dormetro.annotator
 
         private void delBtn_Click(object sender, RoutedEventArgs e)
         {
-            this.watcher.EnableRaisingEvents = false;
+            if (this.watcher != null)
+                this.watcher.EnableRaisingEvents = false;
             for (int i = 0; i < thumbPanel.Children.Count; i++)
             {
                 if (thumbPanel.Children[i] is UC_ImageThumbnail && (thumbPanel.Children[i] as UC_ImageThumbnail).IsSelected)
@@ -407,7 +415,8 @@ namespace com.dormetro.annotator
                 }
             }
             Thread.Sleep(100);
-            this.watcher.EnableRaisingEvents = true;
+            if (this.watcher != null)
+                this.watcher.EnableRaisingEvents = true;
         }
 
         private void RaiseSelectEvent(int i)

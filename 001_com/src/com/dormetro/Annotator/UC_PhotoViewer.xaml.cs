@@ -100,8 +100,9 @@ namespace com.dormetro.Annotator
 				this.enableFileSystemWatcher(this._strRootDir);
 				this.ListDirectories(this._strRootDir);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Console.WriteLine(ex.ToString());
 			}
 		}
 
@@ -123,6 +124,7 @@ namespace com.dormetro.Annotator
 			this.watcher.Path = path;
 			this.watcher.NotifyFilter = (NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.Size | NotifyFilters.LastWrite | NotifyFilters.LastAccess);
 			this.watcher.Filter = "*.*";
+			this.watcher.IncludeSubdirectories = true;
 			this.watcher.Changed += new FileSystemEventHandler(this.watcher_Changed);
 			this.watcher.Created += new FileSystemEventHandler(this.watcher_Changed);
 			this.watcher.Deleted += new FileSystemEventHandler(this.watcher_Changed);
@@ -153,7 +155,12 @@ namespace com.dormetro.Annotator
 			}
 			this._strDirName = "\\Image Capture";
 			this.ListDirectories(this._strRootDir);
-			return this.LoadImages(this._strRootDir);
+			if (!Directory.Exists(this._strRootDir + this._strDirName))
+			{
+				this.clearAll();
+				return false;
+			}
+			return this.LoadImages(this._strRootDir + this._strDirName);
 		}
 
 		private void clearAll()
@@ -242,7 +249,7 @@ namespace com.dormetro.Annotator
 				orderby new FileInfo(d).CreationTime descending
 				select d).ToArray<string>());
 			}
-			return (string[])arrayList.ToArray(typeof(string));
+			return ((string[])arrayList.ToArray(typeof(string))).OrderByDescending(d => new FileInfo(d).CreationTime).ToArray();
 		}
 
 		private void LoadFileImage()
@@ -292,7 +299,7 @@ namespace com.dormetro.Annotator
 
 		private void ReadImage()
 		{
-			if (this.Visibility == Visibility.Visible)
+			if (!base.Dispatcher.CheckAccess() || this.Visibility == Visibility.Visible)
 			{
 				try
 				{
@@ -402,7 +409,8 @@ namespace com.dormetro.Annotator
 
 		private void delBtn_Click(object sender, RoutedEventArgs e)
 		{
-			this.watcher.EnableRaisingEvents = false;
+			if (this.watcher != null)
+				this.watcher.EnableRaisingEvents = false;
 			for (int i = 0; i < this.thumbPanel.Children.Count; i++)
 			{
 				if (this.thumbPanel.Children[i] is UC_ImageThumbnail)
@@ -437,7 +445,8 @@ namespace com.dormetro.Annotator
 				}
 			}
 			Thread.Sleep(100);
-			this.watcher.EnableRaisingEvents = true;
+			if (this.watcher != null)
+				this.watcher.EnableRaisingEvents = true;
 		}
 
 		private void RaiseSelectEvent(int i)

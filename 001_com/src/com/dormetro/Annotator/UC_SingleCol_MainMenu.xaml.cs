@@ -87,6 +87,14 @@ namespace com.dormetro.Annotator
 					this.mouseTool.IsEnabled = false;
 					break;
 				}
+				case AnnotatorMode.DesktopMode:
+				case AnnotatorMode.MultipenMode:
+				{
+					this.modeDrawingRect.Fill = null;
+					this.modeWhiteboardRect.Fill = null;
+					this.mouseTool.IsEnabled = true;
+					break;
+				}
 				}
 				if (this.modeChange != null)
 				{
@@ -177,12 +185,14 @@ namespace com.dormetro.Annotator
 				{
 					Bitmap bitmap = (Bitmap)this.render_button(com.dormetro.wpf_lib.ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
 					this.color_1.Image = com.dormetro.wpf_lib.ImageAPI.BitmapToBitmapImage(bitmap);
+					bitmap.Dispose();
 					return;
 				}
 				if (this.currentBrush == iwb.BRUSH_MODE.COLOR2)
 				{
 					Bitmap bitmap2 = (Bitmap)this.render_button(com.dormetro.wpf_lib.ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
 					this.color_2.Image = com.dormetro.wpf_lib.ImageAPI.BitmapToBitmapImage(bitmap2);
+					bitmap2.Dispose();
 					return;
 				}
 				if (this.currentBrush == iwb.BRUSH_MODE.ERASE)
@@ -193,6 +203,7 @@ namespace com.dormetro.Annotator
 				{
 					Bitmap bitmap3 = (Bitmap)this.render_button(com.dormetro.wpf_lib.ImageAPI.wpfColor_to_winFromColor(this.m_ColorBrush.Color));
 					this.shape_1.Image = com.dormetro.wpf_lib.ImageAPI.BitmapToBitmapImage(bitmap3);
+					bitmap3.Dispose();
 				}
 			}
 		}
@@ -359,6 +370,7 @@ namespace com.dormetro.Annotator
 				System.Drawing.Image image = bitmap2;
 				graphics.DrawImage(image, 0, 0, image.Width, image.Height);
 				image.Dispose();
+				imageAttributes.Dispose();
 			}
 			bitmap.Dispose();
 			return bitmap3;
@@ -367,6 +379,7 @@ namespace com.dormetro.Annotator
 		{
 			Bitmap bitmap = (Bitmap)this.render_button(com.dormetro.wpf_lib.ImageAPI.wpfColor_to_winFromColor(cc));
 			this.shape_1.Image = com.dormetro.wpf_lib.ImageAPI.BitmapToBitmapImage(bitmap);
+			bitmap.Dispose();
 		}
 		private void hideAndShowMenuBtnTriangle(object sender = null)
 		{
