@@ -1,7 +1,11 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
 using com.dormetro.annotator;
 using iwb;
 using Xunit;
@@ -36,6 +40,17 @@ namespace Annotator.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void IwaFileReader_RefusesATypeTheFileFormatDoesNotHold()
+        {
+            Hashtable table = new Hashtable { { "version", 1d }, { "drawActionSet", new StringBuilder("not a board") } };
+            MemoryStream stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, table);
+            stream.Position = 0;
+
+            Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = new CustomizedBinder() }.Deserialize(stream));
         }
     }
 }

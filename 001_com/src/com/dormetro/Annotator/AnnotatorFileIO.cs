@@ -30,6 +30,7 @@ namespace com.dormetro.Annotator
             Hashtable table = null;
             FileStream fs = new FileStream(filePath, FileMode.Open);
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new com.dormetro.annotator.CustomizedBinder();
             Console.WriteLine("開始還原序列化物件......");
             try
             {
