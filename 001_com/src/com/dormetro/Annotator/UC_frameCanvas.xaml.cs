@@ -41,7 +41,7 @@ namespace com.dormetro.annotator
 
         DrawingVisual[] drawingVisual_move = new DrawingVisual[4];
         RenderTargetBitmap[] bmpTmp = new RenderTargetBitmap[4];
-        System.Collections.Generic.List<GraphicsPath> multiPenPath = new System.Collections.Generic.List<GraphicsPath>();
+        System.Collections.Generic.List<GraphicsPath>[] multiPenPath = { new List<GraphicsPath>(), new List<GraphicsPath>(), new List<GraphicsPath>(), new List<GraphicsPath>() };
 
         public delegate void dele_multiPenDrawOn_DrawingLayerCanvas(int pen_id, System.Windows.Forms.MouseEventArgs mouseEvent);
         List<System.Windows.Point> bezierPoint = new List<System.Windows.Point>();
@@ -209,7 +209,7 @@ namespace com.dormetro.annotator
                     GraphicsPath path = new GraphicsPath();
                     path.AddEllipse(ellipseBounds);
 
-                    multiPenPath.Add(path);
+                    multiPenPath[pen_id].Add(path);
 
                     Line dot = new Line();
                     dot.StrokeStartLineCap = PenLineCap.Round;
@@ -321,7 +321,7 @@ namespace com.dormetro.annotator
 
                 GraphicsPath path00 = new GraphicsPath();
                 path00.AddLine((float)pen_pointPre[pen_id].X, (float)pen_pointPre[pen_id].Y, (float)pen_curPoint[pen_id].X, (float)pen_curPoint[pen_id].Y);
-                multiPenPath.Add(path00);
+                multiPenPath[pen_id].Add(path00);
             }
             else if (pen_isDrawing[pen_id] == true)
             {
@@ -351,7 +351,7 @@ namespace com.dormetro.annotator
 
                 penTemp = new System.Drawing.Pen(new SolidBrush(ImageAPI.wpfColor_to_winFromColor(getColor())), (float)(multiPenWidth * scaleFactor));
 
-                List<GraphicsPath> multiPenPath_temp = new List<GraphicsPath>(multiPenPath);
+                List<GraphicsPath> multiPenPath_temp = new List<GraphicsPath>(multiPenPath[pen_id]);
                 iwb.IWBShape shape = new iwb.IWBShape(multiPenPath_temp, iwb.DRAWING_MODE.PEN, penTemp);
 
                 if (getColor() == UC_multipen_tool_2.eraserColor)
@@ -369,7 +369,7 @@ namespace com.dormetro.annotator
                 listGraphics.AddItem(0, new iwb.UndoRedo(shape, iwb.UndoRedoAction.DRAW));
                 currStep_doList++;
 
-                multiPenPath.Clear();
+                multiPenPath[pen_id].Clear();
 
                 refreshToolIcon();
                 Canvas targetDrawingLayerCanvas = new Canvas();
