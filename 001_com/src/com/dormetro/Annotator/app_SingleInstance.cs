@@ -25,9 +25,12 @@ namespace com.dormetro.Annotator
         {
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
             // On false, base.OnStartup is skipped, so the Startup event wired in XAML never fires
-            // and no window is created.
+            // and no window is created; this later launch has handed on its arguments and ends.
             if (!SingleInstanceApplication.ApplicationInstanceManager.CreateSingleInstance("com.dormetro.Annotator", SingleInstanceCallback))
+            {
+                Shutdown();
                 return;
+            }
 
             base.OnStartup(e);
         }
