@@ -206,7 +206,7 @@ namespace com.dormetro.annotator
                 DrawingAppMainWindow.myNLog = LogManager.GetLogger("-DrawingAppMainWindow-");
             }
             NLog.Logger NLog = DrawingAppMainWindow.myNLog;
-            NLog.Debug(sender.ToString() + "\n" + e.ToString());
+            NLog.Debug(sender.ToString() + "\n" + e.Exception.ToString());
         }
     }
 }
