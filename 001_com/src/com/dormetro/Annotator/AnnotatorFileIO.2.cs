@@ -145,9 +145,10 @@ namespace com.dormetro.annotator
 
             BinaryFormatter bf = new BinaryFormatter();
 
-            Stream stream = File.Open(fileName, FileMode.Create);
-            bf.Serialize(stream, ht_Iwa);
-            stream.Close();
+            using (Stream stream = File.Open(fileName, FileMode.Create))
+            {
+                bf.Serialize(stream, ht_Iwa);
+            }
         }
     }
 

@@ -102,10 +102,11 @@ namespace com.dormetro.Annotator
             //序列化
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = File.Open(fileName, FileMode.Create);
-            formatter.Serialize(stream, table);
-            //編輯上述參數後，需進行關閉文件路徑
-            stream.Close();
+            using (Stream stream = File.Open(fileName, FileMode.Create))
+            {
+                formatter.Serialize(stream, table);
+                //編輯上述參數後，需進行關閉文件路徑
+            }
         }
     }
 }
