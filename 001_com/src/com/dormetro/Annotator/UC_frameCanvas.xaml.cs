@@ -549,6 +549,7 @@ namespace com.dormetro.annotator
                     graphics.Flush();
                 }
                 frameFinalImageLayer.Source = ImageAPI.BitmapToBitmapImage(finalBmp);
+                finalBmp.Dispose();
 
                 iwb.UndoRedo item = new iwb.UndoRedo(new iwb.IWBShape(copiedBmp, new System.Drawing.Point((int)endX, (int)endY)), iwb.UndoRedoAction.DRAW);
 
