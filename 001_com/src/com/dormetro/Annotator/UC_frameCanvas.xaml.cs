@@ -566,7 +566,7 @@ namespace com.dormetro.annotator
             }
             catch (Exception ex)
             {
-                ;
+                myNLog.Debug("addImage exception: " + ex.ToString());
             }
             System.GC.Collect();
         }
