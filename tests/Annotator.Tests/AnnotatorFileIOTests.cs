@@ -43,6 +43,25 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void IwaFile_OpensWhileAnotherReaderHoldsIt()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".iwa");
+            try
+            {
+                AnnotatorFileIO.writeMultiPenBoardData(file, new IWBGraphicsList[] { new IWBGraphicsList() });
+                // Another program reading the file lets others read it too, but not write it.
+                using (new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    Assert.NotNull(AnnotatorFileIO.open_IWA_File(file));
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void IwaFileReader_RefusesATypeTheFileFormatDoesNotHold()
         {
             Hashtable table = new Hashtable { { "version", 1d }, { "drawActionSet", new StringBuilder("not a board") } };

@@ -27,7 +27,7 @@ namespace com.dormetro.annotator
         public static object open_IWA_File(string filePath)
         {
             Hashtable boardData = null;
-            FileStream fs = new FileStream(filePath, FileMode.Open);
+            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new CustomizedBinder();
             //===

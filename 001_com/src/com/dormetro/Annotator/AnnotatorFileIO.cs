@@ -28,7 +28,7 @@ namespace com.dormetro.Annotator
         public static Object open_IWA_File(string filePath)//開啟.iwa檔iwa≈intelligent whiteboard annotator
         {
             Hashtable table = null;
-            FileStream fs = new FileStream(filePath, FileMode.Open);
+            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new com.dormetro.annotator.CustomizedBinder();
             Console.WriteLine("開始還原序列化物件......");
