@@ -27,7 +27,7 @@ namespace com.dormetro.annotator
         public static object open_IWA_File(string filePath)
         {
             Hashtable boardData = null;
-            FileStream fs = new FileStream(filePath, FileMode.Open);
+            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new CustomizedBinder();
             //===
@@ -145,9 +145,10 @@ namespace com.dormetro.annotator
 
             BinaryFormatter bf = new BinaryFormatter();
 
-            Stream stream = File.Open(fileName, FileMode.Create);
-            bf.Serialize(stream, ht_Iwa);
-            stream.Close();
+            using (Stream stream = File.Open(fileName, FileMode.Create))
+            {
+                bf.Serialize(stream, ht_Iwa);
+            }
         }
     }
 

@@ -28,8 +28,9 @@ namespace com.dormetro.Annotator
         public static Object open_IWA_File(string filePath)//開啟.iwa檔iwa≈intelligent whiteboard annotator
         {
             Hashtable table = null;
-            FileStream fs = new FileStream(filePath, FileMode.Open);
+            FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new com.dormetro.annotator.CustomizedBinder();
             Console.WriteLine("開始還原序列化物件......");
             try
             {
@@ -101,10 +102,11 @@ namespace com.dormetro.Annotator
             //序列化
 
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = File.Open(fileName, FileMode.Create);
-            formatter.Serialize(stream, table);
-            //編輯上述參數後，需進行關閉文件路徑
-            stream.Close();
+            using (Stream stream = File.Open(fileName, FileMode.Create))
+            {
+                formatter.Serialize(stream, table);
+                //編輯上述參數後，需進行關閉文件路徑
+            }
         }
     }
 }
