@@ -158,8 +158,8 @@ namespace com.dormetro.annotator
                 double len2 = (double)Math.Sqrt((p3.X - p2.X) * (p3.X - p2.X) + (p3.Y - p2.Y) * (p3.Y - p2.Y));
                 double len3 = (double)Math.Sqrt((p4.X - p3.X) * (p4.X - p3.X) + (p4.Y - p3.Y) * (p4.Y - p3.Y));
 
-                double k1 = len1 / (len1 + len2);
-                double k2 = len2 / (len2 + len3);
+                double k1 = len1 + len2 > 0 ? len1 / (len1 + len2) : 0;
+                double k2 = len2 + len3 > 0 ? len2 / (len2 + len3) : 0;
 
                 double xm1 = xc1 + (xc2 - xc1) * k1;
                 double ym1 = yc1 + (yc2 - yc1) * k1;
