@@ -53,13 +53,13 @@ namespace com.dormetro.annotator
                 Thumb dragAndDropThumb = drawingLayerCanvas.Children[0] as Thumb;
                 DependencyObject foo = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
                 var flag = true;
-                if ((e.HorizontalChange < 0 && (double)foo.GetValue(WidthProperty) - e.HorizontalChange < 1) || 
-                    (e.HorizontalChange > 0 && (double)foo.GetValue(WidthProperty) + e.HorizontalChange < 1))
+                if ((t.Name.Contains("W") && (double)foo.GetValue(WidthProperty) - e.HorizontalChange < 1) || 
+                    (t.Name.Contains("E") && (double)foo.GetValue(WidthProperty) + e.HorizontalChange < 1))
                 {
                     flag = false;
                 }
-                if ((e.VerticalChange < 0 && (double)foo.GetValue(HeightProperty) - e.VerticalChange < 1) || 
-                    (e.VerticalChange > 0 && (double)foo.GetValue(HeightProperty) + e.VerticalChange < 1))
+                if ((t.Name.Contains("N") && (double)foo.GetValue(HeightProperty) - e.VerticalChange < 1) || 
+                    (t.Name.Contains("S") && (double)foo.GetValue(HeightProperty) + e.VerticalChange < 1))
                 {
                     flag = false;
                 }
