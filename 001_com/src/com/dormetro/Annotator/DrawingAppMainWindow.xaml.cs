@@ -541,6 +541,7 @@ namespace com.dormetro.annotator
                                 drawingLayerCanvas.Children.Add(stampPreview);
                                 stampPreview.Opacity = 0.3;
                                 //add right click function: cancel the draw stamp
+                                stampPreview.PreviewMouseRightButtonUp -= DrawingAppMainWindow_MouseRightButtonUp;
                                 stampPreview.PreviewMouseRightButtonUp += DrawingAppMainWindow_MouseRightButtonUp;
                             }
 
