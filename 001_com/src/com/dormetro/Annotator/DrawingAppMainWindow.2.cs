@@ -257,7 +257,8 @@ namespace com.dormetro.annotator
                 g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
-                g.FillRectangle(new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(0, System.Drawing.Color.Transparent)), (float)left, (float)top, (float)cutWidth, (float)cutHeight);
+                using (var brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(0, System.Drawing.Color.Transparent)))
+                    g.FillRectangle(brush, (float)left, (float)top, (float)cutWidth, (float)cutHeight);
                 g.Flush();
             }
 
