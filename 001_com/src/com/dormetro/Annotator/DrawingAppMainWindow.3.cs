@@ -113,8 +113,11 @@ namespace com.dormetro.annotator {
                     bezierPoint[pen_id].Clear();
                     Color channelColor = ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color);
                     System.Windows.Media.Pen drawPen = new System.Windows.Media.Pen(new SolidColorBrush(channelColor), width / scaleFactor);
-                    Drawing.Pen winpen = new Drawing.Pen(new Drawing.SolidBrush(ImageAPI.wpfColor_to_winFromColor(channelColor)), (float)(width / scaleFactor));
+                    Drawing.SolidBrush winbrush = new Drawing.SolidBrush(ImageAPI.wpfColor_to_winFromColor(channelColor));
+                    Drawing.Pen winpen = new Drawing.Pen(winbrush, (float)(width / scaleFactor));
                     IWBShape drawShape = new IWBShape(new List<GraphicsPath>(multiPenPath), DRAWING_MODE.PEN, winpen);
+                    winpen.Dispose();
+                    winbrush.Dispose();
                     Canvas drawingCanvas = new Canvas();
                     if (pen_id == 0) {
                         drawingCanvas = drawingLayerCanvas;
