@@ -189,7 +189,7 @@ namespace com.dormetro.annotator {
                         System.Windows.Point up_pt = new System.Windows.Point(previous_pen_data[penData.pen_id].X, previous_pen_data[penData.pen_id].Y);
                         System.Windows.Point framePt = coordinate_transform_toFrame(previous_pen_data[penData.pen_id].in_frame_id, up_pt);
                         System.Windows.Forms.MouseEventArgs e = new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.XButton1, 1, (int)framePt.X, (int)framePt.Y, 1);
-                        frameCanvas[curFrameMultiPenData.in_frame_id].multiPenDrawOn_DrawingLayerCanvas(penData.pen_id, e);
+                        frameCanvas[previous_pen_data[penData.pen_id].in_frame_id].multiPenDrawOn_DrawingLayerCanvas(penData.pen_id, e);
                     }
                 } else if (mainMenu.mode == AnnotatorMode.DrawingMode || mainMenu.mode == AnnotatorMode.WhiteBoardMode) {
                     if (penData.pen_action == MultiPenData.Pen_Action.PEN_DOWN) {
