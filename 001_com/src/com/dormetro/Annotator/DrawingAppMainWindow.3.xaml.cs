@@ -412,6 +412,7 @@ namespace com.dormetro.annotator
                         }
                     }
                 }
+                pTmp.Dispose();
                 g.Flush();
             }
         }
