@@ -528,8 +528,9 @@ namespace com.dormetro.annotator
                     Microsoft.Win32.Registry.SetValue(saveFilePath, "userPreviousSelectedFolder", Path.GetDirectoryName(sfd.FileName));
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Windows.MessageBox.Show(this, ex.Message);
             }
         }
 
