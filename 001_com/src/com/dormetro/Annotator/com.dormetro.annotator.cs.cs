@@ -144,8 +144,8 @@ namespace com.dormetro.annotator
 
                 Pt_SE.Cursor = Pt_NW.Cursor = Cursors.SizeNWSE;
                 Pt_S.Cursor = Pt_N.Cursor = Cursors.SizeNS;
-                Pt_E.Cursor = Pt_NE.Cursor = Cursors.SizeNESW;
-                Pt_W.Cursor = Pt_SW.Cursor = Cursors.SizeWE;
+                Pt_SW.Cursor = Pt_NE.Cursor = Cursors.SizeNESW;
+                Pt_W.Cursor = Pt_E.Cursor = Cursors.SizeWE;
 
                 Pt_NW.DragDelta += ControlPt_DragDelta;
                 Pt_N.DragDelta += ControlPt_DragDelta;
