@@ -281,7 +281,8 @@ namespace com.dormetro.annotator
                 lineLength.Content = value.ToString("0.00", CultureInfo.InvariantCulture);
                 lineLength.Background = new SolidColorBrush(Colors.White);
                 drawingLayerCanvas_unit.Children.Add(lineLength);
-                lineLength.Margin = new Thickness(-lineLength.ActualWidth, -lineLength.ActualHeight, 0, 0);
+                lineLength.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                lineLength.Margin = new Thickness(-lineLength.DesiredSize.Width, -lineLength.DesiredSize.Height, 0, 0);
                 Canvas.SetLeft(lineLength, (shape.X1 + shape.X2) / 2);
                 Canvas.SetTop(lineLength, (shape.Y1 + shape.Y2) / 2);
 
