@@ -215,7 +215,7 @@ namespace com.dormetro.wpf_lib
         {
             var bitmap = new BitmapImage();
 
-            var stream = System.IO.File.OpenRead(source.AbsolutePath);
+            var stream = System.IO.File.OpenRead(source.LocalPath);
             bitmap.BeginInit();
             bitmap.UriSource = source;
             bitmap.CacheOption = BitmapCacheOption.OnLoad;
