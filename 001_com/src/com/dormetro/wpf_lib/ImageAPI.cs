@@ -215,13 +215,14 @@ namespace com.dormetro.wpf_lib
         {
             var bitmap = new BitmapImage();
 
-            var stream = System.IO.File.OpenRead(source.LocalPath);
-            bitmap.BeginInit();
-            bitmap.UriSource = source;
-            bitmap.CacheOption = BitmapCacheOption.OnLoad;
-            bitmap.EndInit();
-            bitmap.Freeze();
-            stream.Close();
+            using (var stream = System.IO.File.OpenRead(source.LocalPath))
+            {
+                bitmap.BeginInit();
+                bitmap.UriSource = source;
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.EndInit();
+                bitmap.Freeze();
+            }
 
             return bitmap;
         }
@@ -229,13 +230,14 @@ namespace com.dormetro.wpf_lib
         {
             var bitmap = new BitmapImage();
 
-            var stream = System.IO.File.OpenRead(source);
-            bitmap.BeginInit();
-            bitmap.CacheOption = BitmapCacheOption.OnLoad;
-            bitmap.StreamSource = stream;
-            bitmap.EndInit();
-            bitmap.Freeze();
-            stream.Close();
+            using (var stream = System.IO.File.OpenRead(source))
+            {
+                bitmap.BeginInit();
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.StreamSource = stream;
+                bitmap.EndInit();
+                bitmap.Freeze();
+            }
 
             return bitmap;
         }
