@@ -158,7 +158,9 @@ namespace com.dormetro.wpf_lib
                 g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
+                g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
                 g.DrawImage(source, new System.Drawing.Rectangle(0, 0, source.Width, source.Height));
+                g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
                 System.Drawing.Image recolored_mask = replace_alpha0_pixel(mask, color);
                 g.DrawImage(recolored_mask,
                     new System.Drawing.Rectangle(0, 0, source.Width, source.Height),
