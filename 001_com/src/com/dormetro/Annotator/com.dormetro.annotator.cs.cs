@@ -144,8 +144,8 @@ namespace com.dormetro.annotator
 
                 Pt_SE.Cursor = Pt_NW.Cursor = Cursors.SizeNWSE;
                 Pt_S.Cursor = Pt_N.Cursor = Cursors.SizeNS;
-                Pt_E.Cursor = Pt_NE.Cursor = Cursors.SizeNESW;
-                Pt_W.Cursor = Pt_SW.Cursor = Cursors.SizeWE;
+                Pt_SW.Cursor = Pt_NE.Cursor = Cursors.SizeNESW;
+                Pt_W.Cursor = Pt_E.Cursor = Cursors.SizeWE;
 
                 Pt_NW.DragDelta += ControlPt_DragDelta;
                 Pt_N.DragDelta += ControlPt_DragDelta;
@@ -281,7 +281,8 @@ namespace com.dormetro.annotator
                 lineLength.Content = value.ToString("0.00", CultureInfo.InvariantCulture);
                 lineLength.Background = new SolidColorBrush(Colors.White);
                 drawingLayerCanvas_unit.Children.Add(lineLength);
-                lineLength.Margin = new Thickness(-lineLength.ActualWidth, -lineLength.ActualHeight, 0, 0);
+                lineLength.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+                lineLength.Margin = new Thickness(-lineLength.DesiredSize.Width, -lineLength.DesiredSize.Height, 0, 0);
                 Canvas.SetLeft(lineLength, (shape.X1 + shape.X2) / 2);
                 Canvas.SetTop(lineLength, (shape.Y1 + shape.Y2) / 2);
 

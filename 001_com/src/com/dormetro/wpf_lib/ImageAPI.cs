@@ -158,7 +158,9 @@ namespace com.dormetro.wpf_lib
                 g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
 
+                g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
                 g.DrawImage(source, new System.Drawing.Rectangle(0, 0, source.Width, source.Height));
+                g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
                 System.Drawing.Image recolored_mask = replace_alpha0_pixel(mask, color);
                 g.DrawImage(recolored_mask,
                     new System.Drawing.Rectangle(0, 0, source.Width, source.Height),
@@ -215,13 +217,14 @@ namespace com.dormetro.wpf_lib
         {
             var bitmap = new BitmapImage();
 
-            var stream = System.IO.File.OpenRead(source.AbsolutePath);
-            bitmap.BeginInit();
-            bitmap.UriSource = source;
-            bitmap.CacheOption = BitmapCacheOption.OnLoad;
-            bitmap.EndInit();
-            bitmap.Freeze();
-            stream.Close();
+            using (var stream = System.IO.File.OpenRead(source.LocalPath))
+            {
+                bitmap.BeginInit();
+                bitmap.UriSource = source;
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.EndInit();
+                bitmap.Freeze();
+            }
 
             return bitmap;
         }
@@ -229,13 +232,14 @@ namespace com.dormetro.wpf_lib
         {
             var bitmap = new BitmapImage();
 
-            var stream = System.IO.File.OpenRead(source);
-            bitmap.BeginInit();
-            bitmap.CacheOption = BitmapCacheOption.OnLoad;
-            bitmap.StreamSource = stream;
-            bitmap.EndInit();
-            bitmap.Freeze();
-            stream.Close();
+            using (var stream = System.IO.File.OpenRead(source))
+            {
+                bitmap.BeginInit();
+                bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                bitmap.StreamSource = stream;
+                bitmap.EndInit();
+                bitmap.Freeze();
+            }
 
             return bitmap;
         }
