@@ -601,8 +601,8 @@ namespace com.dormetro.annotator
                 double ratio_p2_to_p3 = (double)Math.Sqrt(((p3.X - p2.X) * (p3.X - p2.X)) + ((p3.Y - p2.Y) * (p3.Y - p2.Y)));
 
                 //補點之比例
-                double ratio_p1_to_p2_to_p3 = (ratio_p0_to_p1 / (ratio_p0_to_p1 + ratio_p1_to_p2));
-                double ratio_p2_to_p3_to_pn = (ratio_p1_to_p2 / (ratio_p1_to_p2 + ratio_p2_to_p3));
+                double ratio_p1_to_p2_to_p3 = ratio_p0_to_p1 + ratio_p1_to_p2 > 0 ? (ratio_p0_to_p1 / (ratio_p0_to_p1 + ratio_p1_to_p2)) : 0;
+                double ratio_p2_to_p3_to_pn = ratio_p1_to_p2 + ratio_p2_to_p3 > 0 ? (ratio_p1_to_p2 / (ratio_p1_to_p2 + ratio_p2_to_p3)) : 0;
 
                 double p2_p1_p2_ratio_tox = (p2_p1_coefficient + (p2_p2_coefficient - p2_p1_coefficient) * ratio_p1_to_p2_to_p3);
                 double p2_p1_p2_ratio_toy = (p2_p1_coefficient_y + (p2_p2_coefficient_y - p2_p1_coefficient_y) * ratio_p1_to_p2_to_p3);
