@@ -125,7 +125,11 @@ namespace com.dormetro.annotator
                
             if (comboBox_audio_list.Items.Count > 0)
             {
-                comboBox_audio_list.SelectedIndex =1;
+                int index = 0;
+                for (int i = 0; i < comboBox_audio_list.Items.Count; i++)
+                    if (temp_audio != null && comboBox_audio_list.Items[i].ToString() == temp_audio.ToString())
+                        index = i;
+                comboBox_audio_list.SelectedIndex = index;
             }
          
         }
