@@ -1,6 +1,7 @@
 /*
  * Shows the outcome of an update check as a message with one of two button sets: a lone OK, or
- * Cancel plus Download. Download closes the dialog and then opens the link given to displayMode.
+ * Cancel plus Download. Download closes the dialog and then opens the link given to displayMode,
+ * or the vendor's download page when none was given.
  * Callers set the text with setTextBlock and choose the buttons with displayMode.
  */
 using System.Windows;
@@ -51,7 +52,10 @@ namespace com.dormetro.windows
            }
            if (mode == 2)
            {
-                downloadUrl = appDownloadUrl;
+                if (!string.IsNullOrEmpty(appDownloadUrl))
+                {
+                    downloadUrl = appDownloadUrl;
+                }
                cancelBtn.Visibility = Visibility.Visible;
                 okBtn.Visibility = Visibility.Hidden;
                gotoWebBtn.Visibility = Visibility.Visible;
