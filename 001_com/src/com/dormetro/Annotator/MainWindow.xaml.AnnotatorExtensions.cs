@@ -742,6 +742,8 @@ namespace com.dormetro.annotator {
                 sfd.FileName = src.Substring(src.Length - 21, 21);
 
                 if (sfd.ShowDialog() == true) {
+                    // the dialog has asked before replacing an existing file
+                    if (File.Exists(sfd.FileName) && !string.Equals(Path.GetFullPath(sfd.FileName), Path.GetFullPath(src), StringComparison.OrdinalIgnoreCase)) File.Delete(sfd.FileName);
                     File.Move(src, sfd.FileName);
                     Microsoft.Win32.Registry.SetValue(regPath, "userPreviousSelectedFolder", System.IO.Path.GetDirectoryName(sfd.FileName));
 
@@ -749,7 +751,9 @@ namespace com.dormetro.annotator {
                     File.Delete(src);
                     
                 }
-            } catch (Exception) { }
+            } catch (Exception ex) {
+                MessageBox.Show(ex.Message + "\n" + src);
+            }
         }
 
         private void start_recordTimer() {
