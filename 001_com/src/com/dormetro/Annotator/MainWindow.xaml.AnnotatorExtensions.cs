@@ -409,7 +409,7 @@ namespace com.dormetro.annotator {
         private int getVideoRecordingRate() {
             int bitrate = 5000;
             try {
-                RegistryKey RKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\DORMETRO\\Annotator", false);
+                using (RegistryKey RKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\DORMETRO\\Annotator", true))
                 if (RKey != null) {
                     if (RKey.GetValue("VideoRecordingRate") != null) {
                         bitrate = Convert.ToInt32(RKey.GetValue("VideoRecordingRate"));
