@@ -402,7 +402,7 @@ namespace com.dormetro.annotator {
                delegate {
                    this.toolClick(MenuTool.record, "stopRecord");
 
-                   MessageBox.Show(FindResource("lang_plz_enter_rtmp_address").ToString());
+                   MessageBox.Show(mf_vg.isLive ? FindResource("lang_plz_enter_rtmp_address").ToString() : errStr);
                }));
         }
 
