@@ -571,7 +571,6 @@ namespace com.dormetro.annotator {
                 if (!IsLiveAction) {
                     this.bitmapdata = this.write_frame_bitmap.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, this.write_frame_bitmap.Size), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                     this.mf_vg.WriteFrame(this.bitmapdata.Scan0);
-                    DeleteObject(this.bitmapdata.Scan0);
                     this.write_frame_bitmap.UnlockBits(this.bitmapdata);
                      
                 } else {
@@ -579,7 +578,6 @@ namespace com.dormetro.annotator {
 
                     this.bitmapdata = this.live_render_frame_bitmap.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, this.live_render_frame_bitmap.Size), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                     mf_vg.WriteFrame(this.bitmapdata.Scan0);
-                    DeleteObject(this.bitmapdata.Scan0);
                     this.live_render_frame_bitmap.UnlockBits(this.bitmapdata);
                 }
 
