@@ -496,6 +496,7 @@ namespace com.dormetro.annotator {
 
             mf_vg.InitializSinkWriter_thread(output_filename);
 
+            if (this.write_frame_bitmap != null) this.write_frame_bitmap.Dispose();
             this.write_frame_bitmap = new System.Drawing.Bitmap(rec_rect.Width, rec_rect.Height);
 
             if (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 1) {
