@@ -431,6 +431,13 @@ namespace com.dormetro.annotator {
                 if (this.write_frame_timer != null) {
                     this.write_frame_timer.Stop();
                 }
+                if (this.hDest != IntPtr.Zero) { //the Win7 capture's DCs and bitmap, made again on the next first frame
+                    SelectObject(this.hDest, this.hOldBmp);
+                    DeleteObject(this.hBmp);
+                    iwb.API.DeleteDC(this.hDest);
+                    iwb.API.ReleaseDC(this.hDesk, this.hSrce);
+                    this.hDest = IntPtr.Zero;
+                }
                 this.isRecordingFirstFrame = true;
                 mf_vg.close_recording();
 
