@@ -535,7 +535,7 @@ namespace com.dormetro.annotator
                 {
                     itemFileName = Path.Combine(msgDIC["tmpPath"], Path.GetFileName(entry.FilenameInZip));
 
-                    itemCode = entry.FilenameInZip;
+                    itemCode = Path.GetFileName(entry.FilenameInZip);
 
                     zip.ExtractFile(entry, itemFileName);
                 }
