@@ -524,9 +524,10 @@ namespace com.dormetro.annotator
 
         void client2_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            ZipStorer zip = null;
             try {
                 Dictionary<string, string> msgDIC = e.UserState as Dictionary<string, string>;
-                ZipStorer zip = ZipStorer.Open(msgDIC["tmpPath"] + msgDIC["fileName2"], FileAccess.Read);
+                zip = ZipStorer.Open(msgDIC["tmpPath"] + msgDIC["fileName2"], FileAccess.Read);
                 List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
 
                 String itemFileName = "";
@@ -551,6 +552,7 @@ namespace com.dormetro.annotator
             }
             catch (Exception ec)
             { 
+                if (zip != null) zip.Close();
             }
         }
 
