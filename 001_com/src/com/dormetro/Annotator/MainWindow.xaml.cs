@@ -512,12 +512,17 @@ namespace com.dormetro.annotator
                             client.DownloadFileAsync(fileUri, tmpPath + fileName, msg);
                         }
                     }
+                    else
+                    {
+                        msg["msg"] = "Application is up to date.";
+                        SetDownloadComplete(msg);
+                    }
                 }
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
-                msg["msg"] = "Application is up to date.";
+                msg["msg"] = ex.Message;
                 SetDownloadComplete(msg);
             }          
         }
@@ -553,6 +558,11 @@ namespace com.dormetro.annotator
             catch (Exception ec)
             { 
                 if (zip != null) zip.Close();
+                Console.WriteLine(ec.ToString());
+                Dictionary<string, string> info = e.UserState as Dictionary<string, string>;
+                info["msg"] = (e.Error ?? ec).Message;
+                SetDownloadComplete(info);
+                isDownloadingNow = false;
             }
         }
 

@@ -304,12 +304,16 @@ namespace com.dormetro.annotator
                         updateBtn.IsEnabled = false;
                         updateMsg.Visibility = Visibility.Visible;
 
-                        // Any other message shows the label with whatever text it already held,
-                        // such as the last percentage.
+                        // Any other message is the text of the error that ended the check or the
+                        // download.
                         if (info["msg"] == "Application is up to date.")
                         {
                             this.updateMsgText.Text = FindResource("lang_App_is_up_to_date").ToString();
                            
+                        }
+                        else
+                        {
+                            this.updateMsgText.Text = info["msg"];
                         }
                     }
                     
