@@ -459,9 +459,9 @@ namespace com.dormetro.annotator
             ConnectionOptions options = new ConnectionOptions();
             ManagementScope scope = new ManagementScope("\\\\localhost", options);
             ObjectQuery query = new ObjectQuery("select AddressWidth from Win32_Processor");
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-
-            foreach (ManagementObject mo in searcher.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+            using (ManagementObjectCollection results = searcher.Get())
+            foreach (ManagementObject mo in results)
             {
                 architecture = string.Format("x{0}", mo["AddressWidth"]);
             }
