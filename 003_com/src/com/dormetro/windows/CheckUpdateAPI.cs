@@ -246,16 +246,19 @@ namespace com.dormetro.windows
             // Runs on a thread-pool thread, so the callback must marshal to the UI thread before
             // it touches windows. A 200 reply with a non-empty body passes the body on. Any
             // exception, including the one EndGetResponse throws for error status codes, passes an
-            // empty string. An empty body calls nothing.
+            // empty string, unless the callback itself already ran and threw. An empty body calls
+            // nothing.
             List<Hashtable> result = new List<Hashtable>();
             string lastestVersion = string.Empty;
             string downloadPath = string.Empty;
 
             HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
+            HttpWebResponse response = null;
+            bool answered = false;
             
             try
             {
-                HttpWebResponse response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
+                response = (HttpWebResponse)request.EndGetResponse(asynchronousResult);
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     
@@ -264,6 +267,7 @@ namespace com.dormetro.windows
                     {
                         if (callBackCheckApiResult != null)
                         {
+                            answered = true;
                             callBackCheckApiResult(getvalue);
                         }
                     }
@@ -278,7 +282,11 @@ namespace com.dormetro.windows
             }
             catch(Exception e)
             {
-                if (callBackCheckApiResult != null)
+                if (response != null)
+                {
+                    response.Dispose();
+                }
+                if (callBackCheckApiResult != null && !answered)
                 {
                     callBackCheckApiResult("");
                 }
