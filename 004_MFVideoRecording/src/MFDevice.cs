@@ -143,13 +143,14 @@ namespace MF_VideoRecording
         #region IDisposable Members
 
         /// <summary>
-        /// Drops the activator reference and suppresses finalization only when a reference was
-        /// still held.
+        /// Releases the activator's COM reference and suppresses finalization only when a
+        /// reference was still held.
         /// </summary>
         public void Dispose()
         {
             if (m_Activator != null)
             {
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(m_Activator);
                 m_Activator = null;
                 GC.SuppressFinalize(this);
             }
