@@ -402,14 +402,14 @@ namespace com.dormetro.annotator {
                delegate {
                    this.toolClick(MenuTool.record, "stopRecord");
 
-                   MessageBox.Show(FindResource("lang_plz_enter_rtmp_address").ToString());
+                   MessageBox.Show(mf_vg.isLive ? FindResource("lang_plz_enter_rtmp_address").ToString() : errStr);
                }));
         }
 
         private int getVideoRecordingRate() {
             int bitrate = 5000;
             try {
-                RegistryKey RKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\DORMETRO\\Annotator", false);
+                using (RegistryKey RKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\DORMETRO\\Annotator", true))
                 if (RKey != null) {
                     if (RKey.GetValue("VideoRecordingRate") != null) {
                         bitrate = Convert.ToInt32(RKey.GetValue("VideoRecordingRate"));
@@ -430,6 +430,13 @@ namespace com.dormetro.annotator {
             {
                 if (this.write_frame_timer != null) {
                     this.write_frame_timer.Stop();
+                }
+                if (this.hDest != IntPtr.Zero) { //the Win7 capture's DCs and bitmap, made again on the next first frame
+                    SelectObject(this.hDest, this.hOldBmp);
+                    DeleteObject(this.hBmp);
+                    iwb.API.DeleteDC(this.hDest);
+                    iwb.API.ReleaseDC(this.hDesk, this.hSrce);
+                    this.hDest = IntPtr.Zero;
                 }
                 this.isRecordingFirstFrame = true;
                 mf_vg.close_recording();
@@ -496,6 +503,7 @@ namespace com.dormetro.annotator {
 
             mf_vg.InitializSinkWriter_thread(output_filename);
 
+            if (this.write_frame_bitmap != null) this.write_frame_bitmap.Dispose();
             this.write_frame_bitmap = new System.Drawing.Bitmap(rec_rect.Width, rec_rect.Height);
 
             if (Environment.OSVersion.Version.Major == 6 && Environment.OSVersion.Version.Minor == 1) {
@@ -571,7 +579,6 @@ namespace com.dormetro.annotator {
                 if (!IsLiveAction) {
                     this.bitmapdata = this.write_frame_bitmap.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, this.write_frame_bitmap.Size), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                     this.mf_vg.WriteFrame(this.bitmapdata.Scan0);
-                    DeleteObject(this.bitmapdata.Scan0);
                     this.write_frame_bitmap.UnlockBits(this.bitmapdata);
                      
                 } else {
@@ -579,7 +586,6 @@ namespace com.dormetro.annotator {
 
                     this.bitmapdata = this.live_render_frame_bitmap.LockBits(new System.Drawing.Rectangle(System.Drawing.Point.Empty, this.live_render_frame_bitmap.Size), System.Drawing.Imaging.ImageLockMode.ReadWrite, System.Drawing.Imaging.PixelFormat.Format32bppPArgb);
                     mf_vg.WriteFrame(this.bitmapdata.Scan0);
-                    DeleteObject(this.bitmapdata.Scan0);
                     this.live_render_frame_bitmap.UnlockBits(this.bitmapdata);
                 }
 
@@ -742,6 +748,8 @@ namespace com.dormetro.annotator {
                 sfd.FileName = src.Substring(src.Length - 21, 21);
 
                 if (sfd.ShowDialog() == true) {
+                    // the dialog has asked before replacing an existing file
+                    if (File.Exists(sfd.FileName) && !string.Equals(Path.GetFullPath(sfd.FileName), Path.GetFullPath(src), StringComparison.OrdinalIgnoreCase)) File.Delete(sfd.FileName);
                     File.Move(src, sfd.FileName);
                     Microsoft.Win32.Registry.SetValue(regPath, "userPreviousSelectedFolder", System.IO.Path.GetDirectoryName(sfd.FileName));
 
@@ -749,7 +757,9 @@ namespace com.dormetro.annotator {
                     File.Delete(src);
                     
                 }
-            } catch (Exception) { }
+            } catch (Exception ex) {
+                MessageBox.Show(ex.Message + "\n" + src);
+            }
         }
 
         private void start_recordTimer() {

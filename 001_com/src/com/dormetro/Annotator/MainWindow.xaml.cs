@@ -459,9 +459,9 @@ namespace com.dormetro.annotator
             ConnectionOptions options = new ConnectionOptions();
             ManagementScope scope = new ManagementScope("\\\\localhost", options);
             ObjectQuery query = new ObjectQuery("select AddressWidth from Win32_Processor");
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query);
-
-            foreach (ManagementObject mo in searcher.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(scope, query))
+            using (ManagementObjectCollection results = searcher.Get())
+            foreach (ManagementObject mo in results)
             {
                 architecture = string.Format("x{0}", mo["AddressWidth"]);
             }
@@ -512,21 +512,27 @@ namespace com.dormetro.annotator
                             client.DownloadFileAsync(fileUri, tmpPath + fileName, msg);
                         }
                     }
+                    else
+                    {
+                        msg["msg"] = "Application is up to date.";
+                        SetDownloadComplete(msg);
+                    }
                 }
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
-                msg["msg"] = "Application is up to date.";
+                msg["msg"] = ex.Message;
                 SetDownloadComplete(msg);
             }          
         }
 
         void client2_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            ZipStorer zip = null;
             try {
                 Dictionary<string, string> msgDIC = e.UserState as Dictionary<string, string>;
-                ZipStorer zip = ZipStorer.Open(msgDIC["tmpPath"] + msgDIC["fileName2"], FileAccess.Read);
+                zip = ZipStorer.Open(msgDIC["tmpPath"] + msgDIC["fileName2"], FileAccess.Read);
                 List<ZipStorer.ZipFileEntry> dir = zip.ReadCentralDir();
 
                 String itemFileName = "";
@@ -535,7 +541,7 @@ namespace com.dormetro.annotator
                 {
                     itemFileName = Path.Combine(msgDIC["tmpPath"], Path.GetFileName(entry.FilenameInZip));
 
-                    itemCode = entry.FilenameInZip;
+                    itemCode = Path.GetFileName(entry.FilenameInZip);
 
                     zip.ExtractFile(entry, itemFileName);
                 }
@@ -551,6 +557,12 @@ namespace com.dormetro.annotator
             }
             catch (Exception ec)
             { 
+                if (zip != null) zip.Close();
+                Console.WriteLine(ec.ToString());
+                Dictionary<string, string> info = e.UserState as Dictionary<string, string>;
+                info["msg"] = (e.Error ?? ec).Message;
+                SetDownloadComplete(info);
+                isDownloadingNow = false;
             }
         }
 
