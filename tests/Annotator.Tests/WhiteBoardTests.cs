@@ -362,6 +362,19 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void RemovingAPageMovesTheLabelsOfLaterPages()
+        {
+            IWBGraphicsList list = new IWBGraphicsList();
+            Label first = new Label(), third = new Label();
+            list.AddLabel(0, first);
+            list.AddLabel(2, third);
+            list.RemoveShapeList(1);
+            Assert.Same(first, Assert.Single(list.GetLabelList(0)));
+            Assert.Same(third, Assert.Single(list.GetLabelList(1)));
+            Assert.Empty(list.GetLabelList(2));
+        }
+
+        [Fact]
         public void BrushListFollowsTheBrushMode()
         {
             Setting s = wb.iwbSetting;

@@ -160,7 +160,15 @@ namespace iwb
             }
             _listUndoRedo = tempUndoRedo;
 
-            
+            if (_listLabel.ContainsKey(key))
+                _listLabel.Remove(key);
+
+            Dictionary<int, List<Label>> tempLabel = new Dictionary<int, List<Label>>();
+            foreach (KeyValuePair<int, List<Label>> kvp in _listLabel)
+            {
+                tempLabel.Add(kvp.Key > key ? kvp.Key - 1 : kvp.Key, kvp.Value);
+            }
+            _listLabel = tempLabel;
         }
 
         public void SetShapeList(int key, List<UndoRedo> undoRedoList)
