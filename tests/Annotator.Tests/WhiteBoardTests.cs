@@ -375,6 +375,20 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void APressThatDrawsNothingKeepsUndoAndRedo()
+        {
+            Stroke(50, 150, 350, 150);
+            wb.setWhiteboardUsing(0);
+            wb.MenuUndoClick();
+            wb.MenuSetBrushMode(BRUSH_MODE.STAMP);
+            Assert.Null(Stroke(100, 100, 120, 100));
+            Assert.False(undoEnabled);
+
+            wb.MenuRedoClick();
+            Assert.True(Inked(200, 150));
+        }
+
+        [Fact]
         public void BrushListFollowsTheBrushMode()
         {
             Setting s = wb.iwbSetting;

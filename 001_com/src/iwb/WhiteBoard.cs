@@ -582,15 +582,15 @@ namespace iwb
 
                     int wbNum = this.listBkgnd.CurrentBkgnd.BkgndNum;
 
-                    // ** clear redo **
-                    int redo_count = this.listGraphics.GetRedoCount(wbNum);
+                    // ** clear redo ** (only when a shape was drawn)
+                    int redo_count = tmp == null ? 0 : this.listGraphics.GetRedoCount(wbNum);
                     if (redo_count > 0)
                     {
                         this.listGraphics.ClearRedoList(wbNum);
                         this.setUndoRedo();
                     }
 
-                    this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+                    if (tmp != null) this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
                 }
 
                 this.pointPre = pointNow;
