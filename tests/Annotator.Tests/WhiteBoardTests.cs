@@ -388,6 +388,17 @@ namespace Annotator.Tests
             Assert.True(Inked(200, 150));
         }
 
+        public class Strokes { public List<string> Names { get; set; } }
+
+        [Fact]
+        public void CloneCopiesAListProperty()
+        {
+            Strokes source = new Strokes { Names = new List<string> { "a", "b" } };
+            Strokes clone = (Strokes)Utility.CloneObject(source);
+            Assert.NotSame(source.Names, clone.Names);
+            Assert.Equal(source.Names, clone.Names);
+        }
+
         [Fact]
         public void BrushListFollowsTheBrushMode()
         {

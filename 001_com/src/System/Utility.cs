@@ -11,7 +11,7 @@ namespace System
             System.Reflection.PropertyInfo[] propertyinfo = typeSource.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             foreach (System.Reflection.PropertyInfo property in propertyinfo)
             {
-                if (property.CanWrite)
+                if (property.CanWrite && property.GetIndexParameters().Length == 0)
                 {
                     //property.PropertyType.IsValueType方法可以用來判斷一個類型是否為值類型
                     if (property.PropertyType.IsValueType || property.PropertyType.IsEnum || property.PropertyType.Equals(typeof(System.String)))
@@ -32,6 +32,10 @@ namespace System
                     }
                 }
             }
+            // a list's items are not properties: each is added the way a property value is copied
+            if (objSource is System.Collections.IList)
+                foreach (object item in (System.Collections.IList)objSource)
+                    ((System.Collections.IList)objTarget).Add(item == null || item.GetType().IsValueType || item is String ? item : CloneObject(item));
             return objTarget;
         }
     }
