@@ -289,34 +289,32 @@ namespace iwb
         }
 
         /// <summary>
-        /// Replaces every section with a new one built by its parameterless constructor, then
-        /// saves. Those values differ from the per-section ones the Setting constructor picks:
-        /// after a reset, color1, color2, eraser, eraser_transparent and shape are all white, width
-        /// 5 and mode PEN. The shape's PEN is turned into LINE on the next start. Callers still
-        /// holding the old section objects no longer see what is stored.
+        /// Replaces every section with a new one holding the same defaults the Setting constructor
+        /// gives a missing section, then saves. Callers still holding the old section objects no
+        /// longer see what is stored.
         /// </summary>
         public void ResetDefault()
         {
             // Clearing first lets each section name be added again below.
             config.Sections.Clear();
 
-            color1 = new ColorSizeSection();
+            color1 = new ColorSizeSection { PenWidth = 5, Color = Color.FromArgb(255, 0, 0) };
             config.Sections.Add("color1", color1);
             
-            color2 = new ColorSizeSection();
+            color2 = new ColorSizeSection { PenWidth = 5, Color = Color.FromArgb(118, 185, 0) };
             config.Sections.Add("color2", color2);
 
             
-            eraser = new ColorSizeSection();
+            eraser = new ColorSizeSection { PenWidth = 20, Color = Color.FromArgb(255, 0x01, 0x01, 0x01) };
             config.Sections.Add("eraser", eraser);
 
-            eraser_transparent = new ColorSizeSection();
+            eraser_transparent = new ColorSizeSection { PenWidth = 20, Color = Color.FromArgb(0, Color.Transparent) };
             config.Sections.Add("eraser_transparent", eraser_transparent);
             
-            shape = new ColorSizeSection();
+            shape = new ColorSizeSection { PenWidth = 3, Color = Color.FromArgb(255, 230, 0), DrawShape = DRAWING_MODE.LINE };
             config.Sections.Add("shape", shape);
 
-            text = new ColorSizeSection();
+            text = new ColorSizeSection { PenWidth = 25, Color = Color.Red };
             config.Sections.Add("text", text);
 
             language = new LanguageSection();
@@ -325,7 +323,7 @@ namespace iwb
             custom_color1 = new CustomColorSection();
             config.Sections.Add("custom_color1", custom_color1);
 
-            custom_color2 = new CustomColorSection();
+            custom_color2 = new CustomColorSection { Color = Color.FromArgb(107, 147, 183) };
             config.Sections.Add("custom_color2", custom_color2);
 
             audio_selection_index = new AudioSelectionSection();
