@@ -13,10 +13,11 @@ namespace iwb
             IntPtr memDc = API.CreateCompatibleDC(screenDc);
             IntPtr hBitmap = IntPtr.Zero;
             IntPtr hOldBitmap = IntPtr.Zero;
+            Bitmap bitmap = null;
 
             try
             {
-                Bitmap bitmap = new Bitmap(backgroundImage);
+                bitmap = new Bitmap(backgroundImage);
                 hBitmap = bitmap.GetHbitmap(Color.FromArgb(0));
                 hOldBitmap = API.SelectObject(memDc, hBitmap);
 
@@ -30,7 +31,14 @@ namespace iwb
                 blend.AlphaFormat = API.AC_SRC_ALPHA;
 
                 API.UpdateLayeredWindow(formObj.Handle, screenDc, ref topPos, ref size, memDc, ref pointSource, 0, ref blend, API.ULW_ALPHA);
-                bitmap.Dispose();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.ToString());
+            }
+            finally
+            {
+                if (bitmap != null) bitmap.Dispose();
                 API.ReleaseDC(IntPtr.Zero, screenDc);
                 if (hBitmap != IntPtr.Zero)
                 {
@@ -38,10 +46,6 @@ namespace iwb
                     API.DeleteObject(hBitmap);
                 }
                 API.DeleteDC(memDc);
-            }
-            catch (Exception)
-            {
-
             }
 
 
