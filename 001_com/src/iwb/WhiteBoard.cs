@@ -272,6 +272,7 @@ namespace iwb
                 }
                 else
                 {
+                    penDraw.Dispose();
                     penDraw = new Pen(brushColor, (float)this.listColor.CurrentBrush.BrushWidth);
                     penDraw.Width = (float)this.listColor.CurrentBrush.BrushWidth;
                 }
@@ -416,6 +417,7 @@ namespace iwb
                             }
                             this.gMain.Flush();
                             this.SetMainImage();
+                            pERASE.Dispose();
 
                             GraphicsPath add2 = new GraphicsPath();
                             add2.AddLine(pointPre, pointNow);
@@ -518,6 +520,7 @@ namespace iwb
 
                             if ((this.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_DISAPPEAR) == PEN_TYPE.PEN_TYPE_DISAPPEAR)
                             {
+                                this.listPoint.Clear();
                                 return null;
                             }
 
@@ -525,6 +528,7 @@ namespace iwb
                         case DRAWING_MODE.ERASE:
                             {
                                 if (myImage == null) return null;
+                                if (gMain != null) gMain.Dispose();
                                 gMain = Graphics.FromImage(this.myImage);
                                 gMain.CompositingQuality = CompositingQuality.HighQuality;
                                 gMain.SmoothingMode = SmoothingMode.HighQuality;
@@ -640,6 +644,7 @@ namespace iwb
             this.listGraphics.AddItem(wbNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
             this.setUndoRedo();
 
+            if (this.gMain != null) this.gMain.Dispose();
             this.gMain = Graphics.FromImage(this.myImage);
             this.gMain.SmoothingMode = SmoothingMode.HighQuality;
             DrawIWBGraphicsEX(ref this.gMain, tmp);
@@ -700,7 +705,7 @@ namespace iwb
             }
             catch (Exception e)
             {
-
+                Console.WriteLine(e.ToString());
             }
             GC.Collect();
             this.curDrawMode = tmpMode;
@@ -904,6 +909,7 @@ namespace iwb
             this.listGraphics.Undo2Redo(wbNum);
             List<UndoRedo> shape = this.listGraphics.GetShapeList(wbNum);
 
+            if (this.gMain != null) this.gMain.Dispose();
             this.gMain = Graphics.FromImage(this.myImage);
             this.gMain.CompositingQuality = CompositingQuality.HighQuality;
             this.gMain.SmoothingMode = SmoothingMode.HighQuality;
@@ -946,6 +952,7 @@ namespace iwb
             {
                 if (u.MyAction == UndoRedoAction.DRAW)
                 {
+                    if (this.gMain != null) this.gMain.Dispose();
                     this.gMain = Graphics.FromImage(this.myImage);
                     this.gMain.CompositingQuality = CompositingQuality.HighQuality;
                     this.gMain.SmoothingMode = SmoothingMode.HighQuality;
@@ -965,6 +972,7 @@ namespace iwb
         public void MenuClearAll(bool isAdd2Undo)
         {
             getMyImage();
+            if (this.gMain != null) this.gMain.Dispose();
             this.gMain = Graphics.FromImage(this.myImage);
             this.gMain.CompositingMode = CompositingMode.SourceCopy;
             if (this.listBkgnd.CurrentBkgnd.BkgndNum == 0)
@@ -1509,7 +1517,8 @@ namespace iwb
                         {
                             try
                             {
-                                realdraw.DrawImage(new Bitmap(shape.DrawingImage), shape.ImgLocation);
+                                using (Bitmap img = new Bitmap(shape.DrawingImage))
+                                    realdraw.DrawImage(img, shape.ImgLocation);
                             }
                             catch (Exception e)
                             {
@@ -1785,6 +1794,7 @@ namespace iwb
 
                 if (pointCount < 4)
                 {
+                    if (stroke_pen != null) stroke_pen.Dispose();
                     stroke_pen = pen.Clone() as Pen;
                 }
                 else
@@ -1836,6 +1846,7 @@ namespace iwb
                     stroke_pen.Width = bezierPen.Width;
 
                     graph.DrawBezier(bezierPen, point1.X, point1.Y, c1x, c1y, c2x, c2y, point2.X, point2.Y);
+                    bezierPen.Dispose();
                 }
             }
             catch (Exception e)
