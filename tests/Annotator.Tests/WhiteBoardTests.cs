@@ -362,6 +362,44 @@ namespace Annotator.Tests
         }
 
         [Fact]
+        public void RemovingAPageMovesTheLabelsOfLaterPages()
+        {
+            IWBGraphicsList list = new IWBGraphicsList();
+            Label first = new Label(), third = new Label();
+            list.AddLabel(0, first);
+            list.AddLabel(2, third);
+            list.RemoveShapeList(1);
+            Assert.Same(first, Assert.Single(list.GetLabelList(0)));
+            Assert.Same(third, Assert.Single(list.GetLabelList(1)));
+            Assert.Empty(list.GetLabelList(2));
+        }
+
+        [Fact]
+        public void APressThatDrawsNothingKeepsUndoAndRedo()
+        {
+            Stroke(50, 150, 350, 150);
+            wb.setWhiteboardUsing(0);
+            wb.MenuUndoClick();
+            wb.MenuSetBrushMode(BRUSH_MODE.STAMP);
+            Assert.Null(Stroke(100, 100, 120, 100));
+            Assert.False(undoEnabled);
+
+            wb.MenuRedoClick();
+            Assert.True(Inked(200, 150));
+        }
+
+        public class Strokes { public List<string> Names { get; set; } }
+
+        [Fact]
+        public void CloneCopiesAListProperty()
+        {
+            Strokes source = new Strokes { Names = new List<string> { "a", "b" } };
+            Strokes clone = (Strokes)Utility.CloneObject(source);
+            Assert.NotSame(source.Names, clone.Names);
+            Assert.Equal(source.Names, clone.Names);
+        }
+
+        [Fact]
         public void BrushListFollowsTheBrushMode()
         {
             Setting s = wb.iwbSetting;
