@@ -279,11 +279,12 @@ namespace iwb
                 // file lists all values explicitly.
                 config.Save(ConfigurationSaveMode.Full);
             }
-            catch
+            catch (Exception e)
             {
-                // Any failure while opening, casting or saving deletes the file, so the next start
-                // rebuilds it from defaults. Section fields not reached before the failure stay
-                // null for the rest of this run.
+                // Any failure while opening, casting or saving is printed and deletes the file, so
+                // the next start rebuilds it from defaults. Section fields not reached before the
+                // failure stay null for the rest of this run.
+                Console.WriteLine(e.ToString());
                 File.Delete(config_path);
             }
         }
