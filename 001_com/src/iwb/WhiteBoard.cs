@@ -1331,9 +1331,10 @@ namespace iwb
                     
 
                     IFormatter formatter = new BinaryFormatter();
-                    Stream stream = File.Open(fileName, FileMode.Create);
-                    formatter.Serialize(stream, dataSet);
-                    stream.Close();
+                    using (Stream stream = File.Open(fileName, FileMode.Create))
+                    {
+                        formatter.Serialize(stream, dataSet);
+                    }
                 }
             }
             catch (Exception e)
