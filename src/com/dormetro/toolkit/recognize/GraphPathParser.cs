@@ -15,19 +15,19 @@ namespace com.dormetro.toolkit.recognize
                 List<GraphicsPath> result = new List<GraphicsPath>();
                 List<PointF> corners = new List<PointF>();
 
-                PointF l1 = PointF.Empty, l2 = l1, pt2 = l1, pt3 = l1;
-                PointF lastPoint = l1;
+                PointF beforePrevious = PointF.Empty, previous = beforePrevious, center = beforePrevious;
+                PointF lastPoint = beforePrevious;
                 bool isLine = true;
                 RectangleF maxRect = new RectangleF();
                 for (int i = 1; i < source.Count; i++)
                 {
                     var GPBounds = source[i].GetBounds();
 
-                    pt3 = new PointF(GPBounds.X + GPBounds.Width / 2, GPBounds.Y + GPBounds.Height / 2);
+                    center = new PointF(GPBounds.X + GPBounds.Width / 2, GPBounds.Y + GPBounds.Height / 2);
 
                     if (lastPoint == PointF.Empty)
                     {
-                        lastPoint = pt3;
+                        lastPoint = center;
                         maxRect = GPBounds;
                     }
                     else
@@ -35,27 +35,25 @@ namespace com.dormetro.toolkit.recognize
                         maxRect = RectangleF.Union(maxRect, GPBounds);
                     }
 
-                    PointF centerPoint = pt3;
-
-                    if (l2 != PointF.Empty)
+                    if (beforePrevious != PointF.Empty)
                     {
                         if (corners.Count > 0)
                         {
-                            l2 = corners.Last();
+                            beforePrevious = corners.Last();
                         }
-                        double angle_P2_P3_P4 = MathAPI.angle_from_3_Point(l2, pt2, centerPoint);
-                        if (angle_P2_P3_P4 < 170) 
+                        double angleAtPrevious = MathAPI.angle_from_3_Point(beforePrevious, previous, center);
+                        if (angleAtPrevious < 170) 
                         {
                             isLine = false;
-                            if (angle_P2_P3_P4 < 150) 
+                            if (angleAtPrevious < 150) 
                             {
-                                corners.Add(pt2);
+                                corners.Add(previous);
                             }
                         }
                     }
 
-                    l2 = pt2;
-                    pt2 = centerPoint;
+                    beforePrevious = previous;
+                    previous = center;
                 }
                 if (corners.Count > 0)
                 {
