@@ -161,7 +161,7 @@ namespace com.dormetro.wpf_lib
                 g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
                 g.DrawImage(source, new System.Drawing.Rectangle(0, 0, source.Width, source.Height));
                 g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
-                System.Drawing.Image recolored_mask = replace_alpha0_pixel(mask, color);
+                System.Drawing.Image recolored_mask = recolor_visible_pixels(mask, color);
                 g.DrawImage(recolored_mask,
                     new System.Drawing.Rectangle(0, 0, source.Width, source.Height),
                     0, 0, recolored_mask.Width, recolored_mask.Height, System.Drawing.GraphicsUnit.Pixel);
@@ -176,7 +176,7 @@ namespace com.dormetro.wpf_lib
             return result;
         }
 
-        private static System.Drawing.Bitmap replace_alpha0_pixel(System.Drawing.Bitmap original_img, System.Drawing.Color color)
+        private static System.Drawing.Bitmap recolor_visible_pixels(System.Drawing.Bitmap original_img, System.Drawing.Color color)
         {
             for (int i = 0; i < original_img.Height; i++)
             {
