@@ -8,7 +8,7 @@ namespace com.dormetro.windows
     public class CustomWindow : Window
     {
         /// <summary>
-        /// Extener window style definition
+        /// Extended window style definition
         /// </summary>
         [Flags]
         public enum ExtendedWindowStyles
@@ -31,7 +31,6 @@ namespace com.dormetro.windows
         /// </summary>
         public static IntPtr SetWindowLong(IntPtr hWnd, int nIndex, IntPtr dwNewLong)
         {
-            int error = 0;
             IntPtr result = IntPtr.Zero;
             // Win32 SetWindowLong doesn't clear error on success
             SetLastError(0);
@@ -40,19 +39,14 @@ namespace com.dormetro.windows
             {
                 // use SetWindowLong
                 Int32 tempResult = IntSetWindowLong(hWnd, nIndex, IntPtrToInt32(dwNewLong));
-                error = Marshal.GetLastWin32Error();
                 result = new IntPtr(tempResult);
             }
             else
             {
                 // use SetWindowLongPtr
                 result = IntSetWindowLongPtr(hWnd, nIndex, dwNewLong);
-                error = Marshal.GetLastWin32Error();
             }
 
-            if ((result == IntPtr.Zero))
-            {
-            }
             return result;
         }
 
