@@ -28,12 +28,11 @@ namespace com.dormetro.annotator
         public static ResourceDictionary myResourceDic = new ResourceDictionary();
         private void Control_Loaded(object sender, RoutedEventArgs e)
         {
-            _parentDlg.FileDlgDefaultViewMode = (NativeMethods.FolderViewMode)0x702B;
-            SaveFileDialog<TargetControl > _parentDlg1;
-            _parentDlg1 = _parentDlg as SaveFileDialog<TargetControl>;
+            _parentDlg.FileDlgDefaultViewMode = NativeMethods.FolderViewMode.List;
+            SaveFileDialog<TargetControl> saveDialog = _parentDlg as SaveFileDialog<TargetControl>;
             _parentDlg.EventFilterChanged += new FilterChangedEventHandler(_parentDlg_EventFilterChanged);
 
-            int updateNum = (int)_parentDlg1.Tag;
+            int updateNum = (int)saveDialog.Tag;
 
             setTotal(updateNum);
             rangeCurrent.IsChecked = true;
