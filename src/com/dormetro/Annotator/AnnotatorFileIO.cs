@@ -40,8 +40,7 @@ namespace com.dormetro.annotator
                 if ((double)boardData["version"] == IWA_VERSION_ONLY_ONE_WHITEBOARD)     // open file which content only one white board
                 {
                     List<UndoRedo> listUndoRedo = new List<UndoRedo>();
-                    DrawActionSet drawActions = null;
-                    drawActions = (DrawActionSet)boardData["drawActionSet"];
+                    DrawActionSet drawActions = (DrawActionSet)boardData["drawActionSet"];
 
                     for (int i1 = 0; i1 < drawActions.DrawActionList.Count; i1++)
                     {
@@ -54,8 +53,7 @@ namespace com.dormetro.annotator
                 else if ((double)boardData["version"] == IWA_VERSION_ONLY_ONE_WHITEBOARD_with_bg_type)     // open file which content only one white board and its background type
                 {
                     List<UndoRedo> listUndoRedo = new List<UndoRedo>();
-                    DrawActionSet drawActions = null;
-                    drawActions = (DrawActionSet)boardData["drawActionSet"];
+                    DrawActionSet drawActions = (DrawActionSet)boardData["drawActionSet"];
 
                     for (int i1 = 0; i1 < drawActions.DrawActionList.Count; i1++)
                     {
@@ -85,7 +83,7 @@ namespace com.dormetro.annotator
                         {
                             undoRedoLists[i1].Add(new UndoRedo(IWBShape_Serializable.convert_IWBShape_Serializable_to_IWBShape(drawActions.MultiPenDrawActionList[i1][i2].Property1), drawActions.MultiPenDrawActionList[i1][i2].Property2));
                         }
-                        bgImage[i1] = (drawActions.MultiPenFrameBgImage as object[])[i1];
+                        bgImage[i1] = drawActions.MultiPenFrameBgImage[i1];
                     }
 
                     Dictionary<string, object> dictRet = new Dictionary<string, object>();
@@ -97,9 +95,9 @@ namespace com.dormetro.annotator
 
 
             }
-            catch (Exception e33)
+            catch (Exception ex)
             {
-                Console.WriteLine(e33.ToString());
+                Console.WriteLine(ex.ToString());
                 System.Windows.Forms.MessageBox.Show("Open IWA Failed");
             }
             finally
