@@ -195,8 +195,7 @@ namespace com.dormetro.annotator
             {
                 DrawingAppMainWindow.myNLog = LogManager.GetLogger("-DrawingAppMainWindow-");
             }
-            NLog.Logger NLog = DrawingAppMainWindow.myNLog;
-            NLog.Debug(sender.ToString() + "\n" + e.ExceptionObject.ToString());
+            DrawingAppMainWindow.myNLog.Debug(sender.ToString() + "\n" + e.ExceptionObject.ToString());
         }
 
         void UnhandledDispatcherException(object sender, DispatcherUnhandledExceptionEventArgs e)
@@ -205,8 +204,7 @@ namespace com.dormetro.annotator
             {
                 DrawingAppMainWindow.myNLog = LogManager.GetLogger("-DrawingAppMainWindow-");
             }
-            NLog.Logger NLog = DrawingAppMainWindow.myNLog;
-            NLog.Debug(sender.ToString() + "\n" + e.Exception.ToString());
+            DrawingAppMainWindow.myNLog.Debug(sender.ToString() + "\n" + e.Exception.ToString());
         }
     }
 }
