@@ -115,13 +115,12 @@ namespace com.dormetro.windows
                
                 if (rk != null)
                 {
-                    object uuidTemp = rk.GetValue("updateUUID");
-                    if (uuidTemp == null)
+                    object uuid = rk.GetValue("updateUUID");
+                    if (uuid == null)
                     {
-                        Guid guid = Guid.NewGuid();
-                        return guid.ToString();
+                        return Guid.NewGuid().ToString();
                     }
-                    return uuidTemp.ToString();
+                    return uuid.ToString();
                 }
 
             }
@@ -129,8 +128,7 @@ namespace com.dormetro.windows
             {
 
             }
-            Guid guid2 = Guid.NewGuid();
-            return guid2.ToString();
+            return Guid.NewGuid().ToString();
         }
         /// <summary>
         /// Keeps yesAction in a static field, so a second call replaces the action of the first.
