@@ -211,7 +211,6 @@ namespace com.dormetro.windows
         
             try
             {
-                string apiResult = string.Empty;
                 // Each argument fills its placeholder as given; client_id carries machineUUID.
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(string.Format(Settings.Default.UpdateApiUrl + "?" +
                        "product_id={0}&version={1}&" +
@@ -246,10 +245,6 @@ namespace com.dormetro.windows
             // exception, including the one EndGetResponse throws for error status codes, passes an
             // empty string, unless the callback itself already ran and threw. An empty body calls
             // nothing.
-            List<Hashtable> result = new List<Hashtable>();
-            string lastestVersion = string.Empty;
-            string downloadPath = string.Empty;
-
             HttpWebRequest request = (HttpWebRequest)asynchronousResult.AsyncState;
             HttpWebResponse response = null;
             bool answered = false;
