@@ -255,13 +255,13 @@ namespace com.dormetro.windows
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
                     
-                    string getvalue = new StreamReader(response.GetResponseStream()).ReadToEnd();
-                    if (getvalue != "")
+                    string responseBody = new StreamReader(response.GetResponseStream()).ReadToEnd();
+                    if (responseBody != "")
                     {
                         if (callBackCheckApiResult != null)
                         {
                             answered = true;
-                            callBackCheckApiResult(getvalue);
+                            callBackCheckApiResult(responseBody);
                         }
                     }
                 } 
