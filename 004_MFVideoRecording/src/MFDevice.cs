@@ -20,9 +20,9 @@ namespace MF_VideoRecording
         /// Both names start null so that the Name and SymbolicName getters know they must still
         /// query the activator.
         /// </summary>
-        public MFDevice(IMFActivate Mon)
+        public MFDevice(IMFActivate activator)
         {
-            m_Activator = Mon;
+            m_Activator = activator;
             m_FriendlyName = null;
             m_SymbolicName = null;
         }
