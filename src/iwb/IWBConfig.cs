@@ -75,10 +75,10 @@ namespace iwb
         private static string GetAnnotatorInstallLocation()
         {
            
-            string key64 = @"HKEY_LOCAL_MACHINE\SOFTWARE\DORMETRO\Annotator";
-            var valueInLM = Registry.GetValue(key64, "InstallLocation", null);
-            string key86 = @"HKEY_CURRENT_USER\SOFTWARE\DORMETRO\Annotator";
-            var valueInCU = Registry.GetValue(key86, "InstallLocation", null);
+            string keyLM = @"HKEY_LOCAL_MACHINE\SOFTWARE\DORMETRO\Annotator";
+            var valueInLM = Registry.GetValue(keyLM, "InstallLocation", null);
+            string keyCU = @"HKEY_CURRENT_USER\SOFTWARE\DORMETRO\Annotator";
+            var valueInCU = Registry.GetValue(keyCU, "InstallLocation", null);
             string path = "";
             if (valueInLM != null)
             {
