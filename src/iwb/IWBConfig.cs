@@ -687,17 +687,17 @@ namespace iwb
             // unchanged. The resolved value is never written back.
             get
             {
-                string tempString = this["Lang"].ToString();
-                if (tempString == string.Empty)
+                string lang = this["Lang"].ToString();
+                if (lang == string.Empty)
                 {
-                    tempString = CultureInfo.InstalledUICulture.TwoLetterISOLanguageName;
-                    if (tempString.CompareTo("zh") == 0)
+                    lang = CultureInfo.InstalledUICulture.TwoLetterISOLanguageName;
+                    if (lang.CompareTo("zh") == 0)
                     {
-                        tempString = "zh-tw";
+                        lang = "zh-tw";
                     }
                 }
                
-                return tempString;
+                return lang;
             }
             set
             {
