@@ -49,18 +49,16 @@ namespace iwb
         {
             PEN_TYPE penType = PEN_TYPE.PEN_TYPE_PEN;
 
-            int tempFlag = styleFlag;
-
-            if ((tempFlag & 0x02) == 0x02) //0010
+            if ((styleFlag & 0x02) == 0x02) //0010
                 penType = penType | PEN_TYPE.PEN_TYPE_FOUNTAIN;
 
-            if ((tempFlag & 0x08) == 0x08) //1000
+            if ((styleFlag & 0x08) == 0x08) //1000
                 penType = penType | PEN_TYPE.PEN_TYPE_DISAPPEAR;
 
-            if ((tempFlag & 0x04) == 0x04) //0100
+            if ((styleFlag & 0x04) == 0x04) //0100
                 penType = penType | PEN_TYPE.PEN_TYPE_SPEED_SIZED;
 
-            if ((tempFlag & 0x10) == 0x10) //10000
+            if ((styleFlag & 0x10) == 0x10) //10000
                 penType = penType | PEN_TYPE.PEN_TYPE_TRANSLUCENT_COLOR;
 
             return penType;
