@@ -120,13 +120,13 @@ namespace iwb
 
             if(iwbShape.ListGP != null)
             {
-                List<GraphicsPathData> tempList_GPD = new List<GraphicsPathData>();
+                List<GraphicsPathData> listGPD = new List<GraphicsPathData>();
                 for(int i = 0; i < iwbShape.ListGP.Count; i++)
                 {
-                    tempList_GPD.Add(new GraphicsPathData(iwbShape.ListGP[i]));
+                    listGPD.Add(new GraphicsPathData(iwbShape.ListGP[i]));
                 }
 
-                iwbShape_Serializable.ListGP = tempList_GPD;
+                iwbShape_Serializable.ListGP = listGPD;
             }
                     
                     
@@ -176,12 +176,12 @@ namespace iwb
 
             if(iwbShape_Serializable.ListGP != null)
             {
-                List<GraphicsPath> tempList_GPD = new List<GraphicsPath>();
+                List<GraphicsPath> listGP = new List<GraphicsPath>();
                 for(int i = 0; i < iwbShape_Serializable.ListGP.Count; i++)
                 {
-                    tempList_GPD.Add(GraphicsPathData.GetGraphicsPath(iwbShape_Serializable.ListGP[i]));
+                    listGP.Add(GraphicsPathData.GetGraphicsPath(iwbShape_Serializable.ListGP[i]));
                 }
-                iwbShape.ListGP = tempList_GPD;
+                iwbShape.ListGP = listGP;
             }
 
             return iwbShape;
