@@ -78,7 +78,7 @@ namespace iwb
 
         public List<IWBBackground> getPureWhiteboardList()
         {
-            return _list.GetRange(3, _list.Count - _baseOffset);
+            return _list.GetRange(_baseOffset, _list.Count - _baseOffset);
         }
 
         public IWBBackground RemoveWhiteboard()
