@@ -71,9 +71,7 @@ namespace iwb
 
         public int GetWhiteBoardCount()
         {
-            int c = _list.Count - _baseOffset;
-
-            return c;
+            return _list.Count - _baseOffset;
         }
 
         public List<IWBBackground> getPureWhiteboardList()
@@ -176,9 +174,7 @@ namespace iwb
 
         public List<IWBBackground> GetWhiteBoradList()
         {
-            List<IWBBackground> temp = new List<IWBBackground>();
-            temp = _list.GetRange(_baseOffset, _list.Count - _baseOffset);
-            return temp;
+            return _list.GetRange(_baseOffset, _list.Count - _baseOffset);
         }
 
         public List<IWBBackground> GetDeepCopyWhiteBoradList()
