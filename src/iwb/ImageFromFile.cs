@@ -10,8 +10,7 @@ public class ImageFromFile
     public static Image LoadImageNoLock(string path)
     {
         MemoryStream ms = new MemoryStream(File.ReadAllBytes(path));
-        Image image = Image.FromStream(ms);
-        return image;
+        return Image.FromStream(ms);
     }
 }
 }
