@@ -177,7 +177,7 @@ namespace iwb
             return _list.GetRange(_baseOffset, _list.Count - _baseOffset);
         }
 
-        public List<IWBBackground> GetDeepCopyWhiteBoradList()
+        public List<IWBBackground> GetWhiteBoardListCopy()
         {
             List<IWBBackground> temp = new List<IWBBackground>();
             
