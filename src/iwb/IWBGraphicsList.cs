@@ -144,31 +144,31 @@ namespace iwb
             if (_listUndoRedo.ContainsKey(key))
                 _listUndoRedo.Remove(key);
 
-            Dictionary<int, UndoRedoList> tempUndoRedo = new Dictionary<int, UndoRedoList>();
+            Dictionary<int, UndoRedoList> renumberedUndoRedo = new Dictionary<int, UndoRedoList>();
             foreach (KeyValuePair<int, UndoRedoList> kvp in _listUndoRedo)
             {
                 Console.WriteLine("Key = {0}, Value = {1}", kvp.Key, kvp.Value);
                 if (kvp.Key > key)
                 {
-                    tempUndoRedo.Add(kvp.Key - 1, kvp.Value);
+                    renumberedUndoRedo.Add(kvp.Key - 1, kvp.Value);
                 }
                 else
                 {
-                    tempUndoRedo.Add(kvp.Key, kvp.Value);
+                    renumberedUndoRedo.Add(kvp.Key, kvp.Value);
                 }
                 
             }
-            _listUndoRedo = tempUndoRedo;
+            _listUndoRedo = renumberedUndoRedo;
 
             if (_listLabel.ContainsKey(key))
                 _listLabel.Remove(key);
 
-            Dictionary<int, List<Label>> tempLabel = new Dictionary<int, List<Label>>();
+            Dictionary<int, List<Label>> renumberedLabel = new Dictionary<int, List<Label>>();
             foreach (KeyValuePair<int, List<Label>> kvp in _listLabel)
             {
-                tempLabel.Add(kvp.Key > key ? kvp.Key - 1 : kvp.Key, kvp.Value);
+                renumberedLabel.Add(kvp.Key > key ? kvp.Key - 1 : kvp.Key, kvp.Value);
             }
-            _listLabel = tempLabel;
+            _listLabel = renumberedLabel;
         }
 
         public void SetShapeList(int key, List<UndoRedo> undoRedoList)
