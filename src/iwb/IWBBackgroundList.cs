@@ -71,14 +71,12 @@ namespace iwb
 
         public int GetWhiteBoardCount()
         {
-            int c = _list.Count - _baseOffset;
-
-            return c;
+            return _list.Count - _baseOffset;
         }
 
         public List<IWBBackground> getPureWhiteboardList()
         {
-            return _list.GetRange(3, _list.Count - _baseOffset);
+            return _list.GetRange(_baseOffset, _list.Count - _baseOffset);
         }
 
         public IWBBackground RemoveWhiteboard()
@@ -176,12 +174,10 @@ namespace iwb
 
         public List<IWBBackground> GetWhiteBoradList()
         {
-            List<IWBBackground> temp = new List<IWBBackground>();
-            temp = _list.GetRange(_baseOffset, _list.Count - _baseOffset);
-            return temp;
+            return _list.GetRange(_baseOffset, _list.Count - _baseOffset);
         }
 
-        public List<IWBBackground> GetDeepCopyWhiteBoradList()
+        public List<IWBBackground> GetWhiteBoardListCopy()
         {
             List<IWBBackground> temp = new List<IWBBackground>();
             

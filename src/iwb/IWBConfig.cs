@@ -49,18 +49,16 @@ namespace iwb
         {
             PEN_TYPE penType = PEN_TYPE.PEN_TYPE_PEN;
 
-            int tempFlag = styleFlag;
-
-            if ((tempFlag & 0x02) == 0x02) //0010
+            if ((styleFlag & 0x02) == 0x02) //0010
                 penType = penType | PEN_TYPE.PEN_TYPE_FOUNTAIN;
 
-            if ((tempFlag & 0x08) == 0x08) //1000
+            if ((styleFlag & 0x08) == 0x08) //1000
                 penType = penType | PEN_TYPE.PEN_TYPE_DISAPPEAR;
 
-            if ((tempFlag & 0x04) == 0x04) //0100
+            if ((styleFlag & 0x04) == 0x04) //0100
                 penType = penType | PEN_TYPE.PEN_TYPE_SPEED_SIZED;
 
-            if ((tempFlag & 0x10) == 0x10) //10000
+            if ((styleFlag & 0x10) == 0x10) //10000
                 penType = penType | PEN_TYPE.PEN_TYPE_TRANSLUCENT_COLOR;
 
             return penType;
@@ -75,10 +73,10 @@ namespace iwb
         private static string GetAnnotatorInstallLocation()
         {
            
-            string key64 = @"HKEY_LOCAL_MACHINE\SOFTWARE\DORMETRO\Annotator";
-            var valueInLM = Registry.GetValue(key64, "InstallLocation", null);
-            string key86 = @"HKEY_CURRENT_USER\SOFTWARE\DORMETRO\Annotator";
-            var valueInCU = Registry.GetValue(key86, "InstallLocation", null);
+            string keyLM = @"HKEY_LOCAL_MACHINE\SOFTWARE\DORMETRO\Annotator";
+            var valueInLM = Registry.GetValue(keyLM, "InstallLocation", null);
+            string keyCU = @"HKEY_CURRENT_USER\SOFTWARE\DORMETRO\Annotator";
+            var valueInCU = Registry.GetValue(keyCU, "InstallLocation", null);
             string path = "";
             if (valueInLM != null)
             {
@@ -687,17 +685,17 @@ namespace iwb
             // unchanged. The resolved value is never written back.
             get
             {
-                string tempString = this["Lang"].ToString();
-                if (tempString == string.Empty)
+                string lang = this["Lang"].ToString();
+                if (lang == string.Empty)
                 {
-                    tempString = CultureInfo.InstalledUICulture.TwoLetterISOLanguageName;
-                    if (tempString.CompareTo("zh") == 0)
+                    lang = CultureInfo.InstalledUICulture.TwoLetterISOLanguageName;
+                    if (lang.CompareTo("zh") == 0)
                     {
-                        tempString = "zh-tw";
+                        lang = "zh-tw";
                     }
                 }
                
-                return tempString;
+                return lang;
             }
             set
             {
