@@ -97,38 +97,38 @@ namespace com.dormetro.annotator
             }
 
             //cm
-            float r = 3.7795277F;          
-            float o = (float)(ruler_start_x);
-            float p = 0;
+            float mmPixels = 3.7795277F;          
+            float x = (float)(ruler_start_x);
+            float mm = 0;
 
-            while (o < this.RenderSize.Width - thumbRightBottom.RenderSize.Width - 10) //10 is a buffer
+            while (x < this.RenderSize.Width - thumbRightBottom.RenderSize.Width - 10) //10 is a buffer
             {
                 Line line = new Line();
                 line.Stroke = Brushes.Black;
                 line.StrokeThickness = 1.0;
-                line.X1 = o;
-                line.X2 = o;
+                line.X1 = x;
+                line.X2 = x;
                 line.Y2 = this.Height;
 
                 //draw cm unit
-                if (p % 10 == 0)
+                if (mm % 10 == 0)
                 {
                     line.Y1 = this.Height - cm_height_1;
 
                     TextBlock txt = new TextBlock();
-                    txt.Text = ((int)(p / 10)).ToString();
-                    Canvas.SetLeft(txt, o - 3); //TextBlock size adjustment
+                    txt.Text = ((int)(mm / 10)).ToString();
+                    Canvas.SetLeft(txt, x - 3); //TextBlock size adjustment
                     Canvas.SetTop(txt, this.Height - cm_height_1 - 15); //TextBlock size adjustment
                     rulter_unit_canvas.Children.Add(txt);
                 }
-                else if (p % 5 == 0)
+                else if (mm % 5 == 0)
                     line.Y1 = this.Height - cm_height_3;
                 else
                     line.Y1 = this.Height - cm_height_2;
                 rulter_unit_canvas.Children.Add(line);
 
-                o += r;
-                p++;
+                x += mmPixels;
+                mm++;
             }
 
             e.Handled = true;
