@@ -71,7 +71,7 @@ namespace com.dormetro.annotator
                     txt.Text = (j / 96).ToString();
                     Canvas.SetLeft(txt, i - 3); //TextBlock size adjustment
                     Canvas.SetTop(txt, inch_height_1 + 2); //TextBlock size adjustment
-                    rulter_unit_canvas.Children.Add(txt);
+                    ruler_unit_canvas.Children.Add(txt);
                 }
                 else if (j % 48 == 0)
                 {
@@ -90,7 +90,7 @@ namespace com.dormetro.annotator
                     line.Y2 = inch_height_2;
                 }
 
-                rulter_unit_canvas.Children.Add(line);
+                ruler_unit_canvas.Children.Add(line);
 
                 i += 6;
                 j += 6;
@@ -119,13 +119,13 @@ namespace com.dormetro.annotator
                     txt.Text = ((int)(mm / 10)).ToString();
                     Canvas.SetLeft(txt, x - 3); //TextBlock size adjustment
                     Canvas.SetTop(txt, this.Height - cm_height_1 - 15); //TextBlock size adjustment
-                    rulter_unit_canvas.Children.Add(txt);
+                    ruler_unit_canvas.Children.Add(txt);
                 }
                 else if (mm % 5 == 0)
                     line.Y1 = this.Height - cm_height_3;
                 else
                     line.Y1 = this.Height - cm_height_2;
-                rulter_unit_canvas.Children.Add(line);
+                ruler_unit_canvas.Children.Add(line);
 
                 x += mmPixels;
                 mm++;
@@ -136,7 +136,7 @@ namespace com.dormetro.annotator
 
         void clear_line()
         {
-            rulter_unit_canvas.Children.Clear();
+            ruler_unit_canvas.Children.Clear();
         }
 
         protected override HitTestResult HitTestCore(global::System.Windows.Media.PointHitTestParameters hitTestParameters)
