@@ -145,24 +145,24 @@ namespace com.dormetro.annotator {
         }
 
         public void refreshViewImagePosition(Point offset) {
-            double tempx = 0;
-            double tempy = 0;
-            tempx = visibleRegion.Margin.Left + offset.X;
-            tempy = visibleRegion.Margin.Top + offset.Y;
+            double newLeft = 0;
+            double newTop = 0;
+            newLeft = visibleRegion.Margin.Left + offset.X;
+            newTop = visibleRegion.Margin.Top + offset.Y;
 
-            if (tempx < 0) {
-                tempx = 0;
-            } else if (tempx >= zoomMoverGrid.RenderSize.Width - visibleRegion.Width) {
-                tempx = (zoomMoverGrid.RenderSize.Width - visibleRegion.Width - 1);
+            if (newLeft < 0) {
+                newLeft = 0;
+            } else if (newLeft >= zoomMoverGrid.RenderSize.Width - visibleRegion.Width) {
+                newLeft = (zoomMoverGrid.RenderSize.Width - visibleRegion.Width - 1);
             }
-            if (tempy < 0) {
-                tempy = 0;
-            } else if (tempy >= zoomMoverGrid.RenderSize.Height - visibleRegion.Height) {
-                tempy = (zoomMoverGrid.RenderSize.Height - visibleRegion.Height - 1);
+            if (newTop < 0) {
+                newTop = 0;
+            } else if (newTop >= zoomMoverGrid.RenderSize.Height - visibleRegion.Height) {
+                newTop = (zoomMoverGrid.RenderSize.Height - visibleRegion.Height - 1);
             }
-            visibleRegion.Margin = new Thickness(tempx, tempy, 0, 0);
+            visibleRegion.Margin = new Thickness(newLeft, newTop, 0, 0);
             if (delegateZoomMover_see_lefttop != null)//如果是主畫面呼叫，delegate就會指到讓主畫面移動的函數。反之則不會呼叫
-                delegateZoomMover_see_lefttop(new Point(tempx / zoomMoverGrid.RenderSize.Width, tempy / zoomMoverGrid.RenderSize.Height));
+                delegateZoomMover_see_lefttop(new Point(newLeft / zoomMoverGrid.RenderSize.Width, newTop / zoomMoverGrid.RenderSize.Height));
         }
     }
 }
