@@ -120,10 +120,10 @@ namespace com.dormetro.annotator
 
 						double currentTop = (double)this.GetValue(Canvas.TopProperty);
 						double currentLeft = (double)this.GetValue(Canvas.LeftProperty);
-						double xxx = pos.X - this.prePoint.X;
-						double yyy = pos.Y - this.prePoint.Y;
-						topLen = currentTop + yyy;
-						leftLen= currentLeft + xxx;
+						double offsetX = pos.X - this.prePoint.X;
+						double offsetY = pos.Y - this.prePoint.Y;
+						topLen = currentTop + offsetY;
+						leftLen= currentLeft + offsetX;
 
 						this.SetValue(Canvas.TopProperty, topLen);
 						this.SetValue(Canvas.LeftProperty, leftLen);
