@@ -129,7 +129,7 @@ namespace com.dormetro.annotator
 						this.SetValue(Canvas.LeftProperty, leftLen);
 
 						// the button area is 30 high; when it would leave the canvas, show it above the tool
-						if( topLen + this.Height + 30 > ((object)this.Parent as Canvas).Height )
+						if( topLen + this.Height + 30 > (this.Parent as Canvas).Height )
 							this.textTool_panel_canvas.SetValue(Canvas.TopProperty, -30.0 ) ;
 						else
 							this.textTool_panel_canvas.SetValue(Canvas.TopProperty, this.uiCanvas.ActualHeight);
@@ -172,7 +172,7 @@ namespace com.dormetro.annotator
 
         private void cancelClickBlock_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            ((this.Parent as Canvas).Children as UIElementCollection).Remove(this);
+            (this.Parent as Canvas).Children.Remove(this);
             e.Handled = true;
         }
 
