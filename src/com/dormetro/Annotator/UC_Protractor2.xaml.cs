@@ -53,10 +53,10 @@ namespace com.dormetro.annotator
         private double min_width = 180;
         private void calculateAngle()
         {
-            Point ruler_end = new Point(0, 0);
-            Point ruler_end2 = new Point(100, 0);
-            Point thounmb_cord = new Point(Canvas.GetLeft(thumbRedDot), Canvas.GetTop(thumbRedDot));
-            double angle = MathAPI.angle_from_3_Point(ruler_end2, ruler_end, thounmb_cord);
+            Point center = new Point(0, 0);
+            Point ruler_end = new Point(100, 0);
+            Point thumb_coord = new Point(Canvas.GetLeft(thumbRedDot), Canvas.GetTop(thumbRedDot));
+            double angle = MathAPI.angle_from_3_Point(ruler_end, center, thumb_coord);
             if (angle >= 0 && angle <= 180)
             {
                 angle1.Content = Math.Round(angle, 1).ToString() + "°";
