@@ -48,9 +48,9 @@ namespace com.dormetro.annotator
         public deleCloseSelf closeSelf;
 
         private Point redDotMouseDownOffset;
-        private double toolWidth;
+        private double toolRadius;
         private Point prePoint;
-        private double min_width = 180;
+        private double min_radius = 180;
         private void calculateAngle()
         {
             Point center = new Point(0, 0);
@@ -100,8 +100,8 @@ namespace com.dormetro.annotator
         {
             clear_line();
 
-            toolWidth = this.ActualWidth / 2;
-            double radius = toolWidth;
+            toolRadius = this.ActualWidth / 2;
+            double radius = toolRadius;
             for (int i = 0; i <= 180; i++)
             {
 
@@ -166,7 +166,7 @@ namespace com.dormetro.annotator
             }
 
             //10度刻度線
-            radius = toolWidth * 0.76;
+            radius = toolRadius * 0.76;
             for (int i = 0; i <= 180; i += 10)
             {
 
@@ -186,7 +186,7 @@ namespace com.dormetro.annotator
 
 
             //10度刻度線
-            radius = toolWidth * 0.609;
+            radius = toolRadius * 0.609;
             for (int i = 0; i <= 180; i += 10)
             {
 
@@ -218,7 +218,7 @@ namespace com.dormetro.annotator
             {
                 Point mouse = System.Windows.Input.Mouse.GetPosition(controlOwner as DrawingAppMainWindow);
                 double distance = MathAPI.point_distance(Canvas.GetLeft(this), Canvas.GetTop(this), mouse.X, mouse.Y);
-                distance = distance > min_width ? distance : min_width;
+                distance = distance > min_radius ? distance : min_radius;
                 this.Width = distance * 2;
 
 
