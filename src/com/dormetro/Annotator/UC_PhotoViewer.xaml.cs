@@ -170,9 +170,9 @@ namespace com.dormetro.annotator
             if (null == dispatcherTimer)
             {
                 dispatcherTimer = new System.Windows.Threading.DispatcherTimer();
-                dispatcherTimer.Tick += (locol_sender, local_e) =>
+                dispatcherTimer.Tick += (local_sender, local_e) =>
                 {
-                    dispatcherTimer_Tick(locol_sender, local_e);
+                    dispatcherTimer_Tick(local_sender, local_e);
                 };
                 dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
                 dispatcherTimer.Start();
