@@ -48,15 +48,15 @@ namespace com.dormetro.annotator
         public deleCloseSelf closeSelf;
 
         private Point redDotMouseDownOffset;
-        private double toolWidth;
+        private double toolRadius;
         private Point prePoint;
-        private double min_width = 180;
+        private double min_radius = 180;
         private void calculateAngle()
         {
-            Point ruler_end = new Point(0, 0);
-            Point ruler_end2 = new Point(100, 0);
-            Point thounmb_cord = new Point(Canvas.GetLeft(thumbRedDot), Canvas.GetTop(thumbRedDot));
-            double angle = MathAPI.angle_from_3_Point(ruler_end2, ruler_end, thounmb_cord);
+            Point center = new Point(0, 0);
+            Point ruler_end = new Point(100, 0);
+            Point thumb_coord = new Point(Canvas.GetLeft(thumbRedDot), Canvas.GetTop(thumbRedDot));
+            double angle = MathAPI.angle_from_3_Point(ruler_end, center, thumb_coord);
             if (angle >= 0 && angle <= 180)
             {
                 angle1.Content = Math.Round(angle, 1).ToString() + "°";
@@ -100,8 +100,8 @@ namespace com.dormetro.annotator
         {
             clear_line();
 
-            toolWidth = this.ActualWidth / 2;
-            double radius = toolWidth;
+            toolRadius = this.ActualWidth / 2;
+            double radius = toolRadius;
             for (int i = 0; i <= 180; i++)
             {
 
@@ -166,7 +166,7 @@ namespace com.dormetro.annotator
             }
 
             //10度刻度線
-            radius = toolWidth * 0.76;
+            radius = toolRadius * 0.76;
             for (int i = 0; i <= 180; i += 10)
             {
 
@@ -186,7 +186,7 @@ namespace com.dormetro.annotator
 
 
             //10度刻度線
-            radius = toolWidth * 0.609;
+            radius = toolRadius * 0.609;
             for (int i = 0; i <= 180; i += 10)
             {
 
@@ -218,7 +218,7 @@ namespace com.dormetro.annotator
             {
                 Point mouse = System.Windows.Input.Mouse.GetPosition(controlOwner as DrawingAppMainWindow);
                 double distance = MathAPI.point_distance(Canvas.GetLeft(this), Canvas.GetTop(this), mouse.X, mouse.Y);
-                distance = distance > min_width ? distance : min_width;
+                distance = distance > min_radius ? distance : min_radius;
                 this.Width = distance * 2;
 
 
