@@ -357,44 +357,44 @@ namespace com.dormetro.annotator
 
             if (this.currentBrush == iwb.BRUSH_MODE.COLOR1 || this.currentBrush == iwb.BRUSH_MODE.COLOR2)
             {
-                bkImg = (System.Drawing.Bitmap)Properties.Resources.penBK;
-                img = (System.Drawing.Bitmap)Properties.Resources.pen;
+                bkImg = Properties.Resources.penBK;
+                img = Properties.Resources.pen;
             }
             else
             {
                 switch (this.currentBrushShape)
                 {
                     case BrushShape.line:
-                        bkImg = (System.Drawing.Bitmap)Properties.Resources.lineBK;
-                        img = (System.Drawing.Bitmap)Properties.Resources.line;
+                        bkImg = Properties.Resources.lineBK;
+                        img = Properties.Resources.line;
                         break;
                     case BrushShape.oval:
-                        bkImg = (System.Drawing.Bitmap)Properties.Resources.circleBK;
-                        img = (System.Drawing.Bitmap)Properties.Resources.circle;
+                        bkImg = Properties.Resources.circleBK;
+                        img = Properties.Resources.circle;
                         break;
                     case BrushShape.rect:
-                        bkImg = (System.Drawing.Bitmap)Properties.Resources.rectangleBK;
-                        img = (System.Drawing.Bitmap)Properties.Resources.rectangle;
+                        bkImg = Properties.Resources.rectangleBK;
+                        img = Properties.Resources.rectangle;
                         break;
                     case BrushShape.triangle:
-                        bkImg = (System.Drawing.Bitmap)Properties.Resources.triangleBK;
-                        img = (System.Drawing.Bitmap)Properties.Resources.triangle;
+                        bkImg = Properties.Resources.triangleBK;
+                        img = Properties.Resources.triangle;
                         break;
                     case BrushShape.drawCompass:
-                        bkImg = (System.Drawing.Bitmap)Properties.Resources.compassesBK;
-                        img = (System.Drawing.Bitmap)Properties.Resources.compasses;
+                        bkImg = Properties.Resources.compassesBK;
+                        img = Properties.Resources.compasses;
                         break;
                     case BrushShape.fillOval:
-                        bkImg = (System.Drawing.Bitmap)Properties.Resources.circlefillBK;
-                        img = (System.Drawing.Bitmap)Properties.Resources.circlefill;
+                        bkImg = Properties.Resources.circlefillBK;
+                        img = Properties.Resources.circlefill;
                         break;
                     case BrushShape.fillRect:
-                        bkImg = (System.Drawing.Bitmap)Properties.Resources.rectanglefillBK;
-                        img = (System.Drawing.Bitmap)Properties.Resources.rectanglefill;
+                        bkImg = Properties.Resources.rectanglefillBK;
+                        img = Properties.Resources.rectanglefill;
                         break;
                     case BrushShape.fillTriangle:
-                        bkImg = (System.Drawing.Bitmap)Properties.Resources.trianglefillBK;
-                        img = (System.Drawing.Bitmap)Properties.Resources.trianglefill;
+                        bkImg = Properties.Resources.trianglefillBK;
+                        img = Properties.Resources.trianglefill;
                         break;
                     case BrushShape.text:
                         bkImg = Properties.Resources.menu1_text_tool_color;
@@ -975,11 +975,11 @@ namespace com.dormetro.annotator
         {
             if (this.recordBtn.Background == recordBtn_OnBackColor_Brush)
             {
-                this.togglePlate((UserControl)this.snapRecordPlate);
+                this.togglePlate(this.snapRecordPlate);
             }
             else
             {
-                this.togglePlate((UserControl)this.snapRecordPlate);
+                this.togglePlate(this.snapRecordPlate);
                 this.hideAndShowMenuBtnTriangle(sender);
             }
             recal_sub_plate_position();
