@@ -606,7 +606,7 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void toogleUI(UIElement uie)
+        private void toggleUI(UIElement uie)
         {
             if (uie.Visibility == System.Windows.Visibility.Visible)
             {
@@ -1028,7 +1028,7 @@ namespace com.dormetro.annotator
             e.Handled = true;
         }
 
-        private void sanpshotBtn_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void snapshotBtn_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (this.menuToolClick != null)
             {
