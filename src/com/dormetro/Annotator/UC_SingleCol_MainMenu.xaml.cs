@@ -942,7 +942,7 @@ namespace com.dormetro.annotator
             e.Handled = true;
         }
 
-        private void tmp_change_menu_icon()
+        private void toggle_mode_btn_and_tool_panel()
         {
             if (this.mode == AnnotatorMode.DrawingMode&&this.modeDrawingBtn.Image==this.modeDrawingImg_On)
             {
