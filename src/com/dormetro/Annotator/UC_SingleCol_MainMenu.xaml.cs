@@ -426,9 +426,8 @@ namespace com.dormetro.annotator
                     }
                 }
                 g.DrawImage(bkImg, 0, 0);
-                System.Drawing.Image imgOUt = img;
-                g.DrawImage(imgOUt, 0, 0, imgOUt.Width, imgOUt.Height);
-                imgOUt.Dispose();
+                g.DrawImage(img, 0, 0, img.Width, img.Height);
+                img.Dispose();
                 ia.Dispose();
             }
             bkImg.Dispose();
