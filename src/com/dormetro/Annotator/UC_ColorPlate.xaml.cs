@@ -182,9 +182,9 @@ namespace com.dormetro.annotator
         ///  Custom Color Picker Auxiliary functions
         ///    
         /// </summary>
-        private void CustomColorClick(Object sender)
+        private void CustomColorClick(Object color)
         {
-            this.customColorBtn.Background = new SolidColorBrush((Color)sender);
+            this.customColorBtn.Background = new SolidColorBrush((Color)color);
             this.customColorBtn_Click(this.customColorBtn, null);
         }
         
