@@ -203,7 +203,7 @@ namespace com.dormetro.annotator
                     pen_isDrawing[pen_id] = true;
 
                     float thick = (float)(multiPenWidth * scaleFactor);
-                    float width = (float)(thick);
+                    float width = thick;
                     RectangleF ellipseBounds = (new RectangleF((float)(pen_curPoint[pen_id].X - width / 2), (float)(pen_curPoint[pen_id].Y - width / 2), width, width));
 
                     GraphicsPath path = new GraphicsPath();
@@ -452,12 +452,12 @@ namespace com.dormetro.annotator
             if (targetTool.Visibility == Visibility.Visible)
             {
                 var t_bottom = Canvas.GetBottom(targetTool);
-                var targetTarget = VisualTreeHelper.HitTest(targetTool, new Point(penPos.X / scaleFactor, penPos.Y / scaleFactor - (Height - t_bottom - (targetTool as UC_multipen_tool_2).Height)));
+                var targetTarget = VisualTreeHelper.HitTest(targetTool, new Point(penPos.X / scaleFactor, penPos.Y / scaleFactor - (Height - t_bottom - targetTool.Height)));
                 if (targetTarget != null)
                 {
                     if (targetTarget.VisualHit is Ellipse)
                     {
-                        if ((targetTool as UC_multipen_tool_2).colorTool.Visibility == Visibility.Visible)
+                        if (targetTool.colorTool.Visibility == Visibility.Visible)
                         {
                             (targetTarget.VisualHit as UIElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
                             {
@@ -471,14 +471,14 @@ namespace com.dormetro.annotator
                     }
                     else if (targetTarget.VisualHit is Image)
                     {
-                        if ((targetTarget.VisualHit as Image).Name == "penButton" && (targetTool as UC_multipen_tool_2).colorTool.Visibility == Visibility.Hidden)
+                        if ((targetTarget.VisualHit as Image).Name == "penButton" && targetTool.colorTool.Visibility == Visibility.Hidden)
                         {
-                            (targetTool as UC_multipen_tool_2).colorTool.Visibility = Visibility.Visible;
+                            targetTool.colorTool.Visibility = Visibility.Visible;
                             return true;
                         }
                         else
                         {
-                            if ((targetTool as UC_multipen_tool_2).colorTool.Visibility == Visibility.Hidden)
+                            if (targetTool.colorTool.Visibility == Visibility.Hidden)
                                 return false;
                             (targetTarget.VisualHit as FrameworkElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
                             {
@@ -596,9 +596,9 @@ namespace com.dormetro.annotator
                 double p2_p3_coefficient_y = (p2.Y + p3.Y) / 2;
 
                 //p0~p1 .... ~ 前面兩個點的距離
-                double ratio_p0_to_p1 = (double)Math.Sqrt(((p1.X - p0.X) * (p1.X - p0.X)) + ((p1.Y - p0.Y) * (p1.Y - p0.Y)));
-                double ratio_p1_to_p2 = (double)Math.Sqrt(((p2.X - p1.X) * (p2.X - p1.X)) + ((p2.Y - p1.Y) * (p2.Y - p1.Y)));
-                double ratio_p2_to_p3 = (double)Math.Sqrt(((p3.X - p2.X) * (p3.X - p2.X)) + ((p3.Y - p2.Y) * (p3.Y - p2.Y)));
+                double ratio_p0_to_p1 = Math.Sqrt(((p1.X - p0.X) * (p1.X - p0.X)) + ((p1.Y - p0.Y) * (p1.Y - p0.Y)));
+                double ratio_p1_to_p2 = Math.Sqrt(((p2.X - p1.X) * (p2.X - p1.X)) + ((p2.Y - p1.Y) * (p2.Y - p1.Y)));
+                double ratio_p2_to_p3 = Math.Sqrt(((p3.X - p2.X) * (p3.X - p2.X)) + ((p3.Y - p2.Y) * (p3.Y - p2.Y)));
 
                 //補點之比例
                 double ratio_p1_to_p2_to_p3 = ratio_p0_to_p1 + ratio_p1_to_p2 > 0 ? (ratio_p0_to_p1 / (ratio_p0_to_p1 + ratio_p1_to_p2)) : 0;
