@@ -452,26 +452,26 @@ namespace com.dormetro.annotator
             if (targetTool.Visibility == Visibility.Visible)
             {
                 var t_bottom = Canvas.GetBottom(targetTool);
-                var targetTarget = VisualTreeHelper.HitTest(targetTool, new Point(penPos.X / scaleFactor, penPos.Y / scaleFactor - (Height - t_bottom - targetTool.Height)));
-                if (targetTarget != null)
+                var hitResult = VisualTreeHelper.HitTest(targetTool, new Point(penPos.X / scaleFactor, penPos.Y / scaleFactor - (Height - t_bottom - targetTool.Height)));
+                if (hitResult != null)
                 {
-                    if (targetTarget.VisualHit is Ellipse)
+                    if (hitResult.VisualHit is Ellipse)
                     {
                         if (targetTool.colorTool.Visibility == Visibility.Visible)
                         {
-                            (targetTarget.VisualHit as UIElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
+                            (hitResult.VisualHit as UIElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
                             {
                                 RoutedEvent = Mouse.MouseDownEvent,
-                                Source = (targetTarget.VisualHit as UIElement)
+                                Source = (hitResult.VisualHit as UIElement)
                             });
                             return true;
                         }
                         else
                             return false;
                     }
-                    else if (targetTarget.VisualHit is Image)
+                    else if (hitResult.VisualHit is Image)
                     {
-                        if ((targetTarget.VisualHit as Image).Name == "penButton" && targetTool.colorTool.Visibility == Visibility.Hidden)
+                        if ((hitResult.VisualHit as Image).Name == "penButton" && targetTool.colorTool.Visibility == Visibility.Hidden)
                         {
                             targetTool.colorTool.Visibility = Visibility.Visible;
                             return true;
@@ -480,10 +480,10 @@ namespace com.dormetro.annotator
                         {
                             if (targetTool.colorTool.Visibility == Visibility.Hidden)
                                 return false;
-                            (targetTarget.VisualHit as FrameworkElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
+                            (hitResult.VisualHit as FrameworkElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
                             {
                                 RoutedEvent = Mouse.MouseDownEvent,
-                                Source = (targetTarget.VisualHit as FrameworkElement)
+                                Source = (hitResult.VisualHit as FrameworkElement)
                             });
                         }
                     }
