@@ -105,17 +105,17 @@ namespace com.dormetro.annotator
             System.Windows.Controls.Canvas totalLayerCanvasTmp = new System.Windows.Controls.Canvas();
             source_rtb.Render(totalLayerCanvasTmp);
 
-            List<iwb.UndoRedo> list_tmp = new List<iwb.UndoRedo>();
+            List<iwb.UndoRedo> stepsToDraw = new List<iwb.UndoRedo>();
             for (int listCopyStep = 0; listCopyStep < drawDoListToStep; listCopyStep++)
             {
-                list_tmp.Add(doList[listCopyStep]);
+                stepsToDraw.Add(doList[listCopyStep]);
             }
-            if (list_tmp.Count > 0)
+            if (stepsToDraw.Count > 0)
             {
                 using (Bitmap bmp = new Bitmap(saveBmpWidth, saveBmpHeight))
                 {
                     Graphics g = Graphics.FromImage(bmp);
-                    iwb.WhiteBoard.DrawIWBGraphicsEX(ref g, list_tmp);
+                    iwb.WhiteBoard.DrawIWBGraphicsEX(ref g, stepsToDraw);
                     g.Dispose();
                     setFinalBmp(bmp);
                 }
@@ -319,9 +319,9 @@ namespace com.dormetro.annotator
                     drawingLayerCanvas4.Children.Add(line);
                 }
 
-                GraphicsPath path00 = new GraphicsPath();
-                path00.AddLine((float)pen_pointPre[pen_id].X, (float)pen_pointPre[pen_id].Y, (float)pen_curPoint[pen_id].X, (float)pen_curPoint[pen_id].Y);
-                multiPenPath[pen_id].Add(path00);
+                GraphicsPath segmentPath = new GraphicsPath();
+                segmentPath.AddLine((float)pen_pointPre[pen_id].X, (float)pen_pointPre[pen_id].Y, (float)pen_curPoint[pen_id].X, (float)pen_curPoint[pen_id].Y);
+                multiPenPath[pen_id].Add(segmentPath);
             }
             else if (pen_isDrawing[pen_id] == true)
             {
