@@ -347,17 +347,17 @@ namespace com.dormetro.annotator
 
                 bezierPoint.Clear();
 
-                Pen mpen = getPen(); System.Drawing.Pen penTemp;
+                Pen mpen = getPen(); System.Drawing.Pen shapePen;
 
-                penTemp = new System.Drawing.Pen(new SolidBrush(ImageAPI.wpfColor_to_winFromColor(getColor())), (float)(multiPenWidth * scaleFactor));
+                shapePen = new System.Drawing.Pen(new SolidBrush(ImageAPI.wpfColor_to_winFromColor(getColor())), (float)(multiPenWidth * scaleFactor));
 
-                List<GraphicsPath> multiPenPath_temp = new List<GraphicsPath>(multiPenPath[pen_id]);
-                iwb.IWBShape shape = new iwb.IWBShape(multiPenPath_temp, iwb.DRAWING_MODE.PEN, penTemp);
+                List<GraphicsPath> shapePaths = new List<GraphicsPath>(multiPenPath[pen_id]);
+                iwb.IWBShape shape = new iwb.IWBShape(shapePaths, iwb.DRAWING_MODE.PEN, shapePen);
 
                 if (getColor() == UC_multipen_tool_2.eraserColor)
                 {
-                    penTemp.Width = (float)(eraserWidth * scaleFactor);
-                    shape = new iwb.IWBShape(multiPenPath_temp, iwb.DRAWING_MODE.PEN, penTemp, iwb.DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
+                    shapePen.Width = (float)(eraserWidth * scaleFactor);
+                    shape = new iwb.IWBShape(shapePaths, iwb.DRAWING_MODE.PEN, shapePen, iwb.DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
                 }
 
                 //把list墊掉
