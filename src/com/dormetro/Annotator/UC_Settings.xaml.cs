@@ -112,7 +112,7 @@ namespace com.dormetro.annotator
         /// </summary>
         public void init_audio_list(bool isPlugIning = false)
         {
-            object temp_audio = comboBox_audio_list.SelectedItem;
+            object prevSelectedAudio = comboBox_audio_list.SelectedItem;
 
             System.Threading.Thread.Sleep(100);
             List<AudioDevice> device_list = VideoGenerator.GetUpdatedAudioList();
@@ -127,7 +127,7 @@ namespace com.dormetro.annotator
             {
                 int index = 0;
                 for (int i = 0; i < comboBox_audio_list.Items.Count; i++)
-                    if (temp_audio != null && comboBox_audio_list.Items[i].ToString() == temp_audio.ToString())
+                    if (prevSelectedAudio != null && comboBox_audio_list.Items[i].ToString() == prevSelectedAudio.ToString())
                         index = i;
                 comboBox_audio_list.SelectedIndex = index;
             }
