@@ -196,13 +196,13 @@ namespace com.dormetro.annotator
             lang_EN.IsChecked = true;
         }
 
-        public void setPresetAudio(string audioIndex)
+        public void setPresetAudio(string audioDeviceID)
         {
 
             comboBox_audio_list.SelectedIndex = 0;
             for (int i = 0; i < comboBox_audio_list.Items.Count; i++)
             {
-                if (comboBox_audio_list.Items[i].ToString() == audioIndex)
+                if (comboBox_audio_list.Items[i].ToString() == audioDeviceID)
                 {
                     comboBox_audio_list.SelectedIndex = i;
                 }
