@@ -362,7 +362,7 @@ namespace com.dormetro.annotator
         }
 
         /// <summary>
-        /// Adds the thumb's drag delta to the window's attached Canvas.Top and Canvas.Left values.
+        /// Adds the thumb's drag delta to the window's Top and Left.
         /// </summary>
         private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
