@@ -112,7 +112,7 @@ namespace com.dormetro.annotator
         /// </summary>
         public void init_audio_list(bool isPlugIning = false)
         {
-            object temp_audio = comboBox_audio_list.SelectedItem;
+            object prevSelectedAudio = comboBox_audio_list.SelectedItem;
 
             System.Threading.Thread.Sleep(100);
             List<AudioDevice> device_list = VideoGenerator.GetUpdatedAudioList();
@@ -127,7 +127,7 @@ namespace com.dormetro.annotator
             {
                 int index = 0;
                 for (int i = 0; i < comboBox_audio_list.Items.Count; i++)
-                    if (temp_audio != null && comboBox_audio_list.Items[i].ToString() == temp_audio.ToString())
+                    if (prevSelectedAudio != null && comboBox_audio_list.Items[i].ToString() == prevSelectedAudio.ToString())
                         index = i;
                 comboBox_audio_list.SelectedIndex = index;
             }
@@ -196,13 +196,13 @@ namespace com.dormetro.annotator
             lang_EN.IsChecked = true;
         }
 
-        public void setPresetAudio(string audioIndex)
+        public void setPresetAudio(string audioDeviceID)
         {
 
             comboBox_audio_list.SelectedIndex = 0;
             for (int i = 0; i < comboBox_audio_list.Items.Count; i++)
             {
-                if (comboBox_audio_list.Items[i].ToString() == audioIndex)
+                if (comboBox_audio_list.Items[i].ToString() == audioDeviceID)
                 {
                     comboBox_audio_list.SelectedIndex = i;
                 }
@@ -362,7 +362,7 @@ namespace com.dormetro.annotator
         }
 
         /// <summary>
-        /// Adds the thumb's drag delta to the window's attached Canvas.Top and Canvas.Left values.
+        /// Adds the thumb's drag delta to the window's Top and Left.
         /// </summary>
         private void Thumb_DragDelta(object sender, DragDeltaEventArgs e)
         {

@@ -105,17 +105,17 @@ namespace com.dormetro.annotator
             System.Windows.Controls.Canvas totalLayerCanvasTmp = new System.Windows.Controls.Canvas();
             source_rtb.Render(totalLayerCanvasTmp);
 
-            List<iwb.UndoRedo> list_tmp = new List<iwb.UndoRedo>();
+            List<iwb.UndoRedo> stepsToDraw = new List<iwb.UndoRedo>();
             for (int listCopyStep = 0; listCopyStep < drawDoListToStep; listCopyStep++)
             {
-                list_tmp.Add(doList[listCopyStep]);
+                stepsToDraw.Add(doList[listCopyStep]);
             }
-            if (list_tmp.Count > 0)
+            if (stepsToDraw.Count > 0)
             {
                 using (Bitmap bmp = new Bitmap(saveBmpWidth, saveBmpHeight))
                 {
                     Graphics g = Graphics.FromImage(bmp);
-                    iwb.WhiteBoard.DrawIWBGraphicsEX(ref g, list_tmp);
+                    iwb.WhiteBoard.DrawIWBGraphicsEX(ref g, stepsToDraw);
                     g.Dispose();
                     setFinalBmp(bmp);
                 }
@@ -203,7 +203,7 @@ namespace com.dormetro.annotator
                     pen_isDrawing[pen_id] = true;
 
                     float thick = (float)(multiPenWidth * scaleFactor);
-                    float width = (float)(thick);
+                    float width = thick;
                     RectangleF ellipseBounds = (new RectangleF((float)(pen_curPoint[pen_id].X - width / 2), (float)(pen_curPoint[pen_id].Y - width / 2), width, width));
 
                     GraphicsPath path = new GraphicsPath();
@@ -319,9 +319,9 @@ namespace com.dormetro.annotator
                     drawingLayerCanvas4.Children.Add(line);
                 }
 
-                GraphicsPath path00 = new GraphicsPath();
-                path00.AddLine((float)pen_pointPre[pen_id].X, (float)pen_pointPre[pen_id].Y, (float)pen_curPoint[pen_id].X, (float)pen_curPoint[pen_id].Y);
-                multiPenPath[pen_id].Add(path00);
+                GraphicsPath segmentPath = new GraphicsPath();
+                segmentPath.AddLine((float)pen_pointPre[pen_id].X, (float)pen_pointPre[pen_id].Y, (float)pen_curPoint[pen_id].X, (float)pen_curPoint[pen_id].Y);
+                multiPenPath[pen_id].Add(segmentPath);
             }
             else if (pen_isDrawing[pen_id] == true)
             {
@@ -347,17 +347,17 @@ namespace com.dormetro.annotator
 
                 bezierPoint.Clear();
 
-                Pen mpen = getPen(); System.Drawing.Pen penTemp;
+                Pen mpen = getPen(); System.Drawing.Pen shapePen;
 
-                penTemp = new System.Drawing.Pen(new SolidBrush(ImageAPI.wpfColor_to_winFromColor(getColor())), (float)(multiPenWidth * scaleFactor));
+                shapePen = new System.Drawing.Pen(new SolidBrush(ImageAPI.wpfColor_to_winFromColor(getColor())), (float)(multiPenWidth * scaleFactor));
 
-                List<GraphicsPath> multiPenPath_temp = new List<GraphicsPath>(multiPenPath[pen_id]);
-                iwb.IWBShape shape = new iwb.IWBShape(multiPenPath_temp, iwb.DRAWING_MODE.PEN, penTemp);
+                List<GraphicsPath> shapePaths = new List<GraphicsPath>(multiPenPath[pen_id]);
+                iwb.IWBShape shape = new iwb.IWBShape(shapePaths, iwb.DRAWING_MODE.PEN, shapePen);
 
                 if (getColor() == UC_multipen_tool_2.eraserColor)
                 {
-                    penTemp.Width = (float)(eraserWidth * scaleFactor);
-                    shape = new iwb.IWBShape(multiPenPath_temp, iwb.DRAWING_MODE.PEN, penTemp, iwb.DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
+                    shapePen.Width = (float)(eraserWidth * scaleFactor);
+                    shape = new iwb.IWBShape(shapePaths, iwb.DRAWING_MODE.PEN, shapePen, iwb.DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
                 }
 
                 //把list墊掉
@@ -452,38 +452,38 @@ namespace com.dormetro.annotator
             if (targetTool.Visibility == Visibility.Visible)
             {
                 var t_bottom = Canvas.GetBottom(targetTool);
-                var targetTarget = VisualTreeHelper.HitTest(targetTool, new Point(penPos.X / scaleFactor, penPos.Y / scaleFactor - (Height - t_bottom - (targetTool as UC_multipen_tool_2).Height)));
-                if (targetTarget != null)
+                var hitResult = VisualTreeHelper.HitTest(targetTool, new Point(penPos.X / scaleFactor, penPos.Y / scaleFactor - (Height - t_bottom - targetTool.Height)));
+                if (hitResult != null)
                 {
-                    if (targetTarget.VisualHit is Ellipse)
+                    if (hitResult.VisualHit is Ellipse)
                     {
-                        if ((targetTool as UC_multipen_tool_2).colorTool.Visibility == Visibility.Visible)
+                        if (targetTool.colorTool.Visibility == Visibility.Visible)
                         {
-                            (targetTarget.VisualHit as UIElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
+                            (hitResult.VisualHit as UIElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
                             {
                                 RoutedEvent = Mouse.MouseDownEvent,
-                                Source = (targetTarget.VisualHit as UIElement)
+                                Source = (hitResult.VisualHit as UIElement)
                             });
                             return true;
                         }
                         else
                             return false;
                     }
-                    else if (targetTarget.VisualHit is Image)
+                    else if (hitResult.VisualHit is Image)
                     {
-                        if ((targetTarget.VisualHit as Image).Name == "penButton" && (targetTool as UC_multipen_tool_2).colorTool.Visibility == Visibility.Hidden)
+                        if ((hitResult.VisualHit as Image).Name == "penButton" && targetTool.colorTool.Visibility == Visibility.Hidden)
                         {
-                            (targetTool as UC_multipen_tool_2).colorTool.Visibility = Visibility.Visible;
+                            targetTool.colorTool.Visibility = Visibility.Visible;
                             return true;
                         }
                         else
                         {
-                            if ((targetTool as UC_multipen_tool_2).colorTool.Visibility == Visibility.Hidden)
+                            if (targetTool.colorTool.Visibility == Visibility.Hidden)
                                 return false;
-                            (targetTarget.VisualHit as FrameworkElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
+                            (hitResult.VisualHit as FrameworkElement).RaiseEvent(new MouseButtonEventArgs(Mouse.PrimaryDevice, 0, MouseButton.Left)
                             {
                                 RoutedEvent = Mouse.MouseDownEvent,
-                                Source = (targetTarget.VisualHit as FrameworkElement)
+                                Source = (hitResult.VisualHit as FrameworkElement)
                             });
                         }
                     }
@@ -596,9 +596,9 @@ namespace com.dormetro.annotator
                 double p2_p3_coefficient_y = (p2.Y + p3.Y) / 2;
 
                 //p0~p1 .... ~ 前面兩個點的距離
-                double ratio_p0_to_p1 = (double)Math.Sqrt(((p1.X - p0.X) * (p1.X - p0.X)) + ((p1.Y - p0.Y) * (p1.Y - p0.Y)));
-                double ratio_p1_to_p2 = (double)Math.Sqrt(((p2.X - p1.X) * (p2.X - p1.X)) + ((p2.Y - p1.Y) * (p2.Y - p1.Y)));
-                double ratio_p2_to_p3 = (double)Math.Sqrt(((p3.X - p2.X) * (p3.X - p2.X)) + ((p3.Y - p2.Y) * (p3.Y - p2.Y)));
+                double ratio_p0_to_p1 = Math.Sqrt(((p1.X - p0.X) * (p1.X - p0.X)) + ((p1.Y - p0.Y) * (p1.Y - p0.Y)));
+                double ratio_p1_to_p2 = Math.Sqrt(((p2.X - p1.X) * (p2.X - p1.X)) + ((p2.Y - p1.Y) * (p2.Y - p1.Y)));
+                double ratio_p2_to_p3 = Math.Sqrt(((p3.X - p2.X) * (p3.X - p2.X)) + ((p3.Y - p2.Y) * (p3.Y - p2.Y)));
 
                 //補點之比例
                 double ratio_p1_to_p2_to_p3 = ratio_p0_to_p1 + ratio_p1_to_p2 > 0 ? (ratio_p0_to_p1 / (ratio_p0_to_p1 + ratio_p1_to_p2)) : 0;
