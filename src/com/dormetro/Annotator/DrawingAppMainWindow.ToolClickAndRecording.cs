@@ -26,12 +26,8 @@ using System.Runtime.InteropServices;
 #pragma warning disable CS1998
 
 namespace com.dormetro.annotator {
-    /*
-     This part is move written function from MainWindow.xaml.cs
-    specific for Annotator function.
-     */
     public partial class DrawingAppMainWindow : CustomWindow {
-        #region Original | MainWindow.xaml.cs - toolClick() public void toolClick(MenuTool tool, object sender = null) 
+        #region toolClick
         public void toolClick(MenuTool tool, object sender = null) {
             try {
                 this.Activate();//Set main window to foucus.
@@ -62,7 +58,7 @@ namespace com.dormetro.annotator {
 
             switch (tool) {
                 case MenuTool.color_1:
-                    #region Original | toolClick() - menuClick
+                    #region color_1
                     mainColorPlate.colorPlateMode = ColorPlateMode.mode1;
                     Canvas.SetTop(mainColorPlate, 26d + Canvas.GetTop(mainMenu));
 
@@ -80,7 +76,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.color_2:
-                    #region Original | toolClick() - menuClick
+                    #region color_2
                     mainColorPlate.colorPlateMode = ColorPlateMode.mode1;
                     Canvas.SetTop(mainColorPlate, 26d + Canvas.GetTop(mainMenu));
 
@@ -98,7 +94,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.shape_1:
-                   #region  Original | toolClick() - menuClick
+                   #region shape_1
                     if (whiteBoardForm.curDrawMode == iwb.DRAWING_MODE.TEXT ||
                         currentBrushShape == BrushShape.text) {
 
@@ -133,7 +129,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.stamp:
-                    #region Original | toolClick() - menuClick
+                    #region stamp
                     stampPlate.plateMode = UC_StampPlate.StampPlateMode.normal_mode;
                     whiteBoardForm.MenuSetBrushMode(this.mainMenu.currentBrush);
 
@@ -150,7 +146,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.eraser:
-                    #region Original | toolClick() - menuClick
+                    #region eraser
                     setFormMyImage(); // set myImage to form for STAMP eraser tool
 
                     mainColorPlate.colorPlateMode = ColorPlateMode.mode3;
@@ -169,7 +165,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.mouse:
-                    #region Original | toolClick() - menuClick
+                    #region mouse
                     mainColorPlate.Visibility = Visibility.Hidden;
 
                     whiteBoardForm.MenuSetBrushMode(this.mainMenu.currentBrush);
@@ -188,7 +184,7 @@ namespace com.dormetro.annotator {
                     Start_select_region(iwb.SELECT_REGION_STYLE_TYPE.LASSO_TOOL_TYPE);
                     break;
                 case MenuTool.measureTool:
-                    #region Original | toolClick() - menuClick
+                    #region measureTool
                     if (submenu.Visibility == Visibility.Visible) {
                         hideSomeSubMenu(null);
                     } else {
@@ -215,7 +211,7 @@ namespace com.dormetro.annotator {
                     }
                     break;
                 case MenuTool.importImg:
-                    #region Original | toolClick() - menuClick
+                    #region importImg
                     if (photoViewer.Visibility == Visibility.Visible) {
                         hideSomeSubMenu(photoViewer);
                     } else {
@@ -230,7 +226,7 @@ namespace com.dormetro.annotator {
                     AddVirtualKeyboard();
                     break;
                 case MenuTool.presenterTool:
-                    #region Original | toolClick() - menuClick
+                    #region presenterTool
                     String pp2Exe_path;
                     if (DORMETRO_MISC.is_presenter_installed(out pp2Exe_path) &&
                         pp2Exe_path != "") {
@@ -242,7 +238,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.record:
-                    #region Original | toolClick() - menuClick
+                    #region record
                     if (sender != null && (string)sender == "recordFull") {
                         #region recordFull
 
@@ -340,7 +336,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.undo:
-                    #region Original | toolClick() - menuClick
+                    #region undo
                     bool undoOK = whiteBoardForm.MenuUndoClick();
 
                     mainMenu.undoBtn.IsEnabled = undoOK;
@@ -352,7 +348,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.redo:
-                    #region Original | toolClick() - menuClick
+                    #region redo
                     bool redoOK = whiteBoardForm.MenuRedoClick();
 
                     mainMenu.undoBtn.IsEnabled = true;
@@ -364,7 +360,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.trashcan:
-                    #region Original | toolClick() - menuClick
+                    #region trashcan
                     //unlock target bitmap first
                     if (targetBmp != null) {
                         targetBmp.Freeze();
@@ -380,7 +376,7 @@ namespace com.dormetro.annotator {
                     break;
                 #endregion
                 case MenuTool.moveScroll:
-                    #region Original | toolClick() - menuClick
+                    #region moveScroll
                     whiteBoardForm.MenuSetBrushMode(this.mainMenu.currentBrush);
                     hideSomeSubMenu(null);
                     SetMainWindowCursor(iwb.CURSOR_STATUS.SCROLL_DRAG);
@@ -394,7 +390,7 @@ namespace com.dormetro.annotator {
         
         #endregion
 
-        #region Original | MainWindow.xaml.cs - recording function.
+        #region recording
  
 
         private void videoGeneratorCallback(string errStr) {
