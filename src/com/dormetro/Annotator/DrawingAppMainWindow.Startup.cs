@@ -140,18 +140,18 @@ namespace com.dormetro.annotator
                     PointCollection p = new PointCollection();
 
                     p.Add(new System.Windows.Point(
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[0].X) + x_move,
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[0].Y) + y_move
+                        (rec2 as System.Windows.Shapes.Polygon).Points[0].X + x_move,
+                        (rec2 as System.Windows.Shapes.Polygon).Points[0].Y + y_move
                         )
                     );
                     p.Add(new System.Windows.Point(
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[1].X) + x_move,
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[1].Y) + y_move
+                        (rec2 as System.Windows.Shapes.Polygon).Points[1].X + x_move,
+                        (rec2 as System.Windows.Shapes.Polygon).Points[1].Y + y_move
                         )
                     );
                     p.Add(new System.Windows.Point(
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[2].X) + x_move,
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[2].Y) + y_move
+                        (rec2 as System.Windows.Shapes.Polygon).Points[2].X + x_move,
+                        (rec2 as System.Windows.Shapes.Polygon).Points[2].Y + y_move
                         )
                     );
                     (rec2 as System.Windows.Shapes.Polygon).Points = p;

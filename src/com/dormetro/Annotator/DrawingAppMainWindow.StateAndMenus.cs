@@ -691,7 +691,7 @@ namespace com.dormetro.annotator
             submenu.Visibility = Visibility.Visible;
             hideSomeSubMenu(submenu);
             recalc_position();
-            Canvas.SetTop(submenu, (double)(menuBtn.PointToScreen(new Point(0, 0)).Y - this.mainMenu.PointToScreen(new Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
+            Canvas.SetTop(submenu, (menuBtn.PointToScreen(new Point(0, 0)).Y - this.mainMenu.PointToScreen(new Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
         }
 
         private void SubmenuClick(UC_Submenu2.submenuClickType sct)

@@ -140,7 +140,7 @@ namespace com.dormetro.annotator {
                     windowOpacity.Opacity = 0.01;
 
                     recalc_position();
-                    Canvas.SetTop(stampPlate, (double)(this.mainMenu.stamp.PointToScreen(new System.Windows.Point(0, 0)).Y - this.mainMenu.PointToScreen(new System.Windows.Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
+                    Canvas.SetTop(stampPlate, (this.mainMenu.stamp.PointToScreen(new System.Windows.Point(0, 0)).Y - this.mainMenu.PointToScreen(new System.Windows.Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
 
                     receive_event_layer.Visibility = Visibility.Visible;
                     break;
@@ -192,7 +192,7 @@ namespace com.dormetro.annotator {
                         submenu.Visibility = Visibility.Visible;
                         hideSomeSubMenu(submenu);
                         recalc_position();
-                        Canvas.SetTop(submenu, (double)(this.mainMenu.measureTool.PointToScreen(new System.Windows.Point(0, 0)).Y - this.mainMenu.PointToScreen(new System.Windows.Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
+                        Canvas.SetTop(submenu, (this.mainMenu.measureTool.PointToScreen(new System.Windows.Point(0, 0)).Y - this.mainMenu.PointToScreen(new System.Windows.Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
                     }
                     break;
                 #endregion

@@ -394,7 +394,7 @@ namespace com.dormetro.annotator
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
 
-                System.Drawing.Pen pTmp = new System.Drawing.Pen(shape.DrawingPen.Color, (float)shape.DrawingPen.Width);
+                System.Drawing.Pen pTmp = new System.Drawing.Pen(shape.DrawingPen.Color, shape.DrawingPen.Width);
                 pTmp.StartCap = System.Drawing.Drawing2D.LineCap.Round;
                 pTmp.EndCap = System.Drawing.Drawing2D.LineCap.Round;
 
