@@ -123,7 +123,7 @@ namespace com.dormetro.annotator
         private BrushShape currentBrushShape;
         private Visibility mainMenu_visibility;
         private ImageSource curr_stamp;
-        private Cursor curTmp;
+        private Cursor cursorBeforeTool;
 
         private Point[] curPoint = new Point[4];
         private Point[] pointPre = new Point[4];

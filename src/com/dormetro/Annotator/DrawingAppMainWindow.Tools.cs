@@ -44,7 +44,7 @@ namespace com.dormetro.annotator
                 wpfCanvas.Children.Add(magnifierTool);
                 Canvas.SetTop(magnifierTool, 0);
                 Canvas.SetLeft(magnifierTool, 0);
-                curTmp = this.Cursor;
+                cursorBeforeTool = this.Cursor;
                 this.Cursor = System.Windows.Input.Cursors.Arrow;
             }
         }
@@ -69,19 +69,19 @@ namespace com.dormetro.annotator
             wpfCanvas.Children.Add(spotlightTool);
             Canvas.SetTop(spotlightTool, 0);
             Canvas.SetLeft(spotlightTool, 0);
-            curTmp = this.Cursor;
+            cursorBeforeTool = this.Cursor;
             this.Cursor = System.Windows.Input.Cursors.Arrow;
         }
 
         private void closeSpotlight()
         {
-            this.Cursor = curTmp;
+            this.Cursor = cursorBeforeTool;
             isClosingToolMouseUp = true;
         }
 
         private void closeMagnifier()
         {
-            this.Cursor = curTmp;
+            this.Cursor = cursorBeforeTool;
             this.isClosingToolMouseUp = true;
         }
 
