@@ -1039,7 +1039,7 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void ChanMagnifierFactor()
+        private void ChangeMagnifierFactor()
         {
             magnifier_factor = magnifier_factor >= 4 ? 2 : magnifier_factor + 1;
             refresh_magnifier();

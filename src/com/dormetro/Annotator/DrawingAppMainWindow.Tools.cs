@@ -37,7 +37,7 @@ namespace com.dormetro.annotator
                 magnifierTool.Width = this.Width;
                 magnifierTool.Height = this.Height;
                 magnifierTool.freshSelf = new UC_Magnifier.deleRefreshSelf(refresh_magnifier);
-                magnifierTool.changeMagnifierFactor = new UC_Magnifier.deleChangeMagnifierFactor(ChanMagnifierFactor);
+                magnifierTool.changeMagnifierFactor = new UC_Magnifier.deleChangeMagnifierFactor(ChangeMagnifierFactor);
                 magnifierTool.closeSelf = new UC_Magnifier.deleCloseSelf(closeMagnifier);
                 magnifierTool.reset_init(200, 200);
 
