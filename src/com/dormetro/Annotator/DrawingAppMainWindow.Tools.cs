@@ -487,8 +487,8 @@ namespace com.dormetro.annotator
             sfd.Filter = "Jpeg Image|*.jpg|Bitmap Image|*.bmp|PNG Image|*.png";
             try
             {
-                string saveFilePath = "HKEY_CURRENT_USER\\SOFTWARE\\DORMETRO\\" + ProjectInfo.prjName;
-                object userPreviousSelectedFolderPath = Microsoft.Win32.Registry.GetValue(saveFilePath, "userPreviousSelectedFolder", null);
+                string regPath = "HKEY_CURRENT_USER\\SOFTWARE\\DORMETRO\\" + ProjectInfo.prjName;
+                object userPreviousSelectedFolderPath = Microsoft.Win32.Registry.GetValue(regPath, "userPreviousSelectedFolder", null);
                 string backPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
                 string initialDir;
                 if (userPreviousSelectedFolderPath == null)
@@ -525,7 +525,7 @@ namespace com.dormetro.annotator
                             break;
                     }
 
-                    Microsoft.Win32.Registry.SetValue(saveFilePath, "userPreviousSelectedFolder", Path.GetDirectoryName(sfd.FileName));
+                    Microsoft.Win32.Registry.SetValue(regPath, "userPreviousSelectedFolder", Path.GetDirectoryName(sfd.FileName));
                 }
             }
             catch (Exception ex)
