@@ -473,12 +473,12 @@ namespace com.dormetro.annotator
                     productId, currentVersion, type, "windows", architecture, clientId.ToString(), System.Globalization.CultureInfo.CurrentCulture.Name, os.ToString());
                 string tmpPath = Path.GetTempPath();
 
-                System.Net.HttpWebRequest oHttpResp;
-                oHttpResp = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(new Uri(url));
-                oHttpResp.Headers["DORMETRO-API-KEY"] = "YOUR_API_KEY";
-                oHttpResp.Timeout = 15000;
+                System.Net.HttpWebRequest httpRequest;
+                httpRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(new Uri(url));
+                httpRequest.Headers["DORMETRO-API-KEY"] = "YOUR_API_KEY";
+                httpRequest.Timeout = 15000;
 
-                using (System.IO.StreamReader sr = new System.IO.StreamReader(((System.Net.HttpWebResponse)oHttpResp.GetResponse()).GetResponseStream()))
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(((System.Net.HttpWebResponse)httpRequest.GetResponse()).GetResponseStream()))
                 {
                     List<object> obj = JsonConvert.DeserializeObject<List<object>>(sr.ReadToEnd());
 
