@@ -480,18 +480,18 @@ namespace com.dormetro.annotator
 
                 using (System.IO.StreamReader sr = new System.IO.StreamReader(((System.Net.HttpWebResponse)httpRequest.GetResponse()).GetResponseStream()))
                 {
-                    List<object> obj = JsonConvert.DeserializeObject<List<object>>(sr.ReadToEnd());
+                    List<object> releases = JsonConvert.DeserializeObject<List<object>>(sr.ReadToEnd());
 
                     string releaseNotes = "";
-                    for (int i = 0; i < obj.Count; i++)
+                    for (int i = 0; i < releases.Count; i++)
                     {
-                        msg = JsonConvert.DeserializeObject<Dictionary<string, string>>(obj[i].ToString());
+                        msg = JsonConvert.DeserializeObject<Dictionary<string, string>>(releases[i].ToString());
                         releaseNotes = releaseNotes + msg["version"] + "\n-----\n" + msg["release_note"] + "\n\n";
                     }
 
-                    if (obj.Count > 0)
+                    if (releases.Count > 0)
                     {
-                        msg = JsonConvert.DeserializeObject<Dictionary<string, string>>(obj[0].ToString());
+                        msg = JsonConvert.DeserializeObject<Dictionary<string, string>>(releases[0].ToString());
 
                         using (WebClient client = new WebClient())
                         {
