@@ -343,17 +343,17 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void dispatcherTimer_Tick(object sender, EventArgs e, object obj, double disappearTime)
+        private void dispatcherTimer_Tick(object sender, EventArgs e, object disappearCanvas, double disappearTime)
         {
-            double stepLittle = ((double)((obj as Canvas).Tag) - 0.1) / (10 * (disappearTime - 1));
-            (obj as Canvas).Opacity -= stepLittle;
-            (obj as Canvas).InvalidateVisual();
+            double stepLittle = ((double)((disappearCanvas as Canvas).Tag) - 0.1) / (10 * (disappearTime - 1));
+            (disappearCanvas as Canvas).Opacity -= stepLittle;
+            (disappearCanvas as Canvas).InvalidateVisual();
 
-            if ((obj as Canvas).Opacity <= 0.1)
+            if ((disappearCanvas as Canvas).Opacity <= 0.1)
             {
                 (sender as DispatcherTimer).Stop();
                 sender = null;
-                ((obj as Canvas).Parent as Canvas).Children.Remove(obj as Canvas);
+                ((disappearCanvas as Canvas).Parent as Canvas).Children.Remove(disappearCanvas as Canvas);
             }
         }
 
