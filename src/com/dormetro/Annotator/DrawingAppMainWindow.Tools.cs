@@ -394,9 +394,9 @@ namespace com.dormetro.annotator
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
 
-                System.Drawing.Pen pTmp = new System.Drawing.Pen(shape.DrawingPen.Color, shape.DrawingPen.Width);
-                pTmp.StartCap = System.Drawing.Drawing2D.LineCap.Round;
-                pTmp.EndCap = System.Drawing.Drawing2D.LineCap.Round;
+                System.Drawing.Pen shapePen = new System.Drawing.Pen(shape.DrawingPen.Color, shape.DrawingPen.Width);
+                shapePen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
+                shapePen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
 
                 if (shape.ListGP != null && shape.ListGP.Count > 0)
                 {
@@ -404,7 +404,7 @@ namespace com.dormetro.annotator
                     {
                         if (shape.ListGP[k].PointCount == 2)
                         {
-                            g.DrawPath(pTmp, shape.ListGP[k]);
+                            g.DrawPath(shapePen, shape.ListGP[k]);
                         }
                         else
                         {
@@ -412,7 +412,7 @@ namespace com.dormetro.annotator
                         }
                     }
                 }
-                pTmp.Dispose();
+                shapePen.Dispose();
                 g.Flush();
             }
         }
