@@ -79,7 +79,7 @@ namespace com.dormetro.annotator
 
                 finally
                 {
-                    UIElement rec1 = drawingLayerCanvas.Children[0];
+                    UIElement shapeThumb = drawingLayerCanvas.Children[0];
                     System.Windows.Controls.Primitives.Thumb topLeft = drawingLayerCanvas.Children[2] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb top = drawingLayerCanvas.Children[3] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb topRight = drawingLayerCanvas.Children[4] as System.Windows.Controls.Primitives.Thumb;
@@ -89,38 +89,38 @@ namespace com.dormetro.annotator
                     System.Windows.Controls.Primitives.Thumb bottom = drawingLayerCanvas.Children[8] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb bottomRight = drawingLayerCanvas.Children[9] as System.Windows.Controls.Primitives.Thumb;
 
-                    topLeft.SetValue(Canvas.LeftProperty, rec1.GetValue(Canvas.LeftProperty));
-                    topLeft.SetValue(Canvas.TopProperty, rec1.GetValue(Canvas.TopProperty));
+                    topLeft.SetValue(Canvas.LeftProperty, shapeThumb.GetValue(Canvas.LeftProperty));
+                    topLeft.SetValue(Canvas.TopProperty, shapeThumb.GetValue(Canvas.TopProperty));
 
-                    top.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    top.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty) / 2);
-                    top.SetValue(Canvas.TopProperty, rec1.GetValue(Canvas.TopProperty));
+                    top.SetValue(Canvas.TopProperty, shapeThumb.GetValue(Canvas.TopProperty));
 
-                    topRight.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    topRight.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty));
-                    topRight.SetValue(Canvas.TopProperty, rec1.GetValue(Canvas.TopProperty));
+                    topRight.SetValue(Canvas.TopProperty, shapeThumb.GetValue(Canvas.TopProperty));
 
-                    left.SetValue(Canvas.LeftProperty, rec1.GetValue(Canvas.LeftProperty));
-                    left.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    left.SetValue(Canvas.LeftProperty, shapeThumb.GetValue(Canvas.LeftProperty));
+                    left.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty) / 2);
 
-                    right.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    right.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty));
-                    right.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    right.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty) / 2);
 
-                    bottomLeft.SetValue(Canvas.LeftProperty, rec1.GetValue(Canvas.LeftProperty));
-                    bottomLeft.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    bottomLeft.SetValue(Canvas.LeftProperty, shapeThumb.GetValue(Canvas.LeftProperty));
+                    bottomLeft.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty));
 
-                    bottom.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    bottom.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty) / 2);
-                    bottom.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    bottom.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty));
 
-                    bottomRight.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    bottomRight.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty));
-                    bottomRight.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    bottomRight.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty));
                 }
             }
@@ -134,7 +134,7 @@ namespace com.dormetro.annotator
                     pre_H_change = e.HorizontalChange;
                     pre_V_change = e.VerticalChange;
 
-                    UIElement rec1 = drawingLayerCanvas.Children[0];
+                    UIElement shapeThumb = drawingLayerCanvas.Children[0];
                     DependencyObject rec2 = VisualTreeHelper.GetChild((drawingLayerCanvas.Children[0] as System.Windows.Controls.Primitives.Thumb), 0);
 
                     PointCollection p = new PointCollection();
@@ -161,7 +161,7 @@ namespace com.dormetro.annotator
                 }
                 finally
                 {
-                    UIElement rec1 = drawingLayerCanvas.Children[0];
+                    UIElement shapeThumb = drawingLayerCanvas.Children[0];
                     System.Windows.Controls.Primitives.Thumb top = drawingLayerCanvas.Children[1] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb right = drawingLayerCanvas.Children[2] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb bottom = drawingLayerCanvas.Children[3] as System.Windows.Controls.Primitives.Thumb;
