@@ -124,8 +124,7 @@ namespace com.dormetro.annotator
 
                 wpfCanvas.Children.Add(virtualKeyboard);
                 Canvas.SetTop(virtualKeyboard, this.Height - virtualKeyboard.Height);
-                double cWidth = this.Width;
-                Canvas.SetLeft(virtualKeyboard, (cWidth - virtualKeyboard.Width) / 2);
+                Canvas.SetLeft(virtualKeyboard, (this.Width - virtualKeyboard.Width) / 2);
 
                 virtualKeyboard.UserKeyPressed += new UC_Keyboard.KeyboardDelegate(virtualKeyboard_UserKeyPressed);
             }
@@ -369,8 +368,7 @@ namespace com.dormetro.annotator
             sfd.InitialDirectory = save_as_initial_path;
             sfd.Tag = totalNum;
 
-            DateTime dt = DateTime.Now;
-            sfd.FileName = dt.ToString("yyyy-MM-dd_HHmmss");
+            sfd.FileName = DateTime.Now.ToString("yyyy-MM-dd_HHmmss");
 
             if (sfd.ShowDialog() == true)
             {
