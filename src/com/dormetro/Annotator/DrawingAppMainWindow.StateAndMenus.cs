@@ -570,7 +570,7 @@ namespace com.dormetro.annotator
             {
                 hideSomeSubMenu(uc);
             }
-            toogleUI_Visibility(uc);
+            toggleUI_Visibility(uc);
         }
 
         private void SetColorPlateVisibility(Visibility visi)
@@ -637,7 +637,7 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void toogleUI_Visibility(UIElement uie)
+        private void toggleUI_Visibility(UIElement uie)
         {
             if (uie.Visibility == Visibility.Visible)
             {

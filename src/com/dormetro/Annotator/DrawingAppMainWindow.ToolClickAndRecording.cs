@@ -217,7 +217,7 @@ namespace com.dormetro.annotator {
                     } else {
                         hideSomeSubMenu(null);
                     }
-                    toogleUI_Visibility(photoViewer);
+                    toggleUI_Visibility(photoViewer);
 
                     photoViewer.LoadImages();
                     break;
