@@ -79,7 +79,7 @@ namespace com.dormetro.annotator
 
                 finally
                 {
-                    UIElement rec1 = drawingLayerCanvas.Children[0];
+                    UIElement shapeThumb = drawingLayerCanvas.Children[0];
                     System.Windows.Controls.Primitives.Thumb topLeft = drawingLayerCanvas.Children[2] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb top = drawingLayerCanvas.Children[3] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb topRight = drawingLayerCanvas.Children[4] as System.Windows.Controls.Primitives.Thumb;
@@ -89,38 +89,38 @@ namespace com.dormetro.annotator
                     System.Windows.Controls.Primitives.Thumb bottom = drawingLayerCanvas.Children[8] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb bottomRight = drawingLayerCanvas.Children[9] as System.Windows.Controls.Primitives.Thumb;
 
-                    topLeft.SetValue(Canvas.LeftProperty, rec1.GetValue(Canvas.LeftProperty));
-                    topLeft.SetValue(Canvas.TopProperty, rec1.GetValue(Canvas.TopProperty));
+                    topLeft.SetValue(Canvas.LeftProperty, shapeThumb.GetValue(Canvas.LeftProperty));
+                    topLeft.SetValue(Canvas.TopProperty, shapeThumb.GetValue(Canvas.TopProperty));
 
-                    top.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    top.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty) / 2);
-                    top.SetValue(Canvas.TopProperty, rec1.GetValue(Canvas.TopProperty));
+                    top.SetValue(Canvas.TopProperty, shapeThumb.GetValue(Canvas.TopProperty));
 
-                    topRight.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    topRight.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty));
-                    topRight.SetValue(Canvas.TopProperty, rec1.GetValue(Canvas.TopProperty));
+                    topRight.SetValue(Canvas.TopProperty, shapeThumb.GetValue(Canvas.TopProperty));
 
-                    left.SetValue(Canvas.LeftProperty, rec1.GetValue(Canvas.LeftProperty));
-                    left.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    left.SetValue(Canvas.LeftProperty, shapeThumb.GetValue(Canvas.LeftProperty));
+                    left.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty) / 2);
 
-                    right.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    right.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty));
-                    right.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    right.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty) / 2);
 
-                    bottomLeft.SetValue(Canvas.LeftProperty, rec1.GetValue(Canvas.LeftProperty));
-                    bottomLeft.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    bottomLeft.SetValue(Canvas.LeftProperty, shapeThumb.GetValue(Canvas.LeftProperty));
+                    bottomLeft.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty));
 
-                    bottom.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    bottom.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty) / 2);
-                    bottom.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    bottom.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty));
 
-                    bottomRight.SetValue(Canvas.LeftProperty, (double)rec1.GetValue(Canvas.LeftProperty)
+                    bottomRight.SetValue(Canvas.LeftProperty, (double)shapeThumb.GetValue(Canvas.LeftProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.WidthProperty));
-                    bottomRight.SetValue(Canvas.TopProperty, (double)rec1.GetValue(Canvas.TopProperty)
+                    bottomRight.SetValue(Canvas.TopProperty, (double)shapeThumb.GetValue(Canvas.TopProperty)
                         + (double)rec.GetValue(System.Windows.FrameworkElement.HeightProperty));
                 }
             }
@@ -134,24 +134,24 @@ namespace com.dormetro.annotator
                     pre_H_change = e.HorizontalChange;
                     pre_V_change = e.VerticalChange;
 
-                    UIElement rec1 = drawingLayerCanvas.Children[0];
+                    UIElement shapeThumb = drawingLayerCanvas.Children[0];
                     DependencyObject rec2 = VisualTreeHelper.GetChild((drawingLayerCanvas.Children[0] as System.Windows.Controls.Primitives.Thumb), 0);
 
                     PointCollection p = new PointCollection();
 
                     p.Add(new System.Windows.Point(
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[0].X) + x_move,
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[0].Y) + y_move
+                        (rec2 as System.Windows.Shapes.Polygon).Points[0].X + x_move,
+                        (rec2 as System.Windows.Shapes.Polygon).Points[0].Y + y_move
                         )
                     );
                     p.Add(new System.Windows.Point(
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[1].X) + x_move,
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[1].Y) + y_move
+                        (rec2 as System.Windows.Shapes.Polygon).Points[1].X + x_move,
+                        (rec2 as System.Windows.Shapes.Polygon).Points[1].Y + y_move
                         )
                     );
                     p.Add(new System.Windows.Point(
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[2].X) + x_move,
-                        (double)((rec2 as System.Windows.Shapes.Polygon).Points[2].Y) + y_move
+                        (rec2 as System.Windows.Shapes.Polygon).Points[2].X + x_move,
+                        (rec2 as System.Windows.Shapes.Polygon).Points[2].Y + y_move
                         )
                     );
                     (rec2 as System.Windows.Shapes.Polygon).Points = p;
@@ -161,7 +161,7 @@ namespace com.dormetro.annotator
                 }
                 finally
                 {
-                    UIElement rec1 = drawingLayerCanvas.Children[0];
+                    UIElement shapeThumb = drawingLayerCanvas.Children[0];
                     System.Windows.Controls.Primitives.Thumb top = drawingLayerCanvas.Children[1] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb right = drawingLayerCanvas.Children[2] as System.Windows.Controls.Primitives.Thumb;
                     System.Windows.Controls.Primitives.Thumb bottom = drawingLayerCanvas.Children[3] as System.Windows.Controls.Primitives.Thumb;
@@ -473,25 +473,25 @@ namespace com.dormetro.annotator
                     productId, currentVersion, type, "windows", architecture, clientId.ToString(), System.Globalization.CultureInfo.CurrentCulture.Name, os.ToString());
                 string tmpPath = Path.GetTempPath();
 
-                System.Net.HttpWebRequest oHttpResp;
-                oHttpResp = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(new Uri(url));
-                oHttpResp.Headers["DORMETRO-API-KEY"] = "YOUR_API_KEY";
-                oHttpResp.Timeout = 15000;
+                System.Net.HttpWebRequest httpRequest;
+                httpRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(new Uri(url));
+                httpRequest.Headers["DORMETRO-API-KEY"] = "YOUR_API_KEY";
+                httpRequest.Timeout = 15000;
 
-                using (System.IO.StreamReader sr = new System.IO.StreamReader(((System.Net.HttpWebResponse)oHttpResp.GetResponse()).GetResponseStream()))
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(((System.Net.HttpWebResponse)httpRequest.GetResponse()).GetResponseStream()))
                 {
-                    List<object> obj = JsonConvert.DeserializeObject<List<object>>(sr.ReadToEnd());
+                    List<object> releases = JsonConvert.DeserializeObject<List<object>>(sr.ReadToEnd());
 
                     string releaseNotes = "";
-                    for (int i = 0; i < obj.Count; i++)
+                    for (int i = 0; i < releases.Count; i++)
                     {
-                        msg = JsonConvert.DeserializeObject<Dictionary<string, string>>(obj[i].ToString());
+                        msg = JsonConvert.DeserializeObject<Dictionary<string, string>>(releases[i].ToString());
                         releaseNotes = releaseNotes + msg["version"] + "\n-----\n" + msg["release_note"] + "\n\n";
                     }
 
-                    if (obj.Count > 0)
+                    if (releases.Count > 0)
                     {
-                        msg = JsonConvert.DeserializeObject<Dictionary<string, string>>(obj[0].ToString());
+                        msg = JsonConvert.DeserializeObject<Dictionary<string, string>>(releases[0].ToString());
 
                         using (WebClient client = new WebClient())
                         {

@@ -123,7 +123,7 @@ namespace com.dormetro.annotator
         private BrushShape currentBrushShape;
         private Visibility mainMenu_visibility;
         private ImageSource curr_stamp;
-        private Cursor curTmp;
+        private Cursor cursorBeforeTool;
 
         private Point[] curPoint = new Point[4];
         private Point[] pointPre = new Point[4];
@@ -570,7 +570,7 @@ namespace com.dormetro.annotator
             {
                 hideSomeSubMenu(uc);
             }
-            toogleUI_Visibility(uc);
+            toggleUI_Visibility(uc);
         }
 
         private void SetColorPlateVisibility(Visibility visi)
@@ -637,7 +637,7 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void toogleUI_Visibility(UIElement uie)
+        private void toggleUI_Visibility(UIElement uie)
         {
             if (uie.Visibility == Visibility.Visible)
             {
@@ -691,7 +691,7 @@ namespace com.dormetro.annotator
             submenu.Visibility = Visibility.Visible;
             hideSomeSubMenu(submenu);
             recalc_position();
-            Canvas.SetTop(submenu, (double)(menuBtn.PointToScreen(new Point(0, 0)).Y - this.mainMenu.PointToScreen(new Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
+            Canvas.SetTop(submenu, (menuBtn.PointToScreen(new Point(0, 0)).Y - this.mainMenu.PointToScreen(new Point(0, 0)).Y) / scaleFactor + Canvas.GetTop(mainMenu));
         }
 
         private void SubmenuClick(UC_Submenu2.submenuClickType sct)
@@ -1039,7 +1039,7 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void ChanMagnifierFactor()
+        private void ChangeMagnifierFactor()
         {
             magnifier_factor = magnifier_factor >= 4 ? 2 : magnifier_factor + 1;
             refresh_magnifier();

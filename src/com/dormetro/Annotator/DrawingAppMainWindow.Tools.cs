@@ -37,14 +37,14 @@ namespace com.dormetro.annotator
                 magnifierTool.Width = this.Width;
                 magnifierTool.Height = this.Height;
                 magnifierTool.freshSelf = new UC_Magnifier.deleRefreshSelf(refresh_magnifier);
-                magnifierTool.changeMagnifierFactor = new UC_Magnifier.deleChangeMagnifierFactor(ChanMagnifierFactor);
+                magnifierTool.changeMagnifierFactor = new UC_Magnifier.deleChangeMagnifierFactor(ChangeMagnifierFactor);
                 magnifierTool.closeSelf = new UC_Magnifier.deleCloseSelf(closeMagnifier);
                 magnifierTool.reset_init(200, 200);
 
                 wpfCanvas.Children.Add(magnifierTool);
                 Canvas.SetTop(magnifierTool, 0);
                 Canvas.SetLeft(magnifierTool, 0);
-                curTmp = this.Cursor;
+                cursorBeforeTool = this.Cursor;
                 this.Cursor = System.Windows.Input.Cursors.Arrow;
             }
         }
@@ -69,19 +69,19 @@ namespace com.dormetro.annotator
             wpfCanvas.Children.Add(spotlightTool);
             Canvas.SetTop(spotlightTool, 0);
             Canvas.SetLeft(spotlightTool, 0);
-            curTmp = this.Cursor;
+            cursorBeforeTool = this.Cursor;
             this.Cursor = System.Windows.Input.Cursors.Arrow;
         }
 
         private void closeSpotlight()
         {
-            this.Cursor = curTmp;
+            this.Cursor = cursorBeforeTool;
             isClosingToolMouseUp = true;
         }
 
         private void closeMagnifier()
         {
-            this.Cursor = curTmp;
+            this.Cursor = cursorBeforeTool;
             this.isClosingToolMouseUp = true;
         }
 
@@ -124,8 +124,7 @@ namespace com.dormetro.annotator
 
                 wpfCanvas.Children.Add(virtualKeyboard);
                 Canvas.SetTop(virtualKeyboard, this.Height - virtualKeyboard.Height);
-                double cWidth = this.Width;
-                Canvas.SetLeft(virtualKeyboard, (cWidth - virtualKeyboard.Width) / 2);
+                Canvas.SetLeft(virtualKeyboard, (this.Width - virtualKeyboard.Width) / 2);
 
                 virtualKeyboard.UserKeyPressed += new UC_Keyboard.KeyboardDelegate(virtualKeyboard_UserKeyPressed);
             }
@@ -343,17 +342,17 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void dispatcherTimer_Tick(object sender, EventArgs e, object obj, double disappearTime)
+        private void dispatcherTimer_Tick(object sender, EventArgs e, object disappearCanvas, double disappearTime)
         {
-            double stepLittle = ((double)((obj as Canvas).Tag) - 0.1) / (10 * (disappearTime - 1));
-            (obj as Canvas).Opacity -= stepLittle;
-            (obj as Canvas).InvalidateVisual();
+            double stepLittle = ((double)((disappearCanvas as Canvas).Tag) - 0.1) / (10 * (disappearTime - 1));
+            (disappearCanvas as Canvas).Opacity -= stepLittle;
+            (disappearCanvas as Canvas).InvalidateVisual();
 
-            if ((obj as Canvas).Opacity <= 0.1)
+            if ((disappearCanvas as Canvas).Opacity <= 0.1)
             {
                 (sender as DispatcherTimer).Stop();
                 sender = null;
-                ((obj as Canvas).Parent as Canvas).Children.Remove(obj as Canvas);
+                ((disappearCanvas as Canvas).Parent as Canvas).Children.Remove(disappearCanvas as Canvas);
             }
         }
 
@@ -369,8 +368,7 @@ namespace com.dormetro.annotator
             sfd.InitialDirectory = save_as_initial_path;
             sfd.Tag = totalNum;
 
-            DateTime dt = DateTime.Now;
-            sfd.FileName = dt.ToString("yyyy-MM-dd_HHmmss");
+            sfd.FileName = DateTime.Now.ToString("yyyy-MM-dd_HHmmss");
 
             if (sfd.ShowDialog() == true)
             {
@@ -394,9 +392,9 @@ namespace com.dormetro.annotator
                 g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
                 g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
 
-                System.Drawing.Pen pTmp = new System.Drawing.Pen(shape.DrawingPen.Color, (float)shape.DrawingPen.Width);
-                pTmp.StartCap = System.Drawing.Drawing2D.LineCap.Round;
-                pTmp.EndCap = System.Drawing.Drawing2D.LineCap.Round;
+                System.Drawing.Pen shapePen = new System.Drawing.Pen(shape.DrawingPen.Color, shape.DrawingPen.Width);
+                shapePen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
+                shapePen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
 
                 if (shape.ListGP != null && shape.ListGP.Count > 0)
                 {
@@ -404,7 +402,7 @@ namespace com.dormetro.annotator
                     {
                         if (shape.ListGP[k].PointCount == 2)
                         {
-                            g.DrawPath(pTmp, shape.ListGP[k]);
+                            g.DrawPath(shapePen, shape.ListGP[k]);
                         }
                         else
                         {
@@ -412,7 +410,7 @@ namespace com.dormetro.annotator
                         }
                     }
                 }
-                pTmp.Dispose();
+                shapePen.Dispose();
                 g.Flush();
             }
         }
@@ -487,8 +485,8 @@ namespace com.dormetro.annotator
             sfd.Filter = "Jpeg Image|*.jpg|Bitmap Image|*.bmp|PNG Image|*.png";
             try
             {
-                string saveFilePath = "HKEY_CURRENT_USER\\SOFTWARE\\DORMETRO\\" + ProjectInfo.prjName;
-                object userPreviousSelectedFolderPath = Microsoft.Win32.Registry.GetValue(saveFilePath, "userPreviousSelectedFolder", null);
+                string regPath = "HKEY_CURRENT_USER\\SOFTWARE\\DORMETRO\\" + ProjectInfo.prjName;
+                object userPreviousSelectedFolderPath = Microsoft.Win32.Registry.GetValue(regPath, "userPreviousSelectedFolder", null);
                 string backPath = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
                 string initialDir;
                 if (userPreviousSelectedFolderPath == null)
@@ -525,7 +523,7 @@ namespace com.dormetro.annotator
                             break;
                     }
 
-                    Microsoft.Win32.Registry.SetValue(saveFilePath, "userPreviousSelectedFolder", Path.GetDirectoryName(sfd.FileName));
+                    Microsoft.Win32.Registry.SetValue(regPath, "userPreviousSelectedFolder", Path.GetDirectoryName(sfd.FileName));
                 }
             }
             catch (Exception ex)
