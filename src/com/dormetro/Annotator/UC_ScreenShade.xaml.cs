@@ -30,8 +30,8 @@ namespace com.dormetro.annotator
 
             if (this.Width - e.HorizontalChange >= MIN_WIDTH)
             {
-                double top = Canvas.GetLeft(this) + e.HorizontalChange;
-                System.Windows.Controls.Canvas.SetLeft(this, top);
+                double left = Canvas.GetLeft(this) + e.HorizontalChange;
+                System.Windows.Controls.Canvas.SetLeft(this, left);
                 this.Width = this.Width - e.HorizontalChange;
             }
         }
@@ -52,8 +52,8 @@ namespace com.dormetro.annotator
 
             if (this.Height - e.VerticalChange >= MIN_WIDTH)
             {
-                double left = Canvas.GetTop(this) + e.VerticalChange;
-                System.Windows.Controls.Canvas.SetTop(this, left);
+                double top = Canvas.GetTop(this) + e.VerticalChange;
+                System.Windows.Controls.Canvas.SetTop(this, top);
                 this.Height = this.Height - e.VerticalChange;
             }
         }
@@ -74,10 +74,10 @@ namespace com.dormetro.annotator
 
         private void all_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            double top = Canvas.GetLeft(this) + e.HorizontalChange;
-            System.Windows.Controls.Canvas.SetLeft(this, top);
-            double left = Canvas.GetTop(this) + e.VerticalChange;
-            System.Windows.Controls.Canvas.SetTop(this, left);
+            double left = Canvas.GetLeft(this) + e.HorizontalChange;
+            System.Windows.Controls.Canvas.SetLeft(this, left);
+            double top = Canvas.GetTop(this) + e.VerticalChange;
+            System.Windows.Controls.Canvas.SetTop(this, top);
         }
     }
 }
