@@ -40,8 +40,6 @@ namespace com.dormetro.annotator
 
         private void spotlightCircle_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
-            System.Windows.Controls.Primitives.Thumb thumb = (System.Windows.Controls.Primitives.Thumb)sender;
-
             double top = Canvas.GetTop(spotlightCircle) + e.VerticalChange;
             double left = Canvas.GetLeft(spotlightCircle) + e.HorizontalChange;
 

@@ -26,8 +26,6 @@ namespace com.dormetro.annotator
 
         private void resizeBtn_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            Thumb myThumb = (Thumb)sender;
-
             if (this.Width - e.HorizontalChange >= MIN_WIDTH)
             {
                 double left = Canvas.GetLeft(this) + e.HorizontalChange;
@@ -38,8 +36,6 @@ namespace com.dormetro.annotator
 
         private void resizeBtn_DragDelta2(object sender, DragDeltaEventArgs e)
         {
-            Thumb myThumb = (Thumb)sender;
-
             if (this.Width + e.HorizontalChange >= MIN_WIDTH)
             {
                 this.Width = this.Width + e.HorizontalChange;
@@ -48,8 +44,6 @@ namespace com.dormetro.annotator
 
         private void resizeBtn_DragDelta3(object sender, DragDeltaEventArgs e)
         {
-            Thumb myThumb = (Thumb)sender;
-
             if (this.Height - e.VerticalChange >= MIN_WIDTH)
             {
                 double top = Canvas.GetTop(this) + e.VerticalChange;
@@ -60,8 +54,6 @@ namespace com.dormetro.annotator
 
         private void resizeBtn_DragDelta4(object sender, DragDeltaEventArgs e)
         {
-            Thumb myThumb = (Thumb)sender;
-
             if (this.Height + e.VerticalChange >= MIN_WIDTH)
             {
                 this.Height = this.Height + e.VerticalChange;

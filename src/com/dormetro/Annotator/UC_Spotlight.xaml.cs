@@ -30,7 +30,6 @@ namespace com.dormetro.annotator
 
         private void spotlightCircle_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            Thumb t = (Thumb)sender;
             double top = Canvas.GetTop(this.spotlightCircle) + e.VerticalChange;
             double left = Canvas.GetLeft(this.spotlightCircle) + e.HorizontalChange;
             Canvas.SetLeft(this.spotlightCircle, left);
