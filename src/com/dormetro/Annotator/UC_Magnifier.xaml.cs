@@ -97,9 +97,7 @@ namespace com.dormetro.annotator
             Point nowPoint = new System.Windows.Point(left, top);
 
 
-            var h = center_x;
-            var k = center_y;
-            double distance = Math.Abs(nowPoint.X - h);
+            double distance = Math.Abs(nowPoint.X - center_x);
 
             if (distance <= magnifier_circle_min_radius)
                 distance = magnifier_circle_min_radius;
