@@ -96,12 +96,12 @@ namespace com.dormetro.annotator {
         #endregion
         private void menu_Click(object sender, RoutedEventArgs e) {
             if (action != null) {
-                string btn_tag = (sender as SubMenuButton).Name;
-                if (btn_tag == "menu_quit") {
+                string btn_name = (sender as SubMenuButton).Name;
+                if (btn_name == "menu_quit") {
                     action("quit");
-                } else if (btn_tag == "menu_setting") {
+                } else if (btn_name == "menu_setting") {
                     action("setting");
-                } else if (btn_tag == "menu_showToolbar") {
+                } else if (btn_name == "menu_showToolbar") {
                     if (menu_showToolbar.Image == checkImg) {
                         menu_showToolbar.Image = null;
                         action("hide_Toolbar");
