@@ -56,7 +56,7 @@ namespace com.dormetro.annotator {
         protected override Size ArrangeOverride(Size arrangeBounds) {
             base.ArrangeOverride(arrangeBounds);
             double width = 100;
-            foreach (FrameworkElement item in meunPanel.Children) {
+            foreach (FrameworkElement item in menuPanel.Children) {
                 if (item.ActualWidth > width) {
                     width = item.ActualWidth;
                 }
