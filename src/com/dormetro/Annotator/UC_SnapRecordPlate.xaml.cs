@@ -95,11 +95,11 @@ namespace com.dormetro.annotator
         {
             btnClick("liveAreaBtn");
         }
-        private void btnClick(object sender)
+        private void btnClick(object btnName)
         {
             if (snapRecordBtnClick != null)
             {
-                snapRecordBtnClick(sender);
+                snapRecordBtnClick(btnName);
             }
         }
     }
