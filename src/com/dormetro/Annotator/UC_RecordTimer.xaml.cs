@@ -28,10 +28,10 @@ namespace com.dormetro.annotator
             dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 1, 0);
             dispatcherTimer.Start();
         }
-        private void dispatcherTimer_Tick(object sender, EventArgs e, object obj)
+        private void dispatcherTimer_Tick(object sender, EventArgs e, object elapsedSeconds)
         {
 
-            long count = (long)obj;
+            long count = (long)elapsedSeconds;
 
             timeLabel.Content = String.Format("{0:00}:{1:00}:{2:00}",
                                                (count / 60) / 60, 
