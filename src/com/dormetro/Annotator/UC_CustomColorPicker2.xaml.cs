@@ -89,7 +89,7 @@ namespace com.dormetro.annotator
 
         private void colorPickerImg_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            Point p = e.GetPosition((IInputElement)colorPickerImg);
+            Point p = e.GetPosition(colorPickerImg);
             if (p.X >= 0 && p.X <= colorPickerImg.ActualWidth && p.Y >= 0 && p.Y<=colorPickerImg.ActualHeight)
             {
                 Canvas.SetLeft(this.pickCircle, p.X);
