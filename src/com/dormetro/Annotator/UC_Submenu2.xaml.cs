@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace com.dormetro.annotator
 {
     /// <summary>
-    /// Interaction logic for UC_Submenu.xaml (class UC_Submenu2)
+    /// Interaction logic for UC_Submenu2.xaml
     /// </summary>
     public partial class UC_Submenu2 : UserControl
     {
