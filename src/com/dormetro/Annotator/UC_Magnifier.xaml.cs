@@ -79,7 +79,7 @@ namespace com.dormetro.annotator
         double center_y = 0;
 
         const int magnifier_circle_min_radius = 10;
-        private void resizBtn_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
+        private void resizeBtn_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
         {
             pointStart = new System.Windows.Point(Canvas.GetLeft(resizeBtn), Canvas.GetTop(resizeBtn));
             previous_spotlight_radius = spotlightCircle.Width / 2;
@@ -88,7 +88,7 @@ namespace com.dormetro.annotator
 
         }
 
-        private void resizBtn_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
+        private void resizeBtn_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
             double top = Canvas.GetTop(resizeBtn) + e.VerticalChange;
             double left = Canvas.GetLeft(resizeBtn) + e.HorizontalChange;

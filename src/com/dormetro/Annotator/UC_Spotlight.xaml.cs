@@ -55,7 +55,7 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void resizBtn_DragStarted(object sender, DragStartedEventArgs e)
+        private void resizeBtn_DragStarted(object sender, DragStartedEventArgs e)
         {
             pointStart = new Point(Canvas.GetLeft(this.resizeBtn), Canvas.GetTop(this.resizeBtn));
             previous_spotlight_radius = spotlightCircle.Width / 2;
@@ -63,7 +63,7 @@ namespace com.dormetro.annotator
             center_y = XOR_Circle.Center.Y;
         }
 
-        private void resizBtn_DragDelta(object sender, DragDeltaEventArgs e)
+        private void resizeBtn_DragDelta(object sender, DragDeltaEventArgs e)
         {
             double newTop = Canvas.GetTop(this.resizeBtn) + e.VerticalChange;
             double newLeft = Canvas.GetLeft(this.resizeBtn) + e.HorizontalChange;
