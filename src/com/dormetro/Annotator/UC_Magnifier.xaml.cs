@@ -40,8 +40,6 @@ namespace com.dormetro.annotator
 
         private void spotlightCircle_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
-            System.Windows.Controls.Primitives.Thumb thumb = (System.Windows.Controls.Primitives.Thumb)sender;
-
             double top = Canvas.GetTop(spotlightCircle) + e.VerticalChange;
             double left = Canvas.GetLeft(spotlightCircle) + e.HorizontalChange;
 
@@ -81,7 +79,7 @@ namespace com.dormetro.annotator
         double center_y = 0;
 
         const int magnifier_circle_min_radius = 10;
-        private void resizBtn_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
+        private void resizeBtn_DragStarted(object sender, System.Windows.Controls.Primitives.DragStartedEventArgs e)
         {
             pointStart = new System.Windows.Point(Canvas.GetLeft(resizeBtn), Canvas.GetTop(resizeBtn));
             previous_spotlight_radius = spotlightCircle.Width / 2;
@@ -90,7 +88,7 @@ namespace com.dormetro.annotator
 
         }
 
-        private void resizBtn_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
+        private void resizeBtn_DragDelta(object sender, System.Windows.Controls.Primitives.DragDeltaEventArgs e)
         {
             double top = Canvas.GetTop(resizeBtn) + e.VerticalChange;
             double left = Canvas.GetLeft(resizeBtn) + e.HorizontalChange;
@@ -99,9 +97,7 @@ namespace com.dormetro.annotator
             Point nowPoint = new System.Windows.Point(left, top);
 
 
-            var h = center_x;
-            var k = center_y;
-            double distance = Math.Abs(nowPoint.X - h);
+            double distance = Math.Abs(nowPoint.X - center_x);
 
             if (distance <= magnifier_circle_min_radius)
                 distance = magnifier_circle_min_radius;

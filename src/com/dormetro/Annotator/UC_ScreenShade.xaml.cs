@@ -26,20 +26,16 @@ namespace com.dormetro.annotator
 
         private void resizeBtn_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            Thumb myThumb = (Thumb)sender;
-
             if (this.Width - e.HorizontalChange >= MIN_WIDTH)
             {
-                double top = Canvas.GetLeft(this) + e.HorizontalChange;
-                System.Windows.Controls.Canvas.SetLeft(this, top);
+                double left = Canvas.GetLeft(this) + e.HorizontalChange;
+                System.Windows.Controls.Canvas.SetLeft(this, left);
                 this.Width = this.Width - e.HorizontalChange;
             }
         }
 
         private void resizeBtn_DragDelta2(object sender, DragDeltaEventArgs e)
         {
-            Thumb myThumb = (Thumb)sender;
-
             if (this.Width + e.HorizontalChange >= MIN_WIDTH)
             {
                 this.Width = this.Width + e.HorizontalChange;
@@ -48,20 +44,16 @@ namespace com.dormetro.annotator
 
         private void resizeBtn_DragDelta3(object sender, DragDeltaEventArgs e)
         {
-            Thumb myThumb = (Thumb)sender;
-
             if (this.Height - e.VerticalChange >= MIN_WIDTH)
             {
-                double left = Canvas.GetTop(this) + e.VerticalChange;
-                System.Windows.Controls.Canvas.SetTop(this, left);
+                double top = Canvas.GetTop(this) + e.VerticalChange;
+                System.Windows.Controls.Canvas.SetTop(this, top);
                 this.Height = this.Height - e.VerticalChange;
             }
         }
 
         private void resizeBtn_DragDelta4(object sender, DragDeltaEventArgs e)
         {
-            Thumb myThumb = (Thumb)sender;
-
             if (this.Height + e.VerticalChange >= MIN_WIDTH)
             {
                 this.Height = this.Height + e.VerticalChange;
@@ -74,10 +66,10 @@ namespace com.dormetro.annotator
 
         private void all_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            double top = Canvas.GetLeft(this) + e.HorizontalChange;
-            System.Windows.Controls.Canvas.SetLeft(this, top);
-            double left = Canvas.GetTop(this) + e.VerticalChange;
-            System.Windows.Controls.Canvas.SetTop(this, left);
+            double left = Canvas.GetLeft(this) + e.HorizontalChange;
+            System.Windows.Controls.Canvas.SetLeft(this, left);
+            double top = Canvas.GetTop(this) + e.VerticalChange;
+            System.Windows.Controls.Canvas.SetTop(this, top);
         }
     }
 }

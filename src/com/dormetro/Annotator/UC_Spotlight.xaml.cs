@@ -30,7 +30,6 @@ namespace com.dormetro.annotator
 
         private void spotlightCircle_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            Thumb t = (Thumb)sender;
             double top = Canvas.GetTop(this.spotlightCircle) + e.VerticalChange;
             double left = Canvas.GetLeft(this.spotlightCircle) + e.HorizontalChange;
             Canvas.SetLeft(this.spotlightCircle, left);
@@ -56,7 +55,7 @@ namespace com.dormetro.annotator
             }
         }
 
-        private void resizBtn_DragStarted(object sender, DragStartedEventArgs e)
+        private void resizeBtn_DragStarted(object sender, DragStartedEventArgs e)
         {
             pointStart = new Point(Canvas.GetLeft(this.resizeBtn), Canvas.GetTop(this.resizeBtn));
             previous_spotlight_radius = spotlightCircle.Width / 2;
@@ -64,7 +63,7 @@ namespace com.dormetro.annotator
             center_y = XOR_Circle.Center.Y;
         }
 
-        private void resizBtn_DragDelta(object sender, DragDeltaEventArgs e)
+        private void resizeBtn_DragDelta(object sender, DragDeltaEventArgs e)
         {
             double newTop = Canvas.GetTop(this.resizeBtn) + e.VerticalChange;
             double newLeft = Canvas.GetLeft(this.resizeBtn) + e.HorizontalChange;
