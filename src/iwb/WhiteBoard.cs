@@ -1005,10 +1005,10 @@ namespace iwb
 
 
         #region capture region 
-        public void draw_select_region_empty(double top, double left, double cutWidth, double cutHeight)
+        public void draw_select_region_empty(double left, double top, double cutWidth, double cutHeight)
         {
             GraphicsPath tmpPath = new GraphicsPath();
-            Rectangle rect = new Rectangle((int)top, (int)left, (int)cutWidth, (int)cutHeight);
+            Rectangle rect = new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight);
             tmpPath.AddRectangle(rect);
             SolidBrush tmpBrush=null;
             if (this.listBkgnd.CurrentBkgnd.BkgndNum == 0)
