@@ -1295,10 +1295,10 @@ namespace iwb
 
                                 PdfSharp.Pdf.PdfPage val = document.AddPage();
                                 val.Orientation = PdfSharp.PageOrientation.Landscape;
-                                double temppdfheight = tmp.Width * 72 / 96;
-                                val.Width = new PdfSharp.Drawing.XUnit(temppdfheight);
-                                double temppdfwidth = tmp.Height * 72 / 96;
-                                val.Height = new PdfSharp.Drawing.XUnit(temppdfwidth);
+                                double pdfWidth = tmp.Width * 72 / 96;
+                                val.Width = new PdfSharp.Drawing.XUnit(pdfWidth);
+                                double pdfHeight = tmp.Height * 72 / 96;
+                                val.Height = new PdfSharp.Drawing.XUnit(pdfHeight);
 
                                 MemoryStream ms = new MemoryStream();
                                 tmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
@@ -1773,10 +1773,10 @@ namespace iwb
             {
                 PdfSharp.Pdf.PdfPage val = document.AddPage();
                 val.Orientation = PdfSharp.PageOrientation.Landscape;
-                double temppdfheight = img[i].Width * 72 / 96;
-                val.Width = new PdfSharp.Drawing.XUnit(temppdfheight);
-                double temppdfwidth = img[i].Height * 72 / 96;
-                val.Height = new PdfSharp.Drawing.XUnit(temppdfwidth);
+                double pdfWidth = img[i].Width * 72 / 96;
+                val.Width = new PdfSharp.Drawing.XUnit(pdfWidth);
+                double pdfHeight = img[i].Height * 72 / 96;
+                val.Height = new PdfSharp.Drawing.XUnit(pdfHeight);
                 MemoryStream ms = new MemoryStream();
                 img[i].Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                 PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromStream(ms);
