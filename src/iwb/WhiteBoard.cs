@@ -1224,9 +1224,9 @@ namespace iwb
 
         public void setWhiteboardUsing(int wb_index)
         {
-            List<IWBBackground> val = this.getPureWhiteboardList();
+            List<IWBBackground> whiteboards = this.getPureWhiteboardList();
             this.listBkgnd.SetCurrentWb(wb_index);
-            this.SetWBPage(val[wb_index]);
+            this.SetWBPage(whiteboards[wb_index]);
         }
 
         private void WhiteBoard_ctrlWBExport(string fileName, ExportAsFileType fileType, int start, int end)
@@ -1293,18 +1293,18 @@ namespace iwb
                                 g.Flush();
                                 g.Dispose();
 
-                                PdfSharp.Pdf.PdfPage val = document.AddPage();
-                                val.Orientation = PdfSharp.PageOrientation.Landscape;
+                                PdfSharp.Pdf.PdfPage page = document.AddPage();
+                                page.Orientation = PdfSharp.PageOrientation.Landscape;
                                 double pdfWidth = tmp.Width * 72 / 96;
-                                val.Width = new PdfSharp.Drawing.XUnit(pdfWidth);
+                                page.Width = new PdfSharp.Drawing.XUnit(pdfWidth);
                                 double pdfHeight = tmp.Height * 72 / 96;
-                                val.Height = new PdfSharp.Drawing.XUnit(pdfHeight);
+                                page.Height = new PdfSharp.Drawing.XUnit(pdfHeight);
 
                                 MemoryStream ms = new MemoryStream();
                                 tmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                                PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromStream(ms);
-                                PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(val);
-                                gfx.DrawImage(val2, 0.0, 0.0, val.Width.Value, val.Height.Value);
+                                PdfSharp.Drawing.XImage pageImage = PdfSharp.Drawing.XImage.FromStream(ms);
+                                PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
+                                gfx.DrawImage(pageImage, 0.0, 0.0, page.Width.Value, page.Height.Value);
                                 tmp.Dispose();
                             }
                         }
@@ -1771,17 +1771,17 @@ namespace iwb
             document.PageLayout = PdfPageLayout.SinglePage;
             for (int i = 0; i < img.Length; i++)
             {
-                PdfSharp.Pdf.PdfPage val = document.AddPage();
-                val.Orientation = PdfSharp.PageOrientation.Landscape;
+                PdfSharp.Pdf.PdfPage page = document.AddPage();
+                page.Orientation = PdfSharp.PageOrientation.Landscape;
                 double pdfWidth = img[i].Width * 72 / 96;
-                val.Width = new PdfSharp.Drawing.XUnit(pdfWidth);
+                page.Width = new PdfSharp.Drawing.XUnit(pdfWidth);
                 double pdfHeight = img[i].Height * 72 / 96;
-                val.Height = new PdfSharp.Drawing.XUnit(pdfHeight);
+                page.Height = new PdfSharp.Drawing.XUnit(pdfHeight);
                 MemoryStream ms = new MemoryStream();
                 img[i].Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromStream(ms);
-                PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(val);
-                gfx.DrawImage(val2, 0.0, 0.0, val.Width.Value, val.Height.Value);
+                PdfSharp.Drawing.XImage pageImage = PdfSharp.Drawing.XImage.FromStream(ms);
+                PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
+                gfx.DrawImage(pageImage, 0.0, 0.0, page.Width.Value, page.Height.Value);
                 img[i].Dispose();
             }
             document.Save(str);
