@@ -462,7 +462,7 @@ namespace iwb
             }
 
             Point pointNow = e.Location;
-            IWBShape tmp = null;
+            IWBShape newShape = null;
 
                 if (activeDrawing[0])
                 {
@@ -511,11 +511,11 @@ namespace iwb
                             
                             if ((this.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_FOUNTAIN) == PEN_TYPE.PEN_TYPE_FOUNTAIN)
                             {
-                                tmp = new IWBShape(this.listGP, this.curDrawMode, pen, DRAW_SIZE_TYPE.STROKE);
+                                newShape = new IWBShape(this.listGP, this.curDrawMode, pen, DRAW_SIZE_TYPE.STROKE);
                             }
                             else
                             {
-                                tmp = new IWBShape(this.listGP, this.curDrawMode, pen);
+                                newShape = new IWBShape(this.listGP, this.curDrawMode, pen);
                             }
 
                             if ((this.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_DISAPPEAR) == PEN_TYPE.PEN_TYPE_DISAPPEAR)
@@ -547,11 +547,11 @@ namespace iwb
 
                                 if ((this.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_SPEED_SIZED) == PEN_TYPE.PEN_TYPE_SPEED_SIZED)
                                 {
-                                    tmp = new IWBShape(this.listGP, this.curDrawMode, pen, DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
+                                    newShape = new IWBShape(this.listGP, this.curDrawMode, pen, DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
                                 }
                                 else
                                 {
-                                    tmp = new IWBShape(this.listGP, this.curDrawMode, pen);
+                                    newShape = new IWBShape(this.listGP, this.curDrawMode, pen);
                                 }
 
                                 gMain.CompositingMode = CompositingMode.SourceOver;
@@ -576,25 +576,25 @@ namespace iwb
 
                         if (this.curDrawMode == DRAWING_MODE.FILL_RECTANGLE || this.curDrawMode == DRAWING_MODE.FILL_CIRCLE || this.curDrawMode == DRAWING_MODE.FILL_TRIANGLE)
                         {
-                            tmp = new IWBShape(gPath, this.curDrawMode, brush);
+                            newShape = new IWBShape(gPath, this.curDrawMode, brush);
                         }
                         else if (this.curDrawMode == DRAWING_MODE.LINE || this.curDrawMode == DRAWING_MODE.CIRCLE || this.curDrawMode == DRAWING_MODE.TRIANGLE || this.curDrawMode == DRAWING_MODE.RECTANGLE)
                         {
-                            tmp = new IWBShape(gPath, this.curDrawMode, pen);
+                            newShape = new IWBShape(gPath, this.curDrawMode, pen);
                         }
                     }
 
                     int wbNum = this.listBkgnd.CurrentBkgnd.BkgndNum;
 
                     // ** clear redo ** (only when a shape was drawn)
-                    int redo_count = tmp == null ? 0 : this.listGraphics.GetRedoCount(wbNum);
+                    int redo_count = newShape == null ? 0 : this.listGraphics.GetRedoCount(wbNum);
                     if (redo_count > 0)
                     {
                         this.listGraphics.ClearRedoList(wbNum);
                         this.setUndoRedo();
                     }
 
-                    if (tmp != null) this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+                    if (newShape != null) this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
                 }
 
                 this.pointPre = pointNow;
@@ -603,7 +603,7 @@ namespace iwb
 
                 setUndoRedo();
                 
-            return tmp;
+            return newShape;
         }
 
         public void WhiteBoard_ShapeConfirm(DRAWING_MODE mode, Point[] boundary)
@@ -629,25 +629,25 @@ namespace iwb
             pen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
             pen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
 
-            IWBShape tmp;
+            IWBShape newShape;
             if (this.curDrawMode == DRAWING_MODE.FILL_RECTANGLE || this.curDrawMode == DRAWING_MODE.FILL_CIRCLE || this.curDrawMode == DRAWING_MODE.FILL_TRIANGLE)
             {
-                tmp = new IWBShape(gPath, this.curDrawMode, new SolidBrush(penDraw.Color));
+                newShape = new IWBShape(gPath, this.curDrawMode, new SolidBrush(penDraw.Color));
             }
             else
             {
-                tmp = new IWBShape(gPath, mode, pen);
+                newShape = new IWBShape(gPath, mode, pen);
             }
 
             int wbNum = this.listBkgnd.CurrentBkgnd.BkgndNum;
             this.listGraphics.ClearRedoList(wbNum);
-            this.listGraphics.AddItem(wbNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+            this.listGraphics.AddItem(wbNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
             this.setUndoRedo();
 
             if (this.gMain != null) this.gMain.Dispose();
             this.gMain = Graphics.FromImage(this.myImage);
             this.gMain.SmoothingMode = SmoothingMode.HighQuality;
-            DrawIWBGraphicsEX(ref this.gMain, tmp);
+            DrawIWBGraphicsEX(ref this.gMain, newShape);
             this.SetMainImage();
         }
 
@@ -656,7 +656,7 @@ namespace iwb
         #region draw shape. Line, dot, bezier. And Draw Scratch
         public IWBShape AddEllipseArc(Rectangle rect, float startAngle, float sweepAngle, bool isFinish = false)
         {
-            IWBShape tmp = null;
+            IWBShape newShape = null;
             DRAWING_MODE tmpMode = this.curDrawMode;
             try
             {
@@ -692,9 +692,9 @@ namespace iwb
                     {
                         GraphicsPath ellipse1 = new System.Drawing.Drawing2D.GraphicsPath();
                         ellipse1.AddArc(rect, this.min_Angle, this.max_Angle - this.min_Angle);
-                        tmp = new IWBShape(ellipse1.Clone() as GraphicsPath, this.curDrawMode, pen.Clone() as Pen);
+                        newShape = new IWBShape(ellipse1.Clone() as GraphicsPath, this.curDrawMode, pen.Clone() as Pen);
 
-                        this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+                        this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
                         this.setUndoRedo();
 
                         this.min_Angle = 0.0f;
@@ -709,7 +709,7 @@ namespace iwb
             }
             GC.Collect();
             this.curDrawMode = tmpMode;
-            return tmp;
+            return newShape;
         }
         #endregion
         #region operate image file
@@ -1024,8 +1024,8 @@ namespace iwb
                 tmpBrush = new SolidBrush(this.iwbSetting.eraser_transparent.Color);
             }
 
-            IWBShape tmp = new IWBShape(tmpPath, DRAWING_MODE.FILL_RECTANGLE, tmpBrush);
-            this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+            IWBShape newShape = new IWBShape(tmpPath, DRAWING_MODE.FILL_RECTANGLE, tmpBrush);
+            this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
         }
 
         public void duplicate_select_click(double left, double top, double cutWidth, double cutHeight ,bool isDuplicate  = false)
