@@ -66,7 +66,7 @@ namespace iwb
 
             InitSettings();
 
-            Color pin5 = iwbSetting.eraser.Color;
+            Color eraserColor = iwbSetting.eraser.Color;
             this.Width = wbRect.Width;
             this.Height = wbRect.Height;
             this.TopMost = true;
