@@ -690,9 +690,9 @@ namespace iwb
                     }
                     else
                     {
-                        GraphicsPath ellipse1 = new System.Drawing.Drawing2D.GraphicsPath();
-                        ellipse1.AddArc(rect, this.min_Angle, this.max_Angle - this.min_Angle);
-                        newShape = new IWBShape(ellipse1.Clone() as GraphicsPath, this.curDrawMode, pen.Clone() as Pen);
+                        GraphicsPath arcPath = new System.Drawing.Drawing2D.GraphicsPath();
+                        arcPath.AddArc(rect, this.min_Angle, this.max_Angle - this.min_Angle);
+                        newShape = new IWBShape(arcPath.Clone() as GraphicsPath, this.curDrawMode, pen.Clone() as Pen);
 
                         this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
                         this.setUndoRedo();
