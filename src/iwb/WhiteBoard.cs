@@ -1286,10 +1286,10 @@ namespace iwb
                             if (i >= start - 1 && i <= end - 1)
                             {
                                 tmp = new Bitmap(myImage.Width, myImage.Height);
-                                List<UndoRedo> shape4 = this.listGraphics.GetShapeList(list[i].BkgndNum);
+                                List<UndoRedo> shape = this.listGraphics.GetShapeList(list[i].BkgndNum);
                                 Graphics g = Graphics.FromImage(tmp);
                                 g.Clear(Color.White);
-                                DrawIWBGraphicsEX(ref g, shape4);
+                                DrawIWBGraphicsEX(ref g, shape);
                                 g.Flush();
                                 g.Dispose();
 
