@@ -1764,9 +1764,9 @@ namespace iwb
                 return;
             }
 
-            Hashtable obj1 = obj as Hashtable;
-            Image[] img = obj1["images"] as Image[];
-            String str = obj1["saveName"] as String;
+            Hashtable obj_pack = obj as Hashtable;
+            Image[] img = obj_pack["images"] as Image[];
+            String savingName = obj_pack["saveName"] as String;
             PdfSharp.Pdf.PdfDocument document = new PdfSharp.Pdf.PdfDocument();
             document.PageLayout = PdfPageLayout.SinglePage;
             for (int i = 0; i < img.Length; i++)
@@ -1784,7 +1784,7 @@ namespace iwb
                 gfx.DrawImage(pageImage, 0.0, 0.0, page.Width.Value, page.Height.Value);
                 img[i].Dispose();
             }
-            document.Save(str);
+            document.Save(savingName);
         }
 
         private static Pen CalculateBezierPointEX(Graphics graph, Pen pen, PointF[] point_array, DRAW_SIZE_TYPE sizeType)
