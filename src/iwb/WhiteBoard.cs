@@ -1602,19 +1602,19 @@ namespace iwb
             Rectangle rect = new Rectangle(new Point(0, 0), selArea.Size);
             using (Bitmap src = new Bitmap(selArea.Width, selArea.Height))
             {
-                using (Graphics graphics2 = Graphics.FromImage(src))
+                using (Graphics srcGraphics = Graphics.FromImage(src))
                 {
                     if ((this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.WHITEBOARD) || (this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.MULTIPEN))
                     {
-                        graphics2.Clear(Color.White);
-                        graphics2.CopyFromScreen(selArea.Left, selArea.Top, 0, 0, new Size(selArea.Width, selArea.Height));
+                        srcGraphics.Clear(Color.White);
+                        srcGraphics.CopyFromScreen(selArea.Left, selArea.Top, 0, 0, new Size(selArea.Width, selArea.Height));
                     }
                     else if ((this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.DESKTOP) || (this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.NONE) || 
 						(this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.MULTI_SINGLE_PEN))
                     {
-                        graphics2.CopyFromScreen(selArea.Left, selArea.Top, 0, 0, new Size(selArea.Width, selArea.Height));
+                        srcGraphics.CopyFromScreen(selArea.Left, selArea.Top, 0, 0, new Size(selArea.Width, selArea.Height));
                     }
-                    graphics2.Flush();
+                    srcGraphics.Flush();
                 }
                 graphics.DrawImage(src, new Point(0, 0));
             }
