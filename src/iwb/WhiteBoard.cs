@@ -1952,13 +1952,13 @@ namespace iwb
         {
             for (int i = 0; i < col.Count; i++)
             {
-                ToolStripItem tore = (ToolStripMenuItem)col[i];
-                if (tore.GetType() == typeof(ToolStripMenuItem))
+                ToolStripItem item = (ToolStripMenuItem)col[i];
+                if (item.GetType() == typeof(ToolStripMenuItem))
                 {
-                    ToolStripMenuItem t = (ToolStripMenuItem)tore;
+                    ToolStripMenuItem t = (ToolStripMenuItem)item;
                     ApplyResourceToToolStripItemCollection(t.DropDownItems, res, lang);
                 }
-                res.ApplyResources(tore, tore.Name, lang);
+                res.ApplyResources(item, item.Name, lang);
             }
         }
         #endregion
