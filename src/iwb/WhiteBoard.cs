@@ -1708,7 +1708,7 @@ namespace iwb
             return dirPath + fileName + ".txt";
         }
 
-        public void ReCalculateBitmap(String filePath, out Bitmap tmpBitmap, out Point imgLocation)
+        public void ReCalculateBitmap(String filePath, out Bitmap scaledBitmap, out Point imgLocation)
         {
             Bitmap inputBitmap = new Bitmap(ImageFromFile.LoadImageNoLock(filePath));
             int width = inputBitmap.Width;
@@ -1729,8 +1729,8 @@ namespace iwb
                     height = wbRect.Height;
                 }
             }
-            tmpBitmap = new Bitmap(inputBitmap, new Size(width, height));
-            imgLocation = new Point((this.Width - tmpBitmap.Width) / 2, (this.Height - tmpBitmap.Height) / 2);
+            scaledBitmap = new Bitmap(inputBitmap, new Size(width, height));
+            imgLocation = new Point((this.Width - scaledBitmap.Width) / 2, (this.Height - scaledBitmap.Height) / 2);
             inputBitmap.Dispose();
         }
 
