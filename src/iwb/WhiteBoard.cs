@@ -292,10 +292,10 @@ namespace iwb
                         float SIZE = (float)(this.listColor.CurrentBrush.BrushWidth/2.0);
                         if (scaleFactor != 1)
                         {
-                            SIZE = (float)(SIZE / scaleFactor);
+                            SIZE = SIZE / scaleFactor;
                         }
 
-                        RectangleF rec = new RectangleF((float)(pointNow.X - SIZE), (float)(pointNow.Y - SIZE), (float)(SIZE * 2), (float)(SIZE * 2));
+                        RectangleF rec = new RectangleF(pointNow.X - SIZE, pointNow.Y - SIZE, SIZE * 2, SIZE * 2);
 
                         if (this.gMain!=null) 
                         {
@@ -332,9 +332,9 @@ namespace iwb
                     float SIZE = (float)(this.listColor.CurrentBrush.BrushWidth / 2.0);
                     if (scaleFactor != 1)
                     {
-                        SIZE = (float)(SIZE / scaleFactor);
+                        SIZE = SIZE / scaleFactor;
                     }
-                    RectangleF rec = new RectangleF((float)(pointNow.X - SIZE), (float)(pointNow.Y - SIZE), (float)(SIZE * 2), (float)(SIZE * 2));
+                    RectangleF rec = new RectangleF(pointNow.X - SIZE, pointNow.Y - SIZE, SIZE * 2, SIZE * 2);
                     gPath.AddEllipse(rec);
                     this.listGP.Add(gPath);
                     this.listPoint.Add(pointNow);
@@ -406,14 +406,14 @@ namespace iwb
                                 Pen pPENTYPESPEEDSIZED = CalculateBezierPointEX(this.gMain, pERASE, this.listPoint.ToArray(), DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
 
                                 JSIZE = (int)(pPENTYPESPEEDSIZED.Width) / 2 / scaleFactor;
-                                RectangleF rec_speed_size = new RectangleF((float)(pointNow.X - JSIZE), (float)(pointNow.Y - JSIZE), (float)(JSIZE*2), (float)(JSIZE*2));
+                                RectangleF rec_speed_size = new RectangleF(pointNow.X - JSIZE, pointNow.Y - JSIZE, JSIZE*2, JSIZE*2);
                             }
                             else
                             {
                                 this.gMain.DrawLine(pERASE, pointPre, pointNow);
 
                                 JSIZE = this.listColor.CurrentBrush.BrushWidth / 2 / scaleFactor;
-                                RectangleF rec_speed_size = new RectangleF((float)(pointNow.X - JSIZE), (float)(pointNow.Y - JSIZE), (float)(JSIZE * 2), (float)(JSIZE * 2));
+                                RectangleF rec_speed_size = new RectangleF(pointNow.X - JSIZE, pointNow.Y - JSIZE, JSIZE * 2, JSIZE * 2);
                             }
                             this.gMain.Flush();
                             this.SetMainImage();
