@@ -773,7 +773,6 @@ namespace iwb
                 SaveBitmap2Thumbnail();
                 IWBBackground iwbBkgnd = this.listBkgnd.CurrentBkgnd;
                 this.listBkgnd.SetCurrentBkgnd(mode);
-                BACKGROUND_MODE backgroundNum = (BACKGROUND_MODE)mode;
                 if (mode != BACKGROUND_MODE.WHITEBOARD)
                 {
                     List<UndoRedo> listshape = this.listGraphics.GetShapeList(this.listBkgnd.CurrentBkgnd.BkgndNum);
@@ -801,7 +800,7 @@ namespace iwb
                         }
                     }
                 }
-                switch (backgroundNum)
+                switch (mode)
                 {
                     case BACKGROUND_MODE.WHITEBOARD:
                         SetWBPage(this.listBkgnd.CurrentBkgnd);
@@ -1045,9 +1044,7 @@ namespace iwb
 
         public Bitmap copyRegion(double left, double top, double cutWidth, double cutHeight)
         {
-            Image tmpBmp = GetSelectFrom_formTransparent(new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight));
-
-            return (Bitmap)tmpBmp;
+            return GetSelectFrom_formTransparent(new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight));
 
         }
 
@@ -1648,7 +1645,7 @@ namespace iwb
 
         private Rectangle CalculateRect(Point point1, Point point2)
         {
-            Rectangle rect = new Rectangle(
+            return new Rectangle(
                 new Point
                 {
                     X = (point1.X > point2.X) ? point2.X : point1.X,
@@ -1659,7 +1656,6 @@ namespace iwb
                     Math.Abs(point1.Y - point2.Y)
                 )
             );
-            return rect;
         }
 
         private string GetSavingFileName(string savingDir)
