@@ -314,7 +314,7 @@ namespace iwb
                         {
                             this.gMain.FillEllipse(new SolidBrush(this.iwbSetting.eraser_transparent.Color), rec);
                         }
-                        else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+                        else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
                         {
                             this.gMain.FillEllipse(new SolidBrush(this.iwbSetting.eraser_transparent.Color), rec);
                         }
@@ -395,7 +395,7 @@ namespace iwb
                             {
                                 pERASE.Color = this.iwbSetting.eraser_transparent.Color;
                             }
-                            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+                            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
                             {
                                 pERASE.Color = this.iwbSetting.eraser_transparent.Color;
                             }
@@ -540,7 +540,7 @@ namespace iwb
                                 {
                                     pen.Color = this.iwbSetting.eraser_transparent.Color;
                                 }
-                                else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+                                else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
                                 {
                                     pen.Color = this.iwbSetting.eraser_transparent.Color;
                                 }
@@ -921,7 +921,7 @@ namespace iwb
             {
                 this.gMain.Clear(this.iwbSetting.eraser_transparent.Color);
             }
-            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
             {
                 this.gMain.Clear(this.iwbSetting.eraser_transparent.Color);
             }
@@ -986,7 +986,7 @@ namespace iwb
             {
                 this.gMain.Clear(this.iwbSetting.eraser_transparent.Color);
             }
-            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
             {
                 this.gMain.Clear(this.iwbSetting.eraser_transparent.Color);
             }
@@ -1018,7 +1018,7 @@ namespace iwb
             {
                 tmpBrush = new SolidBrush(this.iwbSetting.eraser_transparent.Color);
             }
-            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
             {
                 tmpBrush = new SolidBrush(this.iwbSetting.eraser_transparent.Color);
             }
