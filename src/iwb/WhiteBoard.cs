@@ -86,7 +86,7 @@ namespace iwb
             check_isInstallVerstion();
         }
 
-        #region public funcions for IWB_Canvas ******************************************************************************************************************
+        #region public funcions ******************************************************************************************************************
         public void setColor(Color color)
         {
             listColor.CurrentBrush.BrushColor = color;
@@ -164,7 +164,7 @@ namespace iwb
 
         public string open_file_initial_folder = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\DORMETRO_Annotator";
         #endregion
-        #region delegate function for IWB_Canvas_Event ******************************************************************************************************************
+        #region delegate function ******************************************************************************************************************
 
         public delegate object deleOpenExportAsDialog(int totalNum);
         public deleOpenExportAsDialog openExportAsDialog;
