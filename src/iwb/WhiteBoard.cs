@@ -66,7 +66,7 @@ namespace iwb
 
             InitSettings();
 
-            Color pin5 = iwbSetting.eraser.Color;
+            Color eraserColor = iwbSetting.eraser.Color;
             this.Width = wbRect.Width;
             this.Height = wbRect.Height;
             this.TopMost = true;
@@ -86,7 +86,7 @@ namespace iwb
             check_isInstallVerstion();
         }
 
-        #region public funcions for IWB_Canvas ******************************************************************************************************************
+        #region public funcions ******************************************************************************************************************
         public void setColor(Color color)
         {
             listColor.CurrentBrush.BrushColor = color;
@@ -164,7 +164,7 @@ namespace iwb
 
         public string open_file_initial_folder = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) + "\\DORMETRO_Annotator";
         #endregion
-        #region delegate function for IWB_Canvas_Event ******************************************************************************************************************
+        #region delegate function ******************************************************************************************************************
 
         public delegate object deleOpenExportAsDialog(int totalNum);
         public deleOpenExportAsDialog openExportAsDialog;
@@ -292,10 +292,10 @@ namespace iwb
                         float SIZE = (float)(this.listColor.CurrentBrush.BrushWidth/2.0);
                         if (scaleFactor != 1)
                         {
-                            SIZE = (float)(SIZE / scaleFactor);
+                            SIZE = SIZE / scaleFactor;
                         }
 
-                        RectangleF rec = new RectangleF((float)(pointNow.X - SIZE), (float)(pointNow.Y - SIZE), (float)(SIZE * 2), (float)(SIZE * 2));
+                        RectangleF rec = new RectangleF(pointNow.X - SIZE, pointNow.Y - SIZE, SIZE * 2, SIZE * 2);
 
                         if (this.gMain!=null) 
                         {
@@ -314,7 +314,7 @@ namespace iwb
                         {
                             this.gMain.FillEllipse(new SolidBrush(this.iwbSetting.eraser_transparent.Color), rec);
                         }
-                        else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+                        else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
                         {
                             this.gMain.FillEllipse(new SolidBrush(this.iwbSetting.eraser_transparent.Color), rec);
                         }
@@ -332,9 +332,9 @@ namespace iwb
                     float SIZE = (float)(this.listColor.CurrentBrush.BrushWidth / 2.0);
                     if (scaleFactor != 1)
                     {
-                        SIZE = (float)(SIZE / scaleFactor);
+                        SIZE = SIZE / scaleFactor;
                     }
-                    RectangleF rec = new RectangleF((float)(pointNow.X - SIZE), (float)(pointNow.Y - SIZE), (float)(SIZE * 2), (float)(SIZE * 2));
+                    RectangleF rec = new RectangleF(pointNow.X - SIZE, pointNow.Y - SIZE, SIZE * 2, SIZE * 2);
                     gPath.AddEllipse(rec);
                     this.listGP.Add(gPath);
                     this.listPoint.Add(pointNow);
@@ -395,7 +395,7 @@ namespace iwb
                             {
                                 pERASE.Color = this.iwbSetting.eraser_transparent.Color;
                             }
-                            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+                            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
                             {
                                 pERASE.Color = this.iwbSetting.eraser_transparent.Color;
                             }
@@ -406,14 +406,14 @@ namespace iwb
                                 Pen pPENTYPESPEEDSIZED = CalculateBezierPointEX(this.gMain, pERASE, this.listPoint.ToArray(), DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
 
                                 JSIZE = (int)(pPENTYPESPEEDSIZED.Width) / 2 / scaleFactor;
-                                RectangleF rec_speed_size = new RectangleF((float)(pointNow.X - JSIZE), (float)(pointNow.Y - JSIZE), (float)(JSIZE*2), (float)(JSIZE*2));
+                                RectangleF rec_speed_size = new RectangleF(pointNow.X - JSIZE, pointNow.Y - JSIZE, JSIZE*2, JSIZE*2);
                             }
                             else
                             {
                                 this.gMain.DrawLine(pERASE, pointPre, pointNow);
 
                                 JSIZE = this.listColor.CurrentBrush.BrushWidth / 2 / scaleFactor;
-                                RectangleF rec_speed_size = new RectangleF((float)(pointNow.X - JSIZE), (float)(pointNow.Y - JSIZE), (float)(JSIZE * 2), (float)(JSIZE * 2));
+                                RectangleF rec_speed_size = new RectangleF(pointNow.X - JSIZE, pointNow.Y - JSIZE, JSIZE * 2, JSIZE * 2);
                             }
                             this.gMain.Flush();
                             this.SetMainImage();
@@ -462,7 +462,7 @@ namespace iwb
             }
 
             Point pointNow = e.Location;
-            IWBShape tmp = null;
+            IWBShape newShape = null;
 
                 if (activeDrawing[0])
                 {
@@ -511,11 +511,11 @@ namespace iwb
                             
                             if ((this.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_FOUNTAIN) == PEN_TYPE.PEN_TYPE_FOUNTAIN)
                             {
-                                tmp = new IWBShape(this.listGP, this.curDrawMode, pen, DRAW_SIZE_TYPE.STROKE);
+                                newShape = new IWBShape(this.listGP, this.curDrawMode, pen, DRAW_SIZE_TYPE.STROKE);
                             }
                             else
                             {
-                                tmp = new IWBShape(this.listGP, this.curDrawMode, pen);
+                                newShape = new IWBShape(this.listGP, this.curDrawMode, pen);
                             }
 
                             if ((this.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_DISAPPEAR) == PEN_TYPE.PEN_TYPE_DISAPPEAR)
@@ -540,18 +540,18 @@ namespace iwb
                                 {
                                     pen.Color = this.iwbSetting.eraser_transparent.Color;
                                 }
-                                else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+                                else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
                                 {
                                     pen.Color = this.iwbSetting.eraser_transparent.Color;
                                 }
 
                                 if ((this.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_SPEED_SIZED) == PEN_TYPE.PEN_TYPE_SPEED_SIZED)
                                 {
-                                    tmp = new IWBShape(this.listGP, this.curDrawMode, pen, DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
+                                    newShape = new IWBShape(this.listGP, this.curDrawMode, pen, DRAW_SIZE_TYPE.ERASER_AUTOSIZE);
                                 }
                                 else
                                 {
-                                    tmp = new IWBShape(this.listGP, this.curDrawMode, pen);
+                                    newShape = new IWBShape(this.listGP, this.curDrawMode, pen);
                                 }
 
                                 gMain.CompositingMode = CompositingMode.SourceOver;
@@ -576,25 +576,25 @@ namespace iwb
 
                         if (this.curDrawMode == DRAWING_MODE.FILL_RECTANGLE || this.curDrawMode == DRAWING_MODE.FILL_CIRCLE || this.curDrawMode == DRAWING_MODE.FILL_TRIANGLE)
                         {
-                            tmp = new IWBShape(gPath, this.curDrawMode, brush);
+                            newShape = new IWBShape(gPath, this.curDrawMode, brush);
                         }
                         else if (this.curDrawMode == DRAWING_MODE.LINE || this.curDrawMode == DRAWING_MODE.CIRCLE || this.curDrawMode == DRAWING_MODE.TRIANGLE || this.curDrawMode == DRAWING_MODE.RECTANGLE)
                         {
-                            tmp = new IWBShape(gPath, this.curDrawMode, pen);
+                            newShape = new IWBShape(gPath, this.curDrawMode, pen);
                         }
                     }
 
                     int wbNum = this.listBkgnd.CurrentBkgnd.BkgndNum;
 
                     // ** clear redo ** (only when a shape was drawn)
-                    int redo_count = tmp == null ? 0 : this.listGraphics.GetRedoCount(wbNum);
+                    int redo_count = newShape == null ? 0 : this.listGraphics.GetRedoCount(wbNum);
                     if (redo_count > 0)
                     {
                         this.listGraphics.ClearRedoList(wbNum);
                         this.setUndoRedo();
                     }
 
-                    if (tmp != null) this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+                    if (newShape != null) this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
                 }
 
                 this.pointPre = pointNow;
@@ -603,7 +603,7 @@ namespace iwb
 
                 setUndoRedo();
                 
-            return tmp;
+            return newShape;
         }
 
         public void WhiteBoard_ShapeConfirm(DRAWING_MODE mode, Point[] boundary)
@@ -629,25 +629,25 @@ namespace iwb
             pen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
             pen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
 
-            IWBShape tmp;
+            IWBShape newShape;
             if (this.curDrawMode == DRAWING_MODE.FILL_RECTANGLE || this.curDrawMode == DRAWING_MODE.FILL_CIRCLE || this.curDrawMode == DRAWING_MODE.FILL_TRIANGLE)
             {
-                tmp = new IWBShape(gPath, this.curDrawMode, new SolidBrush(penDraw.Color));
+                newShape = new IWBShape(gPath, this.curDrawMode, new SolidBrush(penDraw.Color));
             }
             else
             {
-                tmp = new IWBShape(gPath, mode, pen);
+                newShape = new IWBShape(gPath, mode, pen);
             }
 
             int wbNum = this.listBkgnd.CurrentBkgnd.BkgndNum;
             this.listGraphics.ClearRedoList(wbNum);
-            this.listGraphics.AddItem(wbNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+            this.listGraphics.AddItem(wbNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
             this.setUndoRedo();
 
             if (this.gMain != null) this.gMain.Dispose();
             this.gMain = Graphics.FromImage(this.myImage);
             this.gMain.SmoothingMode = SmoothingMode.HighQuality;
-            DrawIWBGraphicsEX(ref this.gMain, tmp);
+            DrawIWBGraphicsEX(ref this.gMain, newShape);
             this.SetMainImage();
         }
 
@@ -656,7 +656,7 @@ namespace iwb
         #region draw shape. Line, dot, bezier. And Draw Scratch
         public IWBShape AddEllipseArc(Rectangle rect, float startAngle, float sweepAngle, bool isFinish = false)
         {
-            IWBShape tmp = null;
+            IWBShape newShape = null;
             DRAWING_MODE tmpMode = this.curDrawMode;
             try
             {
@@ -690,11 +690,11 @@ namespace iwb
                     }
                     else
                     {
-                        GraphicsPath ellipse1 = new System.Drawing.Drawing2D.GraphicsPath();
-                        ellipse1.AddArc(rect, this.min_Angle, this.max_Angle - this.min_Angle);
-                        tmp = new IWBShape(ellipse1.Clone() as GraphicsPath, this.curDrawMode, pen.Clone() as Pen);
+                        GraphicsPath arcPath = new System.Drawing.Drawing2D.GraphicsPath();
+                        arcPath.AddArc(rect, this.min_Angle, this.max_Angle - this.min_Angle);
+                        newShape = new IWBShape(arcPath.Clone() as GraphicsPath, this.curDrawMode, pen.Clone() as Pen);
 
-                        this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+                        this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
                         this.setUndoRedo();
 
                         this.min_Angle = 0.0f;
@@ -709,7 +709,7 @@ namespace iwb
             }
             GC.Collect();
             this.curDrawMode = tmpMode;
-            return tmp;
+            return newShape;
         }
         #endregion
         #region operate image file
@@ -773,7 +773,6 @@ namespace iwb
                 SaveBitmap2Thumbnail();
                 IWBBackground iwbBkgnd = this.listBkgnd.CurrentBkgnd;
                 this.listBkgnd.SetCurrentBkgnd(mode);
-                BACKGROUND_MODE backgroundNum = (BACKGROUND_MODE)mode;
                 if (mode != BACKGROUND_MODE.WHITEBOARD)
                 {
                     List<UndoRedo> listshape = this.listGraphics.GetShapeList(this.listBkgnd.CurrentBkgnd.BkgndNum);
@@ -801,7 +800,7 @@ namespace iwb
                         }
                     }
                 }
-                switch (backgroundNum)
+                switch (mode)
                 {
                     case BACKGROUND_MODE.WHITEBOARD:
                         SetWBPage(this.listBkgnd.CurrentBkgnd);
@@ -922,7 +921,7 @@ namespace iwb
             {
                 this.gMain.Clear(this.iwbSetting.eraser_transparent.Color);
             }
-            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
             {
                 this.gMain.Clear(this.iwbSetting.eraser_transparent.Color);
             }
@@ -987,7 +986,7 @@ namespace iwb
             {
                 this.gMain.Clear(this.iwbSetting.eraser_transparent.Color);
             }
-            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
             {
                 this.gMain.Clear(this.iwbSetting.eraser_transparent.Color);
             }
@@ -1005,10 +1004,10 @@ namespace iwb
 
 
         #region capture region 
-        public void draw_select_region_empty(double top, double left, double cutWidth, double cutHeight)
+        public void draw_select_region_empty(double left, double top, double cutWidth, double cutHeight)
         {
             GraphicsPath tmpPath = new GraphicsPath();
-            Rectangle rect = new Rectangle((int)top, (int)left, (int)cutWidth, (int)cutHeight);
+            Rectangle rect = new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight);
             tmpPath.AddRectangle(rect);
             SolidBrush tmpBrush=null;
             if (this.listBkgnd.CurrentBkgnd.BkgndNum == 0)
@@ -1019,13 +1018,13 @@ namespace iwb
             {
                 tmpBrush = new SolidBrush(this.iwbSetting.eraser_transparent.Color);
             }
-            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= 3)
+            else if (this.listBkgnd.CurrentBkgnd.BkgndNum >= IWBBackgroundList._baseOffset)
             {
                 tmpBrush = new SolidBrush(this.iwbSetting.eraser_transparent.Color);
             }
 
-            IWBShape tmp = new IWBShape(tmpPath, DRAWING_MODE.FILL_RECTANGLE, tmpBrush);
-            this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(tmp, UndoRedoAction.DRAW));
+            IWBShape newShape = new IWBShape(tmpPath, DRAWING_MODE.FILL_RECTANGLE, tmpBrush);
+            this.listGraphics.AddItem(this.listBkgnd.CurrentBkgnd.BkgndNum, new UndoRedo(newShape, UndoRedoAction.DRAW));
         }
 
         public void duplicate_select_click(double left, double top, double cutWidth, double cutHeight ,bool isDuplicate  = false)
@@ -1045,9 +1044,7 @@ namespace iwb
 
         public Bitmap copyRegion(double left, double top, double cutWidth, double cutHeight)
         {
-            Image tmpBmp = GetSelectFrom_formTransparent(new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight));
-
-            return (Bitmap)tmpBmp;
+            return GetSelectFrom_formTransparent(new Rectangle((int)left, (int)top, (int)cutWidth, (int)cutHeight));
 
         }
 
@@ -1224,9 +1221,9 @@ namespace iwb
 
         public void setWhiteboardUsing(int wb_index)
         {
-            List<IWBBackground> val = this.getPureWhiteboardList();
+            List<IWBBackground> whiteboards = this.getPureWhiteboardList();
             this.listBkgnd.SetCurrentWb(wb_index);
-            this.SetWBPage(val[wb_index]);
+            this.SetWBPage(whiteboards[wb_index]);
         }
 
         private void WhiteBoard_ctrlWBExport(string fileName, ExportAsFileType fileType, int start, int end)
@@ -1286,25 +1283,25 @@ namespace iwb
                             if (i >= start - 1 && i <= end - 1)
                             {
                                 tmp = new Bitmap(myImage.Width, myImage.Height);
-                                List<UndoRedo> shape4 = this.listGraphics.GetShapeList(list[i].BkgndNum);
+                                List<UndoRedo> shape = this.listGraphics.GetShapeList(list[i].BkgndNum);
                                 Graphics g = Graphics.FromImage(tmp);
                                 g.Clear(Color.White);
-                                DrawIWBGraphicsEX(ref g, shape4);
+                                DrawIWBGraphicsEX(ref g, shape);
                                 g.Flush();
                                 g.Dispose();
 
-                                PdfSharp.Pdf.PdfPage val = document.AddPage();
-                                val.Orientation = PdfSharp.PageOrientation.Landscape;
-                                double temppdfheight = tmp.Width * 72 / 96;
-                                val.Width = new PdfSharp.Drawing.XUnit(temppdfheight);
-                                double temppdfwidth = tmp.Height * 72 / 96;
-                                val.Height = new PdfSharp.Drawing.XUnit(temppdfwidth);
+                                PdfSharp.Pdf.PdfPage page = document.AddPage();
+                                page.Orientation = PdfSharp.PageOrientation.Landscape;
+                                double pdfWidth = tmp.Width * 72 / 96;
+                                page.Width = new PdfSharp.Drawing.XUnit(pdfWidth);
+                                double pdfHeight = tmp.Height * 72 / 96;
+                                page.Height = new PdfSharp.Drawing.XUnit(pdfHeight);
 
                                 MemoryStream ms = new MemoryStream();
                                 tmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                                PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromStream(ms);
-                                PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(val);
-                                gfx.DrawImage(val2, 0.0, 0.0, val.Width.Value, val.Height.Value);
+                                PdfSharp.Drawing.XImage pageImage = PdfSharp.Drawing.XImage.FromStream(ms);
+                                PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
+                                gfx.DrawImage(pageImage, 0.0, 0.0, page.Width.Value, page.Height.Value);
                                 tmp.Dispose();
                             }
                         }
@@ -1602,19 +1599,19 @@ namespace iwb
             Rectangle rect = new Rectangle(new Point(0, 0), selArea.Size);
             using (Bitmap src = new Bitmap(selArea.Width, selArea.Height))
             {
-                using (Graphics graphics2 = Graphics.FromImage(src))
+                using (Graphics srcGraphics = Graphics.FromImage(src))
                 {
                     if ((this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.WHITEBOARD) || (this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.MULTIPEN))
                     {
-                        graphics2.Clear(Color.White);
-                        graphics2.CopyFromScreen(selArea.Left, selArea.Top, 0, 0, new Size(selArea.Width, selArea.Height));
+                        srcGraphics.Clear(Color.White);
+                        srcGraphics.CopyFromScreen(selArea.Left, selArea.Top, 0, 0, new Size(selArea.Width, selArea.Height));
                     }
                     else if ((this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.DESKTOP) || (this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.NONE) || 
 						(this.listBkgnd.CurrentBkgnd.Mode == BACKGROUND_MODE.MULTI_SINGLE_PEN))
                     {
-                        graphics2.CopyFromScreen(selArea.Left, selArea.Top, 0, 0, new Size(selArea.Width, selArea.Height));
+                        srcGraphics.CopyFromScreen(selArea.Left, selArea.Top, 0, 0, new Size(selArea.Width, selArea.Height));
                     }
-                    graphics2.Flush();
+                    srcGraphics.Flush();
                 }
                 graphics.DrawImage(src, new Point(0, 0));
             }
@@ -1648,7 +1645,7 @@ namespace iwb
 
         private Rectangle CalculateRect(Point point1, Point point2)
         {
-            Rectangle rect = new Rectangle(
+            return new Rectangle(
                 new Point
                 {
                     X = (point1.X > point2.X) ? point2.X : point1.X,
@@ -1659,7 +1656,6 @@ namespace iwb
                     Math.Abs(point1.Y - point2.Y)
                 )
             );
-            return rect;
         }
 
         private string GetSavingFileName(string savingDir)
@@ -1708,7 +1704,7 @@ namespace iwb
             return dirPath + fileName + ".txt";
         }
 
-        public void ReCalculateBitmap(String filePath, out Bitmap tmpBitmap, out Point imgLocation)
+        public void ReCalculateBitmap(String filePath, out Bitmap scaledBitmap, out Point imgLocation)
         {
             Bitmap inputBitmap = new Bitmap(ImageFromFile.LoadImageNoLock(filePath));
             int width = inputBitmap.Width;
@@ -1729,8 +1725,8 @@ namespace iwb
                     height = wbRect.Height;
                 }
             }
-            tmpBitmap = new Bitmap(inputBitmap, new Size(width, height));
-            imgLocation = new Point((this.Width - tmpBitmap.Width) / 2, (this.Height - tmpBitmap.Height) / 2);
+            scaledBitmap = new Bitmap(inputBitmap, new Size(width, height));
+            imgLocation = new Point((this.Width - scaledBitmap.Width) / 2, (this.Height - scaledBitmap.Height) / 2);
             inputBitmap.Dispose();
         }
 
@@ -1764,27 +1760,27 @@ namespace iwb
                 return;
             }
 
-            Hashtable obj1 = obj as Hashtable;
-            Image[] img = obj1["images"] as Image[];
-            String str = obj1["saveName"] as String;
+            Hashtable obj_pack = obj as Hashtable;
+            Image[] img = obj_pack["images"] as Image[];
+            String savingName = obj_pack["saveName"] as String;
             PdfSharp.Pdf.PdfDocument document = new PdfSharp.Pdf.PdfDocument();
             document.PageLayout = PdfPageLayout.SinglePage;
             for (int i = 0; i < img.Length; i++)
             {
-                PdfSharp.Pdf.PdfPage val = document.AddPage();
-                val.Orientation = PdfSharp.PageOrientation.Landscape;
-                double temppdfheight = img[i].Width * 72 / 96;
-                val.Width = new PdfSharp.Drawing.XUnit(temppdfheight);
-                double temppdfwidth = img[i].Height * 72 / 96;
-                val.Height = new PdfSharp.Drawing.XUnit(temppdfwidth);
+                PdfSharp.Pdf.PdfPage page = document.AddPage();
+                page.Orientation = PdfSharp.PageOrientation.Landscape;
+                double pdfWidth = img[i].Width * 72 / 96;
+                page.Width = new PdfSharp.Drawing.XUnit(pdfWidth);
+                double pdfHeight = img[i].Height * 72 / 96;
+                page.Height = new PdfSharp.Drawing.XUnit(pdfHeight);
                 MemoryStream ms = new MemoryStream();
                 img[i].Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                PdfSharp.Drawing.XImage val2 = PdfSharp.Drawing.XImage.FromStream(ms);
-                PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(val);
-                gfx.DrawImage(val2, 0.0, 0.0, val.Width.Value, val.Height.Value);
+                PdfSharp.Drawing.XImage pageImage = PdfSharp.Drawing.XImage.FromStream(ms);
+                PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
+                gfx.DrawImage(pageImage, 0.0, 0.0, page.Width.Value, page.Height.Value);
                 img[i].Dispose();
             }
-            document.Save(str);
+            document.Save(savingName);
         }
 
         private static Pen CalculateBezierPointEX(Graphics graph, Pen pen, PointF[] point_array, DRAW_SIZE_TYPE sizeType)
@@ -1952,13 +1948,13 @@ namespace iwb
         {
             for (int i = 0; i < col.Count; i++)
             {
-                ToolStripItem tore = (ToolStripMenuItem)col[i];
-                if (tore.GetType() == typeof(ToolStripMenuItem))
+                ToolStripItem item = (ToolStripMenuItem)col[i];
+                if (item.GetType() == typeof(ToolStripMenuItem))
                 {
-                    ToolStripMenuItem t = (ToolStripMenuItem)tore;
+                    ToolStripMenuItem t = (ToolStripMenuItem)item;
                     ApplyResourceToToolStripItemCollection(t.DropDownItems, res, lang);
                 }
-                res.ApplyResources(tore, tore.Name, lang);
+                res.ApplyResources(item, item.Name, lang);
             }
         }
         #endregion
