@@ -236,11 +236,11 @@ namespace com.dormetro.annotator
             }
             if (isDuplicate)
             {
-                OpenRect_BitmapSource_InCanvas(cb as BitmapSource, leftToImage, topToImage, cutWidth, cutHeight);
+                OpenRect_BitmapSource_InCanvas(cb, leftToImage, topToImage, cutWidth, cutHeight);
             }
             else
             {
-                OpenRect_BitmapSource_InCanvas(cb as BitmapSource, leftToImage, topToImage, cutWidth, cutHeight, null, true);
+                OpenRect_BitmapSource_InCanvas(cb, leftToImage, topToImage, cutWidth, cutHeight, null, true);
             }
         }
 
@@ -621,7 +621,7 @@ namespace com.dormetro.annotator
                     top = 0;
                 }
 
-                System.Drawing.Bitmap finalBmp = ImageAPI.BitmapSourceToBmp(new CroppedBitmap(rtb as BitmapSource, new Int32Rect((int)left, (int)top, (int)cropWidth, (int)cropHeight)) as BitmapSource);
+                System.Drawing.Bitmap finalBmp = ImageAPI.BitmapSourceToBmp(new CroppedBitmap(rtb, new Int32Rect((int)left, (int)top, (int)cropWidth, (int)cropHeight)));
 
                 left = (int)(left / scaleFactor);
                 top = (int)(top / scaleFactor);

@@ -154,9 +154,9 @@ namespace com.dormetro.annotator
                 double xc3 = (p3.X + p4.X) / 2.0;
                 double yc3 = (p3.Y + p4.Y) / 2.0;
 
-                double len1 = (double)Math.Sqrt((p2.X - p1.X) * (p2.X - p1.X) + (p2.Y - p1.Y) * (p2.Y - p1.Y));
-                double len2 = (double)Math.Sqrt((p3.X - p2.X) * (p3.X - p2.X) + (p3.Y - p2.Y) * (p3.Y - p2.Y));
-                double len3 = (double)Math.Sqrt((p4.X - p3.X) * (p4.X - p3.X) + (p4.Y - p3.Y) * (p4.Y - p3.Y));
+                double len1 = Math.Sqrt((p2.X - p1.X) * (p2.X - p1.X) + (p2.Y - p1.Y) * (p2.Y - p1.Y));
+                double len2 = Math.Sqrt((p3.X - p2.X) * (p3.X - p2.X) + (p3.Y - p2.Y) * (p3.Y - p2.Y));
+                double len3 = Math.Sqrt((p4.X - p3.X) * (p4.X - p3.X) + (p4.Y - p3.Y) * (p4.Y - p3.Y));
 
                 double k1 = len1 + len2 > 0 ? len1 / (len1 + len2) : 0;
                 double k2 = len2 + len3 > 0 ? len2 / (len2 + len3) : 0;

@@ -471,7 +471,7 @@ namespace com.dormetro.annotator
                         reDrawGrid();
                         
                         whiteboardMenu.uc_zoommover.Width = 160;
-                        whiteboardMenu.uc_zoommover.Height = whiteboardMenu.uc_zoommover.Width * (double)Height / (double)Width;
+                        whiteboardMenu.uc_zoommover.Height = whiteboardMenu.uc_zoommover.Width * Height / Width;
                         whiteboardMenu.uc_zoommover.Scaler = screen_canvas_factor;
                         whiteboardMenu.uc_zoommover.delegateZoomMover_see_lefttop = new UC_ZoomMover.zoomMover_see_lefttop(scroll_to_left_top);
                         finalImageLayerContainer.Content = null;
@@ -494,7 +494,7 @@ namespace com.dormetro.annotator
                                 combineDrawingLayer(null, true);
                                 reDrawGrid();
                                 whiteboardMenu.uc_zoommover.Width = 160;
-                                whiteboardMenu.uc_zoommover.Height = whiteboardMenu.uc_zoommover.Width * (double)Height / (double)Width;
+                                whiteboardMenu.uc_zoommover.Height = whiteboardMenu.uc_zoommover.Width * Height / Width;
                                 whiteboardMenu.uc_zoommover.Scaler = screen_canvas_factor;
                                 whiteboardMenu.uc_zoommover.delegateZoomMover_see_lefttop = new UC_ZoomMover.zoomMover_see_lefttop(scroll_to_left_top);
                                 finalImageLayerContainer.Content = null;
