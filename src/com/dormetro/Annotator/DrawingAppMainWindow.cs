@@ -42,8 +42,8 @@ namespace com.dormetro.annotator
             MousePosition point = new MousePosition();
             point.x = (int)(e.GetPosition(this).X);
             point.y = (int)(e.GetPosition(this).Y);
-            MouseEventAndPoint tmp = new MouseEventAndPoint(MouseEvent.mouseDown, null, e, sender, point);
-            mouseEventQueue.Enqueue(tmp);
+            MouseEventAndPoint mouseDownEvent = new MouseEventAndPoint(MouseEvent.mouseDown, null, e, sender, point);
+            mouseEventQueue.Enqueue(mouseDownEvent);
         }
 
         private void handle_MainWindow_MouseLeftButtonDown(object sender, MousePosition e)
@@ -89,13 +89,13 @@ namespace com.dormetro.annotator
                             {
                                 if (haveMoreThanOnePen == false)
                                 {
-                                    MultiPenData source_ = new MultiPenData();
-                                    source_.X = (int)(curPoint[0].X);
-                                    source_.Y = (int)(curPoint[0].Y);
-                                    source_.have_data = true;
-                                    source_.pen_action = MultiPenData.Pen_Action.PEN_DOWN;
-                                    source_.pen_id = 0;
-                                    this.Dispatcher.Invoke(new dele_multiFrame_penData_dispatcher(multiFrame_penData_dispatcher), System.Windows.Threading.DispatcherPriority.Normal, new object[] { source_});
+                                    MultiPenData pen_data = new MultiPenData();
+                                    pen_data.X = (int)(curPoint[0].X);
+                                    pen_data.Y = (int)(curPoint[0].Y);
+                                    pen_data.have_data = true;
+                                    pen_data.pen_action = MultiPenData.Pen_Action.PEN_DOWN;
+                                    pen_data.pen_id = 0;
+                                    this.Dispatcher.Invoke(new dele_multiFrame_penData_dispatcher(multiFrame_penData_dispatcher), System.Windows.Threading.DispatcherPriority.Normal, new object[] { pen_data});
                                 }
 
                             }
@@ -176,15 +176,15 @@ namespace com.dormetro.annotator
 
                 double base_pen_thickness = pen.Thickness;
                 double speed_factor = Math.Max(1, (len3 - 10) / (2 * base_pen_thickness / 3));
-                float remian_factor = 0.7F;
+                float remain_factor = 0.7F;
                 float current_pen_factor = 0.3F;
                 if (sizeType==iwb.DRAW_SIZE_TYPE.STROKE)
                 {
-                    pen.Thickness = (float)Math.Max(base_pen_thickness* 0.33, ((stroke_pen.Thickness) * (remian_factor)) + (((base_pen_thickness) / (speed_factor) * (current_pen_factor))));
+                    pen.Thickness = (float)Math.Max(base_pen_thickness* 0.33, ((stroke_pen.Thickness) * (remain_factor)) + (((base_pen_thickness) / (speed_factor) * (current_pen_factor))));
                 }
                 else if (sizeType==iwb.DRAW_SIZE_TYPE.ERASER_AUTOSIZE)
                 {
-                    pen.Thickness = (float)Math.Max(base_pen_thickness* 0.33, ((stroke_pen.Thickness) * (remian_factor)) + (((base_pen_thickness) * (speed_factor) * (current_pen_factor))));
+                    pen.Thickness = (float)Math.Max(base_pen_thickness* 0.33, ((stroke_pen.Thickness) * (remain_factor)) + (((base_pen_thickness) * (speed_factor) * (current_pen_factor))));
                 }
                 else
                 {
