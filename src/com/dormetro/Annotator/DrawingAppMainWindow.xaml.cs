@@ -51,42 +51,42 @@ namespace com.dormetro.annotator
             try
             {
                 Thumb dragAndDropThumb = drawingLayerCanvas.Children[0] as Thumb;
-                DependencyObject foo = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
-                var flag = true;
-                if ((t.Name.Contains("W") && (double)foo.GetValue(WidthProperty) - e.HorizontalChange < 1) || 
-                    (t.Name.Contains("E") && (double)foo.GetValue(WidthProperty) + e.HorizontalChange < 1))
+                DependencyObject shape = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
+                var canResize = true;
+                if ((t.Name.Contains("W") && (double)shape.GetValue(WidthProperty) - e.HorizontalChange < 1) || 
+                    (t.Name.Contains("E") && (double)shape.GetValue(WidthProperty) + e.HorizontalChange < 1))
                 {
-                    flag = false;
+                    canResize = false;
                 }
-                if ((t.Name.Contains("N") && (double)foo.GetValue(HeightProperty) - e.VerticalChange < 1) || 
-                    (t.Name.Contains("S") && (double)foo.GetValue(HeightProperty) + e.VerticalChange < 1))
+                if ((t.Name.Contains("N") && (double)shape.GetValue(HeightProperty) - e.VerticalChange < 1) || 
+                    (t.Name.Contains("S") && (double)shape.GetValue(HeightProperty) + e.VerticalChange < 1))
                 {
-                    flag = false;
+                    canResize = false;
                 }
-                if(flag == true)
+                if(canResize == true)
                 { 
                     if (t.Name.Contains("W"))
                     {
                         t.SetValue(Canvas.LeftProperty, (double)t.GetValue(Canvas.LeftProperty) + e.HorizontalChange);
-                        foo.SetValue(WidthProperty, (double)foo.GetValue(WidthProperty) - e.HorizontalChange);
+                        shape.SetValue(WidthProperty, (double)shape.GetValue(WidthProperty) - e.HorizontalChange);
                         dragAndDropThumb.SetValue(LeftProperty, (double)dragAndDropThumb.GetValue(LeftProperty) + e.HorizontalChange);
                     }
                     if (t.Name.Contains("E"))
                     {
                         t.SetValue(Canvas.LeftProperty, (double)t.GetValue(Canvas.LeftProperty) + e.HorizontalChange);
-                        foo.SetValue(WidthProperty, (double)foo.GetValue(WidthProperty) + e.HorizontalChange);
+                        shape.SetValue(WidthProperty, (double)shape.GetValue(WidthProperty) + e.HorizontalChange);
                     }
 
                     if (t.Name.Contains("N"))
                     {
                         t.SetValue(Canvas.TopProperty, (double)t.GetValue(Canvas.TopProperty) + e.VerticalChange);
-                        foo.SetValue(HeightProperty, (double)foo.GetValue(HeightProperty) - e.VerticalChange);
+                        shape.SetValue(HeightProperty, (double)shape.GetValue(HeightProperty) - e.VerticalChange);
                         dragAndDropThumb.SetValue(TopProperty, (double)dragAndDropThumb.GetValue(TopProperty) + e.VerticalChange);
                     }
                     if (t.Name.Contains("S"))
                     {
                         t.SetValue(Canvas.TopProperty, (double)t.GetValue(Canvas.TopProperty) + e.VerticalChange);
-                        foo.SetValue(HeightProperty, (double)foo.GetValue(HeightProperty) + e.VerticalChange);
+                        shape.SetValue(HeightProperty, (double)shape.GetValue(HeightProperty) + e.VerticalChange);
                     }
                 }
                 
@@ -97,7 +97,7 @@ namespace com.dormetro.annotator
             finally
             {
                 UIElement dragAndDropCanvas = drawingLayerCanvas.Children[0] as UIElement;
-                DependencyObject foo = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
+                DependencyObject shape = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
 
                 UIElement dragAndDropRect = drawingLayerCanvas.Children[1] as UIElement;
 
@@ -113,26 +113,26 @@ namespace com.dormetro.annotator
                 TL.SetValue(LeftProperty, dragAndDropCanvas.GetValue(LeftProperty));
                 TL.SetValue(TopProperty, dragAndDropCanvas.GetValue(TopProperty));
 
-                TM.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)foo.GetValue(WidthProperty) / 2);
+                TM.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)shape.GetValue(WidthProperty) / 2);
                 TM.SetValue(TopProperty, dragAndDropCanvas.GetValue(TopProperty));
 
-                TR.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)foo.GetValue(WidthProperty));
+                TR.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)shape.GetValue(WidthProperty));
                 TR.SetValue(TopProperty, dragAndDropCanvas.GetValue(TopProperty));
 
                 LM.SetValue(LeftProperty, dragAndDropCanvas.GetValue(LeftProperty));
-                LM.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)foo.GetValue(HeightProperty) / 2);
+                LM.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)shape.GetValue(HeightProperty) / 2);
 
-                RM.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)foo.GetValue(WidthProperty));
-                RM.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)foo.GetValue(HeightProperty) / 2);
+                RM.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)shape.GetValue(WidthProperty));
+                RM.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)shape.GetValue(HeightProperty) / 2);
 
                 BL.SetValue(LeftProperty, dragAndDropCanvas.GetValue(LeftProperty));
-                BL.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)foo.GetValue(HeightProperty));
+                BL.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)shape.GetValue(HeightProperty));
 
-                BM.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)foo.GetValue(WidthProperty) / 2);
-                BM.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)foo.GetValue(HeightProperty));
+                BM.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)shape.GetValue(WidthProperty) / 2);
+                BM.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)shape.GetValue(HeightProperty));
 
-                BR.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)foo.GetValue(WidthProperty));
-                BR.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)foo.GetValue(HeightProperty));
+                BR.SetValue(LeftProperty, (double)dragAndDropCanvas.GetValue(LeftProperty) + (double)shape.GetValue(WidthProperty));
+                BR.SetValue(TopProperty, (double)dragAndDropCanvas.GetValue(TopProperty) + (double)shape.GetValue(HeightProperty));
                 
                 show_shape_unit();
             }
@@ -148,30 +148,30 @@ namespace com.dormetro.annotator
                 t.SetValue(Canvas.TopProperty, (double)t.GetValue(Canvas.TopProperty) + e.VerticalChange);
 
                 Thumb dragAndDropThumb = drawingLayerCanvas.Children[0] as Thumb;
-                DependencyObject foo2 = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
+                DependencyObject triangle = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
 
                 PointCollection p = new PointCollection();
 
                 if (t.Name.Contains("tri_ctrl_pt1"))
                 {
                     p.Add(new System.Windows.Point((int)(double)t.GetValue(Window.LeftProperty), (int)(double)t.GetValue(Window.TopProperty)));
-                    p.Add((foo2 as Polygon).Points[1]);
-                    p.Add((foo2 as Polygon).Points[2]);
+                    p.Add((triangle as Polygon).Points[1]);
+                    p.Add((triangle as Polygon).Points[2]);
                 }
                 else if (t.Name.Contains("tri_ctrl_pt2"))
                 {
-                    p.Add((foo2 as Polygon).Points[0]);
+                    p.Add((triangle as Polygon).Points[0]);
                     p.Add(new System.Windows.Point((int)(double)t.GetValue(Window.LeftProperty), (int)(double)t.GetValue(Window.TopProperty)));
-                    p.Add((foo2 as Polygon).Points[2]);
+                    p.Add((triangle as Polygon).Points[2]);
                 }
                 else if (t.Name.Contains("tri_ctrl_pt3"))
                 {
-                    p.Add((foo2 as Polygon).Points[0]);
-                    p.Add((foo2 as Polygon).Points[1]);
+                    p.Add((triangle as Polygon).Points[0]);
+                    p.Add((triangle as Polygon).Points[1]);
                     p.Add(new System.Windows.Point((int)(double)t.GetValue(Window.LeftProperty), (int)(double)t.GetValue(Window.TopProperty)));
                 }
                 
-                (foo2 as Polygon).Points = p;
+                (triangle as Polygon).Points = p;
                 
                 show_shape_unit();
             }
@@ -193,18 +193,18 @@ namespace com.dormetro.annotator
             }
             try
             {
-                DependencyObject foo2 = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
-                if (foo2 is System.Windows.Shapes.Line)
+                DependencyObject shape = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
+                if (shape is System.Windows.Shapes.Line)
                 {
-                    System.Windows.Shapes.Line tmp = foo2 as System.Windows.Shapes.Line;
+                    System.Windows.Shapes.Line line = shape as System.Windows.Shapes.Line;
                     System.Drawing.Point[] boundary = new System.Drawing.Point[]
                                             {
                                                 new System.Drawing.Point(
-                                                    (int)(tmp.X1 + finalImageLayerContainer.HorizontalOffset),
-                                                    (int)(tmp.Y1 + finalImageLayerContainer.VerticalOffset)),
+                                                    (int)(line.X1 + finalImageLayerContainer.HorizontalOffset),
+                                                    (int)(line.Y1 + finalImageLayerContainer.VerticalOffset)),
                                                 new System.Drawing.Point(
-                                                    (int)(tmp.X2 + finalImageLayerContainer.HorizontalOffset),
-                                                    (int)(tmp.Y2 + finalImageLayerContainer.VerticalOffset)),
+                                                    (int)(line.X2 + finalImageLayerContainer.HorizontalOffset),
+                                                    (int)(line.Y2 + finalImageLayerContainer.VerticalOffset)),
                                             };
                     whiteBoardForm.WhiteBoard_ShapeConfirm(iwb.DRAWING_MODE.LINE, boundary);
 
@@ -212,13 +212,13 @@ namespace com.dormetro.annotator
                     drawingLayerCanvas.Children.Clear();
                     combineDrawingLayer(drawingLayerCanvas);
                 }
-                else if (foo2 is System.Windows.Shapes.Ellipse || foo2 is System.Windows.Shapes.Rectangle)
+                else if (shape is System.Windows.Shapes.Ellipse || shape is System.Windows.Shapes.Rectangle)
                 {
-                    System.Windows.Shapes.Shape tmp = foo2 as System.Windows.Shapes.Shape;
+                    System.Windows.Shapes.Shape ellipseOrRect = shape as System.Windows.Shapes.Shape;
 
-                    if (foo2 is System.Windows.Shapes.Ellipse)
+                    if (shape is System.Windows.Shapes.Ellipse)
                     {
-                        System.Windows.Shapes.Ellipse tmp_ellipse = foo2 as System.Windows.Shapes.Ellipse;
+                        System.Windows.Shapes.Ellipse tmp_ellipse = shape as System.Windows.Shapes.Ellipse;
                         double strokeWidth = tmp_ellipse.StrokeThickness;
                         if (tmp_ellipse.Tag != null && tmp_ellipse.Tag.ToString() == "fillcircle")
                         {
@@ -230,14 +230,14 @@ namespace com.dormetro.annotator
                                                     (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.LeftProperty) + strokeWidth / 2 + finalImageLayerContainer.HorizontalOffset),
                                                     (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.TopProperty) + strokeWidth / 2 + finalImageLayerContainer.VerticalOffset)),
                                                 new System.Drawing.Point(
-                                                    (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.LeftProperty) + (int)(double)tmp.GetValue(Window.WidthProperty) - strokeWidth / 2 + finalImageLayerContainer.HorizontalOffset),
-                                                    (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.TopProperty) + (int)(double)tmp.GetValue(Window.HeightProperty) - strokeWidth / 2 + finalImageLayerContainer.VerticalOffset))
+                                                    (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.LeftProperty) + (int)(double)ellipseOrRect.GetValue(Window.WidthProperty) - strokeWidth / 2 + finalImageLayerContainer.HorizontalOffset),
+                                                    (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.TopProperty) + (int)(double)ellipseOrRect.GetValue(Window.HeightProperty) - strokeWidth / 2 + finalImageLayerContainer.VerticalOffset))
                                                 };
                         whiteBoardForm.WhiteBoard_ShapeConfirm(iwb.DRAWING_MODE.CIRCLE, boundary);
                     }
-                    else if (foo2 is System.Windows.Shapes.Rectangle)
+                    else if (shape is System.Windows.Shapes.Rectangle)
                     {
-                        System.Windows.Shapes.Rectangle tmp_rect = foo2 as System.Windows.Shapes.Rectangle;
+                        System.Windows.Shapes.Rectangle tmp_rect = shape as System.Windows.Shapes.Rectangle;
                         double strokeWidth = tmp_rect.StrokeThickness;
                         if (tmp_rect.Tag != null && tmp_rect.Tag.ToString() == "fillrect")
                         {
@@ -249,8 +249,8 @@ namespace com.dormetro.annotator
                                                     (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.LeftProperty) + strokeWidth / 2 + finalImageLayerContainer.HorizontalOffset),
                                                     (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.TopProperty) + strokeWidth / 2 + finalImageLayerContainer.VerticalOffset)),
                                                 new System.Drawing.Point(
-                                                    (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.LeftProperty) + (int)(double)tmp.GetValue(Window.WidthProperty) - strokeWidth / 2 + finalImageLayerContainer.HorizontalOffset),
-                                                    (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.TopProperty) + (int)(double)tmp.GetValue(Window.HeightProperty) - strokeWidth / 2 + finalImageLayerContainer.VerticalOffset))
+                                                    (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.LeftProperty) + (int)(double)ellipseOrRect.GetValue(Window.WidthProperty) - strokeWidth / 2 + finalImageLayerContainer.HorizontalOffset),
+                                                    (int)((double)drawingLayerCanvas.Children[0].GetValue(Window.TopProperty) + (int)(double)ellipseOrRect.GetValue(Window.HeightProperty) - strokeWidth / 2 + finalImageLayerContainer.VerticalOffset))
                                                 };
                         whiteBoardForm.WhiteBoard_ShapeConfirm(iwb.DRAWING_MODE.RECTANGLE, boundary);
                     }
@@ -259,20 +259,20 @@ namespace com.dormetro.annotator
                     drawingLayerCanvas.Children.Clear();
                     combineDrawingLayer(drawingLayerCanvas);
                 }
-                else if (foo2 is System.Windows.Shapes.Polygon)
+                else if (shape is System.Windows.Shapes.Polygon)
                 {
-                    System.Windows.Shapes.Polygon tmp = foo2 as System.Windows.Shapes.Polygon;
+                    System.Windows.Shapes.Polygon triangle = shape as System.Windows.Shapes.Polygon;
                     System.Drawing.Point[] boundary = new System.Drawing.Point[]
                                             {
                                                 new System.Drawing.Point(
-                                                    (int)(tmp.Points[0].X + finalImageLayerContainer.HorizontalOffset),
-                                                    (int)(tmp.Points[0].Y + finalImageLayerContainer.VerticalOffset)),
+                                                    (int)(triangle.Points[0].X + finalImageLayerContainer.HorizontalOffset),
+                                                    (int)(triangle.Points[0].Y + finalImageLayerContainer.VerticalOffset)),
                                                 new System.Drawing.Point(
-                                                    (int)(tmp.Points[1].X + finalImageLayerContainer.HorizontalOffset),
-                                                    (int)(tmp.Points[1].Y + finalImageLayerContainer.VerticalOffset)),
+                                                    (int)(triangle.Points[1].X + finalImageLayerContainer.HorizontalOffset),
+                                                    (int)(triangle.Points[1].Y + finalImageLayerContainer.VerticalOffset)),
                                                 new System.Drawing.Point(
-                                                    (int)(tmp.Points[2].X + finalImageLayerContainer.HorizontalOffset),
-                                                    (int)(tmp.Points[2].Y + finalImageLayerContainer.VerticalOffset))
+                                                    (int)(triangle.Points[2].X + finalImageLayerContainer.HorizontalOffset),
+                                                    (int)(triangle.Points[2].Y + finalImageLayerContainer.VerticalOffset))
                                             };
 
                     whiteBoardForm.WhiteBoard_ShapeConfirm(iwb.DRAWING_MODE.TRIANGLE, boundary);
