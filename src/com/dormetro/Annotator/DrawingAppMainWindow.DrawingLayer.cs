@@ -262,27 +262,27 @@ namespace com.dormetro.annotator
                 ControlTemplate templateNew = new ControlTemplate();
 
 
-                FrameworkElementFactory CustomControl = new FrameworkElementFactory(typeof(Rectangle));
-                CustomControl.SetValue(FrameworkElement.NameProperty, "myrect");
-                CustomControl.SetValue(Rectangle.WidthProperty, Math.Abs((curPoint[canvas_id].X - mouse_down_point[canvas_id].X) / scaleFactor));
-                CustomControl.SetValue(Rectangle.HeightProperty, Math.Abs((curPoint[canvas_id].Y - mouse_down_point[canvas_id].Y) / scaleFactor));
-                CustomControl.SetValue(Rectangle.StrokeProperty, new SolidColorBrush(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color)));
+                FrameworkElementFactory myRect = new FrameworkElementFactory(typeof(Rectangle));
+                myRect.SetValue(FrameworkElement.NameProperty, "myrect");
+                myRect.SetValue(Rectangle.WidthProperty, Math.Abs((curPoint[canvas_id].X - mouse_down_point[canvas_id].X) / scaleFactor));
+                myRect.SetValue(Rectangle.HeightProperty, Math.Abs((curPoint[canvas_id].Y - mouse_down_point[canvas_id].Y) / scaleFactor));
+                myRect.SetValue(Rectangle.StrokeProperty, new SolidColorBrush(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color)));
                 if (whiteBoardForm.curDrawMode == DRAWING_MODE.FILL_RECTANGLE)
                 {
-                    CustomControl.SetValue(Rectangle.FillProperty, new SolidColorBrush(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color)));
+                    myRect.SetValue(Rectangle.FillProperty, new SolidColorBrush(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color)));
                 }
                 else
                 {
-                    CustomControl.SetValue(Rectangle.StrokeThicknessProperty, whiteBoardForm.penDraw.Width / scaleFactor);
+                    myRect.SetValue(Rectangle.StrokeThicknessProperty, whiteBoardForm.penDraw.Width / scaleFactor);
                 }
 
                 if (whiteBoardForm.curDrawMode == DRAWING_MODE.FILL_RECTANGLE)
                 {
-                    CustomControl.SetValue(Rectangle.TagProperty, "fillrect");
+                    myRect.SetValue(Rectangle.TagProperty, "fillrect");
                 }
 
 
-                templateNew.VisualTree = CustomControl;
+                templateNew.VisualTree = myRect;
                 tmbDragThumb.Template = templateNew;
                 drawCanvas.Children.Add(tmbDragThumb);
 
@@ -311,32 +311,32 @@ namespace com.dormetro.annotator
                 ControlTemplate templateNew = new ControlTemplate();
 
 
-                FrameworkElementFactory TriangleCustomControl = new FrameworkElementFactory(typeof(Polygon));
-                TriangleCustomControl.SetValue(FrameworkElement.NameProperty, "mytriangle");
-                TriangleCustomControl.SetValue(Polygon.StrokeThicknessProperty, whiteBoardForm.penDraw.Width / scaleFactor);
+                FrameworkElementFactory myTriangle = new FrameworkElementFactory(typeof(Polygon));
+                myTriangle.SetValue(FrameworkElement.NameProperty, "mytriangle");
+                myTriangle.SetValue(Polygon.StrokeThicknessProperty, whiteBoardForm.penDraw.Width / scaleFactor);
 
                 PointCollection trianglePoints = new PointCollection();
                 trianglePoints.Add(new Point(mouse_down_point[canvas_id].X / scaleFactor, curPoint[canvas_id].Y / scaleFactor));
                 trianglePoints.Add(new Point((mouse_down_point[canvas_id].X + curPoint[canvas_id].X) / 2 / scaleFactor, mouse_down_point[canvas_id].Y / scaleFactor));
                 trianglePoints.Add(new Point(curPoint[canvas_id].X / scaleFactor, curPoint[canvas_id].Y / scaleFactor));
 
-                TriangleCustomControl.SetValue(Polygon.PointsProperty, trianglePoints);
+                myTriangle.SetValue(Polygon.PointsProperty, trianglePoints);
 
                 if (whiteBoardForm.curDrawMode == DRAWING_MODE.FILL_TRIANGLE)
                 {
-                    TriangleCustomControl.SetValue(Polygon.FillProperty, new SolidColorBrush(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color)));
+                    myTriangle.SetValue(Polygon.FillProperty, new SolidColorBrush(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color)));
                 }
                 else
                 {
-                    TriangleCustomControl.SetValue(Polygon.FillProperty, new SolidColorBrush(Color.FromArgb((byte)(1), 0, 0, 0)));
-                    TriangleCustomControl.SetValue(Polygon.StrokeProperty, new SolidColorBrush(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color)));
+                    myTriangle.SetValue(Polygon.FillProperty, new SolidColorBrush(Color.FromArgb((byte)(1), 0, 0, 0)));
+                    myTriangle.SetValue(Polygon.StrokeProperty, new SolidColorBrush(ImageAPI.winFromColor_to_wpfColor(whiteBoardForm.penDraw.Color)));
                 }
 
                 tmbDragThumb.DragDelta += new DragDeltaEventHandler(this.TmbDragThumb_DragDelta);
                 tmbDragThumb.DragStarted += new DragStartedEventHandler(this.TmbDragThumb_DragStarted);
 
                 tmbDragThumb.Tag = "triangle";
-                templateNew.VisualTree = TriangleCustomControl;
+                templateNew.VisualTree = myTriangle;
                 tmbDragThumb.Template = templateNew;
                 drawCanvas.Children.Add(tmbDragThumb);
 
