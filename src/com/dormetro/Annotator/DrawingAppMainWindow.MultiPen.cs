@@ -219,12 +219,12 @@ namespace com.dormetro.annotator {
                             }
                             if (mainMenu.currentBrush != BRUSH_MODE.MOUSE) {
                                 if ((whiteBoardForm.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_DISAPPEAR) == PEN_TYPE.PEN_TYPE_DISAPPEAR) {
-                                    UIElement[] tempUIElement = new UIElement[localDrawingLayerCanvas.Children.Count];
-                                    localDrawingLayerCanvas.Children.CopyTo(tempUIElement, 0);
+                                    UIElement[] inkElements = new UIElement[localDrawingLayerCanvas.Children.Count];
+                                    localDrawingLayerCanvas.Children.CopyTo(inkElements, 0);
                                     localDrawingLayerCanvas.Children.Clear();
                                     Canvas disappearCanvas = new Canvas();
-                                    for (int i = 0; i < tempUIElement.Length; i++) {
-                                        disappearCanvas.Children.Add(tempUIElement[i]);
+                                    for (int i = 0; i < inkElements.Length; i++) {
+                                        disappearCanvas.Children.Add(inkElements[i]);
                                     }
                                     disappearInkLayerCanvas.Children.Add(disappearCanvas);
                                     if ((whiteBoardForm.listColor.CurrentBrush.BrushPenStyle & PEN_TYPE.PEN_TYPE_TRANSLUCENT_COLOR) == PEN_TYPE.PEN_TYPE_TRANSLUCENT_COLOR) {
@@ -275,9 +275,9 @@ namespace com.dormetro.annotator {
                     if (frameCanvasAll.Children.Contains(frameCanvas[i])) {
                         double frameXPt = Canvas.GetLeft(frameCanvas[i]);
                         double frameYPt = Canvas.GetTop(frameCanvas[i]);
-                        double tempX = (mouse_X / scaleFactor);
-                        double tempY = (mouse_Y / scaleFactor);
-                        if (tempX > frameXPt && tempX < frameXPt + frameCanvas[i].Width && tempY > frameYPt && tempY < frameYPt + frameCanvas[i].Height) {//I assume doesn't overlap b/t frames
+                        double wpfX = (mouse_X / scaleFactor);
+                        double wpfY = (mouse_Y / scaleFactor);
+                        if (wpfX > frameXPt && wpfX < frameXPt + frameCanvas[i].Width && wpfY > frameYPt && wpfY < frameYPt + frameCanvas[i].Height) {//I assume doesn't overlap b/t frames
                             return i;//find the match frame
                         }
                     }
