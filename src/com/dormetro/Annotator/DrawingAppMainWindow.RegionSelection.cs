@@ -250,8 +250,8 @@ namespace com.dormetro.annotator
             DrawingContext drawingContext = drawingVisual.RenderOpen();
 
             //開啟不透明度遮罩
-            System.Drawing.Bitmap renderedFinalLayerBmpTmp = new System.Drawing.Bitmap((int)(this.finalImageLayer.Source.Width * scaleFactor), (int)(this.finalImageLayer.Source.Height * scaleFactor));
-            using (var g = System.Drawing.Graphics.FromImage(renderedFinalLayerBmpTmp))
+            System.Drawing.Bitmap opacityMaskBmp = new System.Drawing.Bitmap((int)(this.finalImageLayer.Source.Width * scaleFactor), (int)(this.finalImageLayer.Source.Height * scaleFactor));
+            using (var g = System.Drawing.Graphics.FromImage(opacityMaskBmp))
             {
                 g.Clear(System.Drawing.Color.Black);
                 g.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
@@ -263,7 +263,7 @@ namespace com.dormetro.annotator
             }
 
             ImageBrush ib = new ImageBrush();
-            ib.ImageSource = ImageAPI.BitmapToBitmapImage(renderedFinalLayerBmpTmp);
+            ib.ImageSource = ImageAPI.BitmapToBitmapImage(opacityMaskBmp);
             drawingContext.PushOpacityMask(ib);
 
             drawingContext.DrawImage(this.finalImageLayer.Source, new Rect(0, 0, this.finalImageLayer.Source.Width, this.finalImageLayer.Source.Height));
@@ -271,7 +271,7 @@ namespace com.dormetro.annotator
             //消除不透明度遮罩
 
             drawingContext.Close();
-            renderedFinalLayerBmpTmp.Dispose();
+            opacityMaskBmp.Dispose();
 
             RenderTargetBitmap renderedFinalLayerBmp = new RenderTargetBitmap((int)this.finalImageLayer.Source.Width,
                                                                                     (int)this.finalImageLayer.Source.Height,
