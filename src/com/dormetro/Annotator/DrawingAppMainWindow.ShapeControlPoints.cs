@@ -268,11 +268,11 @@ namespace com.dormetro.annotator
 
         private void show_shape_unit()
         {   
-            DependencyObject HiddenShape = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
+            DependencyObject drawnShape = VisualTreeHelper.GetChild(drawingLayerCanvas.Children[0] as Thumb, 0);
 
             if (whiteBoardForm.curDrawMode == iwb.DRAWING_MODE.LINE)
             {
-                Line shape = HiddenShape as Line;
+                Line shape = drawnShape as Line;
 
                 drawingLayerCanvas_unit.Children.Clear();
 
@@ -298,12 +298,12 @@ namespace com.dormetro.annotator
 
                 Label lbnote = new Label();
 
-                double value1 = (double)HiddenShape.GetValue(Thumb.WidthProperty) / ruler_unit;
-                double value2 = (double)HiddenShape.GetValue(Thumb.HeightProperty) / ruler_unit;
+                double widthInUnits = (double)drawnShape.GetValue(Thumb.WidthProperty) / ruler_unit;
+                double heightInUnits = (double)drawnShape.GetValue(Thumb.HeightProperty) / ruler_unit;
 
                 lbnote.Content = "(" +
-                    value1.ToString("0.00", CultureInfo.InvariantCulture) + ", " +
-                    value2.ToString("0.00", CultureInfo.InvariantCulture) + ")";
+                    widthInUnits.ToString("0.00", CultureInfo.InvariantCulture) + ", " +
+                    heightInUnits.ToString("0.00", CultureInfo.InvariantCulture) + ")";
                 lbnote.Background = new SolidColorBrush(Colors.White);
 
                 drawingLayerCanvas_unit.Children.Add(lbnote);
@@ -319,7 +319,7 @@ namespace com.dormetro.annotator
             { 
                 drawingLayerCanvas_unit.Children.Clear();
 
-                PointCollection points = (HiddenShape as Polygon).Points;
+                PointCollection points = (drawnShape as Polygon).Points;
 
 
                 Label lbnote1 = new Label();  
