@@ -172,7 +172,7 @@ namespace iwb
             return index_wb;
         }
 
-        public List<IWBBackground> GetWhiteBoradList()
+        public List<IWBBackground> GetWhiteBoardList()
         {
             return _list.GetRange(_baseOffset, _list.Count - _baseOffset);
         }

@@ -191,8 +191,8 @@ namespace iwb
         public delegate void deleSetFinalLayer(System.Drawing.Bitmap bmp);
         public deleSetFinalLayer setFinalLayer = null;
 
-        public delegate void deleAddDisapearPenLayer(Bitmap disappearBmp);
-        public deleAddDisapearPenLayer addDisapearPenLayer = null;
+        public delegate void deleAddDisappearPenLayer(Bitmap disappearBmp);
+        public deleAddDisappearPenLayer addDisappearPenLayer = null;
 
         public delegate void setBkgndMode(BACKGROUND_MODE mode);
         private event setBkgndMode ctrlSetBkgndMode;
@@ -1115,7 +1115,7 @@ namespace iwb
 
         public void exportWhiteboard()
         {
-            List<IWBBackground> whiteBoardList = this.listBkgnd.GetWhiteBoradList();
+            List<IWBBackground> whiteBoardList = this.listBkgnd.GetWhiteBoardList();
             Object returnObject = openExportAsDialog(whiteBoardList.Count);
             whiteBoardList.Clear();
             whiteBoardList = null;
@@ -1135,7 +1135,7 @@ namespace iwb
                     }
                     else if (settingOptions["SaveRange"] == "all")
                     {
-                        List<IWBBackground> list = this.listBkgnd.GetWhiteBoradList();
+                        List<IWBBackground> list = this.listBkgnd.GetWhiteBoardList();
                         this.ctrlWBExport(settingOptions["exportAsFileName"], ExportAsFileType.PDF, 1, list.Count);
                         list.Clear();
                         list = null;
@@ -1276,7 +1276,7 @@ namespace iwb
 
                         PdfSharp.Pdf.PdfDocument document = new PdfSharp.Pdf.PdfDocument();
                         document.PageLayout = PdfPageLayout.SinglePage;
-                        List<IWBBackground> list = this.listBkgnd.GetWhiteBoradList();
+                        List<IWBBackground> list = this.listBkgnd.GetWhiteBoardList();
 
                         for (int i = 0; i < list.Count; i++)
                         {

@@ -44,7 +44,7 @@ namespace com.dormetro.Annotator
             {
                 // GetCommandLineArgs includes the executable path as its first element, unlike
                 // e.Args.
-                m.ApendArgs(Environment.GetCommandLineArgs());
+                m.AppendArgs(Environment.GetCommandLineArgs());
                 first_Activate = false;
                 return;
             }
@@ -60,7 +60,7 @@ namespace com.dormetro.Annotator
                 if (m == null)
                     return;
 
-                m.ApendArgs(args.CommandLineArgs);
+                m.AppendArgs(args.CommandLineArgs);
                 m.Activate(x);
             };
 

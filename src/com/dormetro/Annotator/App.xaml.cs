@@ -158,7 +158,7 @@ namespace com.dormetro.annotator
                 return;
             if (first_Activate)
             {
-                Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => m.ApendArgs(Environment.GetCommandLineArgs())));
+                Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => m.AppendArgs(Environment.GetCommandLineArgs())));
                 first_Activate = false;
             }
         }
@@ -179,8 +179,8 @@ namespace com.dormetro.annotator
                     return;
                 }
 
-                // The later launch's Environment.GetCommandLineArgs(): the exe's path first, as ApendArgs takes it.
-                m.ApendArgs(args.CommandLineArgs);
+                // The later launch's Environment.GetCommandLineArgs(): the exe's path first, as AppendArgs takes it.
+                m.AppendArgs(args.CommandLineArgs);
                 m.Activate(x);
             };
 

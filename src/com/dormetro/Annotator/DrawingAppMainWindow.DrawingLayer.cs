@@ -405,7 +405,7 @@ namespace com.dormetro.annotator
                 uc_textTool.IsManipulationEnabled = true;
 
                 uc_textTool.Focus();
-                uc_textTool.focusToRextContextEditor();
+                uc_textTool.focusToTextContextEditor();
 
 
             }

@@ -288,7 +288,7 @@ namespace com.dormetro.annotator {
 
         // setting canvas and tool zone invisible 
         // if isVisible is true, make them visible
-        void setVisible_multipan_canvas_and_tool(bool isVisible = false) {
+        void setVisible_multipen_canvas_and_tool(bool isVisible = false) {
             for (int i = 0; i < frameCanvas.Length; i++) {
                 if (frameCanvas[i] != null) {
                     if (!isVisible) {

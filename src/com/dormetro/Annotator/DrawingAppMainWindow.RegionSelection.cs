@@ -90,7 +90,7 @@ namespace com.dormetro.annotator
         private void Start_select_region(SELECT_REGION_STYLE_TYPE selectRegionStyle)
         {
             this.init_selectingRegion();
-            this.tmpSelectRegionStyle = selectRegionStyle;
+            this.selectingRegionStyle = selectRegionStyle;
 
             this.maskCanvas.Visibility = Visibility.Visible;
             this.Activate(); // 點按鍵時，讓自己的視窗浮上最上層
@@ -126,11 +126,11 @@ namespace com.dormetro.annotator
                 this.rectTransparent.Rect = new Rect(current, new Size(20.0, 20.0));
             }
 
-            if (tmpSelectRegionStyle == iwb.SELECT_REGION_STYLE_TYPE.RECORDING_AREA_TYPE)//錄影的全域船幕遮罩
+            if (selectingRegionStyle == iwb.SELECT_REGION_STYLE_TYPE.RECORDING_AREA_TYPE)//錄影的全域船幕遮罩
             {
                 recordingBound = new UC_RectBoundImage();
                 recordingBound.Resources = this.Resources;
-                recordingBound.ButtonType = tmpSelectRegionStyle;
+                recordingBound.ButtonType = selectingRegionStyle;
                 recordingBound.controlOwner = this;
 
                 System.Drawing.Bitmap bmp = new System.Drawing.Bitmap((int)(this.rectTransparent.Rect.Width * scaleFactor), (int)(this.rectTransparent.Rect.Height * scaleFactor));
@@ -159,7 +159,7 @@ namespace com.dormetro.annotator
             }
 
             rectBoundImage = new UC_RectBoundImage();
-            rectBoundImage.ButtonType = tmpSelectRegionStyle;
+            rectBoundImage.ButtonType = selectingRegionStyle;
             rectBoundImage.controlOwner = this;
 
             System.Drawing.Bitmap imageContent = new System.Drawing.Bitmap((int)(this.rectTransparent.Rect.Width * scaleFactor), (int)(this.rectTransparent.Rect.Height * scaleFactor));
@@ -433,7 +433,7 @@ namespace com.dormetro.annotator
                 submenu.Visibility = System.Windows.Visibility.Hidden;
                 photoViewer.Visibility = System.Windows.Visibility.Hidden;
             }
-            mainMenu.make_sure_SnapRecordPlate_IsVisible();
+            mainMenu.clear_recordBtn_if_SnapRecordPlate_hidden();
         }
 
         public void SetFinalLayerInWPF(System.Drawing.Bitmap bmp)

@@ -146,7 +146,7 @@ namespace com.dormetro.annotator
         private bool isSelectingRegion;
         private bool isMaskMouseDown;
         private Point maskDownPt;
-        private SELECT_REGION_STYLE_TYPE tmpSelectRegionStyle;
+        private SELECT_REGION_STYLE_TYPE selectingRegionStyle;
         private int pen1_move_count;
 
         private RenderTargetBitmap targetBmp;
@@ -512,7 +512,7 @@ namespace com.dormetro.annotator
             hideSomeSubMenu(null);
             whiteboardMenu.Visibility = Visibility.Collapsed;
             wb_grid_layerContainer.Visibility = Visibility.Hidden;
-            setVisible_multipan_canvas_and_tool(annotatorMode == AnnotatorMode.MultipenMode);
+            setVisible_multipen_canvas_and_tool(annotatorMode == AnnotatorMode.MultipenMode);
 
             switch (annotatorMode)
             {

@@ -135,19 +135,19 @@ namespace com.dormetro.annotator
             this.SetVirtualKeyDown(e.KeyboardKeyPressed);
         }
 
-        public System.Windows.WindowState PreviouseWindowState { get; private set; }
+        public System.Windows.WindowState PreviousWindowState { get; private set; }
 
         public bool Activate(bool restoreIfMinimized)
         {
             if (restoreIfMinimized
                          && this.WindowState == System.Windows.WindowState.Minimized)
             {
-                WindowState = PreviouseWindowState == System.Windows.WindowState.Normal ? System.Windows.WindowState.Normal : System.Windows.WindowState.Maximized;
+                WindowState = PreviousWindowState == System.Windows.WindowState.Normal ? System.Windows.WindowState.Normal : System.Windows.WindowState.Maximized;
             }
             return base.Activate();
         }
 
-        public void ApendArgs(string[] args)
+        public void AppendArgs(string[] args)
         {
             if (args == null || args.Length != 2)
                 return;

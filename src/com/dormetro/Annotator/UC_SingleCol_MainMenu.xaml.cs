@@ -85,7 +85,7 @@ namespace com.dormetro.annotator
             snapRecordPlate.IsVisibleChanged += SnapRecordPlate_IsVisibleChanged;
         }
 
-        public void make_sure_SnapRecordPlate_IsVisible()
+        public void clear_recordBtn_if_SnapRecordPlate_hidden()
         {
             if (snapRecordPlate.Visibility != System.Windows.Visibility.Visible)
             {
@@ -95,7 +95,7 @@ namespace com.dormetro.annotator
 
         private void SnapRecordPlate_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            make_sure_SnapRecordPlate_IsVisible();
+            clear_recordBtn_if_SnapRecordPlate_hidden();
         }
 
         private void modeDrawing_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)

@@ -151,7 +151,7 @@ namespace com.dormetro.annotator
         /// <summary>
         /// Focuses to text context.
         /// </summary>
-        public void focusToRextContextEditor()
+        public void focusToTextContextEditor()
         {
             this.InvalidateVisual();
 
