@@ -123,7 +123,7 @@ namespace com.dormetro.annotator {
 
                         SetMainWindowCursor(iwb.CURSOR_STATUS.DRAWING);
 
-                        windowOpacity.Opacity = 0.01; ;
+                        windowOpacity.Opacity = 0.01;
                         receive_event_layer.Visibility = Visibility.Visible;
                     }
                     break;

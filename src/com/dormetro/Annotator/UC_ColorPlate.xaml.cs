@@ -43,7 +43,7 @@ namespace com.dormetro.annotator
         public delegate void dele_setTextSize(double thickness);
         #endregion 
 
-        #region Consturctor
+        #region Constructor
         public UC_ColorPlate()
         {
             InitializeComponent();
