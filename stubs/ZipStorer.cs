@@ -1,5 +1,5 @@
 // Stand-in for ZipStorer, the single-file zip library with which the program unpacks a downloaded
-// update (DrawingAppMainWindow.Startup.cs, client2_DownloadFileCompleted). It has only the members the program
+// update (DrawingAppMainWindow.Startup.cs, client_DownloadFileCompleted). It has only the members the program
 // calls, and does the work over the framework's System.IO.Compression.ZipArchive.
 using System.Collections.Generic;
 

@@ -433,13 +433,13 @@ namespace com.dormetro.annotator
 
         public void UpdateItem_isSelect()
         {
-            Thread thread=new Thread(appHaveNewerVersion_2);
+            Thread thread=new Thread(appHaveNewerVersion);
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start("Annotator");
         }
 
         
-        public void appHaveNewerVersion_2(object appName)
+        public void appHaveNewerVersion(object appName)
         {
             string addr = "HKEY_CURRENT_USER\\Software\\DORMETRO\\" + ProjectInfo.prjName;
             object clientId = Microsoft.Win32.Registry.GetValue(addr, "guidForUpdate", null);
@@ -498,8 +498,8 @@ namespace com.dormetro.annotator
                             string fileURL = msg["download_url"];
                             string fileName = Path.GetFileName(fileURL);
 
-                            client.DownloadFileCompleted += new AsyncCompletedEventHandler(client2_DownloadFileCompleted);
-                            client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(client2_DownloadProgressChanged);
+                            client.DownloadFileCompleted += new AsyncCompletedEventHandler(client_DownloadFileCompleted);
+                            client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(client_DownloadProgressChanged);
 
                             Uri fileUri = new Uri(fileURL);
                             msg["tmpPath"] = tmpPath;
@@ -527,7 +527,7 @@ namespace com.dormetro.annotator
             }          
         }
 
-        void client2_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
+        void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             ZipStorer zip = null;
             try {
@@ -566,7 +566,7 @@ namespace com.dormetro.annotator
             }
         }
 
-        void client2_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
+        void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             isDownloadingNow = true;
             SetDownloadProgress(e.ProgressPercentage);
