@@ -2,7 +2,7 @@
  * The recorder's encoder. It hands the frames to the ffmpeg program on its standard input
  * (ffmpeg.exe beside the program on Windows, else ffmpeg on the PATH), which writes the .mp4 or
  * .wmv file, or streams to the RTMP address (H.264, AAC) when isLive. WriteFrame queues a copy of
- * each frame with the time it came, the thread that InitializSinkWriter_thread starts writes them
+ * each frame with the time it came, the thread that InitializeSinkWriter_thread starts writes them
  * to ffmpeg at the frame rate, and close_recording drains the queue and waits until ffmpeg has
  * finished the file. A failure while recording is reported through cb_errorOccurs on a pool thread.
  */
@@ -84,7 +84,7 @@ namespace MF_VideoRecording
             m_audioSource = audioDeviceID;
         }
 
-        public void InitializSinkWriter_thread(string outputFile)
+        public void InitializeSinkWriter_thread(string outputFile)
         {
             string args = "-y -loglevel error -f rawvideo -pix_fmt bgra -video_size " + videoWidth + "x" + videoHeight +
                 " -framerate " + m_fps + " -i -";

@@ -39,7 +39,7 @@ public class VideoGeneratorTests
         string file = Path.Combine(Path.GetTempPath(), "vg_" + Guid.NewGuid().ToString("N") + ".mp4");
         var vg = new VideoGenerator(64, 48, 30, 1000);
         vg.isLive = false;
-        vg.InitializSinkWriter_thread(file);
+        vg.InitializeSinkWriter_thread(file);
         var recorded = Stopwatch.StartNew();
         IntPtr frame = Frame(64, 48);
         for (int i = 0; i < 24; i++) { vg.WriteFrame(frame); if (i % 2 == 1) Thread.Sleep(100); }
@@ -66,7 +66,7 @@ public class VideoGeneratorTests
         vg.cb_errorOccurs = new VideoGenerator.errorOccurs(err => reported.Set());
         vg.isLive = true;
         vg.setRTMP("rtmp://127.0.0.1:1/live/test");
-        vg.InitializSinkWriter_thread("");
+        vg.InitializeSinkWriter_thread("");
         IntPtr frame = Frame(64, 48);
         for (int i = 0; i < 100 && !reported.IsSet; i++) { vg.WriteFrame(frame); Thread.Sleep(50); }
         vg.close_recording();

@@ -497,7 +497,7 @@ namespace com.dormetro.annotator {
 
             whiteBoardForm.recording_screen_full_path_filename = output_filename;
 
-            mf_vg.InitializSinkWriter_thread(output_filename);
+            mf_vg.InitializeSinkWriter_thread(output_filename);
 
             if (this.write_frame_bitmap != null) this.write_frame_bitmap.Dispose();
             this.write_frame_bitmap = new System.Drawing.Bitmap(rec_rect.Width, rec_rect.Height);
